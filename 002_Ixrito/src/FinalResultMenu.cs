@@ -1,0 +1,17 @@
+using UnityEngine;
+
+using Ixrito.UI;
+using Ixrito.UI.Menu;
+using Ixrito.Core;
+
+/// <summary>
+/// Has no setup or per-frame work; it is ready at once.
+/// </summary>
+public class FinalResultMenu : MenuBase {
+  protected override bool MenuInitializingUpdate() {
+    return true;
+  }
+  
+  protected override void MenuShowingUpdate() {
+  }
+}
