@@ -1,0 +1,139 @@
+// Stand-in for the Unity engine's Resources, TextAsset and JsonUtility.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Text;
+using System.Text.Json.Nodes;
+
+namespace UnityEngine
+{
+    public static class Resources
+    {
+        static readonly Dictionary<string, Object> _registered = new Dictionary<string, Object>();
+        static readonly Dictionary<string, Object> _loaded = new Dictionary<string, Object>();
+
+        internal static void Reset() { _registered.Clear(); _loaded.Clear(); }
+
+        internal static void Register( string path, Object asset )
+        {
+            GameObject go = asset as GameObject ?? (asset as Component)?.gameObject;
+            go?.MakeAsset();
+            _registered[path] = asset;
+        }
+
+        public static Object Load( string path ) { return Load( path, typeof( Object ) ); }
+        public static T Load<T>( string path ) where T : Object { return (T)Load( path, typeof( T ) ); }
+
+        public static Object Load( string path, Type type )
+        {
+            if( _registered.TryGetValue( path, out Object obj ) || _loaded.TryGetValue( path, out obj ) || (obj = LoadFile( path )) != null )
+            {
+                if( type.IsInstanceOfType( obj ) )
+                    return obj;
+                GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
+                if( go != null && typeof( Component ).IsAssignableFrom( type ) )
+                    return go.GetComponent( type );
+                if( obj is Texture2D tex && type == typeof( Sprite ) )
+                    return Sprite.Create( tex, new Rect( 0, 0, tex.width, tex.height ), new Vector2( 0.5f, 0.5f ) );
+            }
+            return null;
+        }
+
+        static Object LoadFile( string path )
+        {
+            foreach( string folder in Host.ResourceFolders )
+            {
+                string file = Path.Combine( folder, path );
+                Object obj = null;
+                foreach( string ext in new[] { ".json", ".txt", ".bytes" } )
+                    if( File.Exists( file + ext ) )
+                        obj = new TextAsset( File.ReadAllBytes( file + ext ) );
+                if( obj == null && File.Exists( file + ".png" ) )
+                {
+                    Texture2D tex = new Texture2D( 2, 2 );
+                    tex.LoadImage( File.ReadAllBytes( file + ".png" ) );
+                    obj = tex;
+                }
+                if( obj != null )
+                {
+                    obj.name = Path.GetFileName( path );
+                    _loaded[path] = obj;
+                    return obj;
+                }
+            }
+            return null;
+        }
+    }
+
+    public class TextAsset : Object
+    {
+        readonly byte[] _bytes;
+        public TextAsset( string text ) { _bytes = Encoding.UTF8.GetBytes( text ); }
+        internal TextAsset( byte[] bytes ) { _bytes = bytes; }
+        public string text { get { return new UTF8Encoding( false ).GetString( _bytes ).TrimStart( '\uFEFF' ); } }
+        public byte[] bytes { get { return _bytes; } }
+    }
+
+    public static class JsonUtility
+    {
+        public static T FromJson<T>( string json ) { return (T)Read( JsonNode.Parse( json ), typeof( T ) ); }
+        public static string ToJson( object obj ) { return Write( obj, obj?.GetType() )?.ToJsonString() ?? ""; }
+
+        static object Read( JsonNode node, Type type )
+        {
+            if( node == null )
+                return type.IsValueType ? Activator.CreateInstance( type ) : null;
+            if( type == typeof( string ) )
+                return node.GetValue<string>();
+            if( type.IsEnum )
+                return Enum.ToObject( type, node.GetValue<long>() );
+            if( type.IsPrimitive )
+                return type == typeof( bool ) ? node.GetValue<bool>() : Convert.ChangeType( node.GetValue<double>(), type );
+            if( type.IsArray || (type.IsGenericType && type.GetGenericTypeDefinition() == typeof( List<> )) )
+            {
+                Type et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
+                IList list = (IList)Activator.CreateInstance( typeof( List<> ).MakeGenericType( et ) );
+                foreach( JsonNode e in node.AsArray() )
+                    list.Add( Read( e, et ) );
+                if( !type.IsArray )
+                    return list;
+                Array a = Array.CreateInstance( et, list.Count );
+                list.CopyTo( a, 0 );
+                return a;
+            }
+            object obj = Activator.CreateInstance( type, true );
+            JsonObject o = node.AsObject();
+            foreach( FieldInfo f in Cloner.Fields( type ) )
+                if( o.TryGetPropertyValue( f.Name, out JsonNode v ) )
+                    f.SetValue( obj, Read( v, f.FieldType ) );
+            return obj;
+        }
+
+        static JsonNode Write( object v, Type type )
+        {
+            if( v == null )
+                return null;
+            if( v is string s )
+                return JsonValue.Create( s );
+            if( v is bool b )
+                return JsonValue.Create( b );
+            if( type.IsPrimitive )
+                return JsonValue.Create( Convert.ToDouble( v ) );
+            if( type.IsEnum )
+                return JsonValue.Create( Convert.ToInt64( v ) );
+            if( v is IList list )
+            {
+                JsonArray a = new JsonArray();
+                foreach( object e in list )
+                    a.Add( Write( e, e?.GetType() ) );
+                return a;
+            }
+            JsonObject o = new JsonObject();
+            foreach( FieldInfo f in Cloner.Fields( type ) )
+                o[f.Name] = Write( f.GetValue( v ), f.FieldType );
+            return o;
+        }
+    }
+}

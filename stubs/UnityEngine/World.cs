@@ -1,0 +1,228 @@
+// Stand-in for the Unity engine's player loop: the scene's objects, the frame order and coroutines.
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine.SceneManagement;
+
+namespace UnityEngine
+{
+    internal static class World
+    {
+        internal static readonly List<GameObject> Objects = new List<GameObject>();
+        internal static readonly List<MonoBehaviour> Behaviours = new List<MonoBehaviour>();
+        internal static readonly List<Coroutine> Coroutines = new List<Coroutine>();
+        static readonly List<(Object obj, float time)> _destroyQueue = new List<(Object, float)>();
+        static readonly HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
+        static float _fixedAccumulator;
+        internal static bool InEndOfFrame;
+
+        internal static void Clear()
+        {
+            foreach( GameObject go in Objects.ToArray() )
+                go.MarkDestroyed();
+            Objects.Clear(); Behaviours.Clear(); Coroutines.Clear(); _destroyQueue.Clear(); _touching.Clear();
+            _fixedAccumulator = 0f;
+            AudioSource.Clear();
+        }
+
+        internal static void Frame( float dt )
+        {
+            Input.BeginFrame();
+            Time.BeginFrame( dt );
+
+            foreach( MonoBehaviour b in Snapshot() )
+                if( !b._started && b._awoken && b.isActiveAndEnabled )
+                {
+                    b._started = true;
+                    b.Send( "Start" );
+                }
+
+            _fixedAccumulator += Time.deltaTime;
+            while( _fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f )
+            {
+                _fixedAccumulator -= Time.fixedDeltaTime;
+                Time.inFixedStep = true;
+                Call( "FixedUpdate" );
+                Time.inFixedStep = false;
+            }
+
+            Call( "Update" );
+            RunCoroutines( false );
+            Call( "LateUpdate" );
+            AudioSource.Advance( Time.unscaledDeltaTime );
+            Physics.CheckTriggers( _touching );
+
+            foreach( Camera cam in Camera.allCameras.OrderBy( c => c.depth ).ToArray() )
+            {
+                Camera.current = cam;
+                Call( "OnRenderObject" );
+            }
+            Camera.current = null;
+
+            InEndOfFrame = true;
+            RunCoroutines( true );
+            InEndOfFrame = false;
+
+            DestroyQueued();
+            SceneManager.LoadPending();
+        }
+
+        static MonoBehaviour[] Snapshot() { return Behaviours.ToArray(); }
+
+        static void Call( string message )
+        {
+            foreach( MonoBehaviour b in Snapshot() )
+                if( b._started && b.isActiveAndEnabled )
+                    b.Send( message );
+        }
+
+        static void RunCoroutines( bool endOfFrame )
+        {
+            foreach( Coroutine c in Coroutines.ToArray() )
+            {
+                if( c.Done || !c.Owner || !c.Owner.gameObject.activeInHierarchy )
+                {
+                    if( !c.Owner || !c.Owner.gameObject.activeInHierarchy )
+                        c.Done = true;
+                    continue;
+                }
+                if( c.Ready( endOfFrame ) )
+                    c.Step();
+            }
+            Coroutines.RemoveAll( c => c.Done );
+        }
+
+        internal static void Destroy( Object obj, float delay )
+        {
+            if( (object)obj != null && !obj._destroyed )
+                _destroyQueue.Add( (obj, Time.time + delay) );
+        }
+
+        static void DestroyQueued()
+        {
+            var due = _destroyQueue.Where( d => d.time <= Time.time ).ToList();
+            _destroyQueue.RemoveAll( d => d.time <= Time.time );
+            foreach( var d in due )
+                DestroyNow( d.obj );
+        }
+
+        internal static void DestroyNow( Object obj )
+        {
+            if( (object)obj == null || obj._destroyed )
+                return;
+            if( obj is GameObject go )
+            {
+                if( go.transform.parent != null )
+                    go.transform.SetParent( null, true );
+                DestroyTree( go );
+            }
+            else if( obj is Component c )
+            {
+                if( c is Transform )
+                    return;
+                c.DestroyComponent();
+            }
+            else
+                obj._destroyed = true;
+        }
+
+        static void DestroyTree( GameObject go )
+        {
+            foreach( Transform child in go.transform.Children.ToArray() )
+                DestroyTree( child.gameObject );
+            foreach( Component c in go.Components.ToArray() )
+                if( !(c is Transform) )
+                    c.DestroyComponent();
+            go.MarkDestroyed();
+            Objects.Remove( go );
+        }
+    }
+
+    public class YieldInstruction { }
+
+    public class CustomYieldInstruction : IEnumerator
+    {
+        public virtual bool keepWaiting { get { return false; } }
+        public object Current { get { return null; } }
+        public bool MoveNext() { return keepWaiting; }
+        public void Reset() { }
+    }
+
+    public sealed class WaitForEndOfFrame : YieldInstruction { }
+
+    public sealed class WaitForSeconds : YieldInstruction
+    {
+        internal float Seconds;
+        public WaitForSeconds( float seconds ) { Seconds = seconds; }
+    }
+
+    public sealed class Coroutine : YieldInstruction
+    {
+        internal readonly MonoBehaviour Owner;
+        internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
+        internal bool Done;
+        object _wait;
+        int _frame;
+        float _until;
+
+        internal Coroutine( MonoBehaviour owner, IEnumerator routine )
+        {
+            Owner = owner;
+            Stack.Push( routine );
+        }
+
+        internal bool Ready( bool endOfFrame )
+        {
+            if( _wait is WaitForEndOfFrame )
+                return endOfFrame;
+            if( endOfFrame || Time.frameCount <= _frame )
+                return false;
+            if( _wait is WaitForSeconds )
+                return Time.time >= _until;
+            if( _wait is Coroutine c )
+                return c.Done;
+            if( _wait is AsyncOperation op )
+                return op.isDone;
+            if( _wait is CustomYieldInstruction y )
+                return !y.keepWaiting;
+            return true;
+        }
+
+        internal void Step()
+        {
+            while( Stack.Count > 0 )
+            {
+                IEnumerator top = Stack.Peek();
+                bool more;
+                try
+                {
+                    more = top.MoveNext();
+                }
+                catch( Exception e )
+                {
+                    Debug.LogException( e );
+                    Done = true;
+                    return;
+                }
+                if( !more )
+                {
+                    Stack.Pop();
+                    continue;
+                }
+                object y = top.Current;
+                if( y is IEnumerator nested && !(y is CustomYieldInstruction) )
+                {
+                    Stack.Push( nested );
+                    continue;
+                }
+                _wait = y;
+                _frame = Time.frameCount;
+                if( y is WaitForSeconds w )
+                    _until = Time.time + w.Seconds;
+                return;
+            }
+            Done = true;
+        }
+    }
+}
