@@ -74,10 +74,9 @@ namespace UnityEngine
         public static void Release( GameObject go ) { Mouse( go, "OnMouseUp" ); Mouse( go, "OnMouseUpAsButton" ); }
         static void Mouse( GameObject go, string message )
         {
-            if( go != null && go.activeInHierarchy )
+            if( go != null && go._live && go.activeInHierarchy )
                 foreach( MonoBehaviour b in go.GetComponents<MonoBehaviour>() )
-                    if( b.isActiveAndEnabled )
-                        b.Send( message );
+                    b.Send( message );
         }
 
         public static void SetKey( KeyCode key, bool down ) { Input.SetKey( key, down ); }

@@ -20,7 +20,7 @@ namespace UnityEngine
         {
             GameObject go = asset as GameObject ?? (asset as Component)?.gameObject;
             go?.MakeAsset();
-            _registered[path] = asset;
+            _registered[path] = go ?? asset;
         }
 
         public static Object Load( string path ) { return Load( path, typeof( Object ) ); }

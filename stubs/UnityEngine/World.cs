@@ -32,7 +32,7 @@ namespace UnityEngine
             Time.BeginFrame( dt );
 
             foreach( MonoBehaviour b in Snapshot() )
-                if( !b._started && b._awoken && b.isActiveAndEnabled )
+                if( !b._started && b._awoken && !b._destroyed && b.isActiveAndEnabled )
                 {
                     b._started = true;
                     b.Send( "Start" );
@@ -73,7 +73,7 @@ namespace UnityEngine
         static void Call( string message )
         {
             foreach( MonoBehaviour b in Snapshot() )
-                if( b._started && b.isActiveAndEnabled )
+                if( b._started && !b._destroyed && b.isActiveAndEnabled )
                     b.Send( message );
         }
 
@@ -113,8 +113,8 @@ namespace UnityEngine
                 return;
             if( obj is GameObject go )
             {
-                if( go.transform.parent != null )
-                    go.transform.SetParent( null, true );
+                go.transform._parent?.Children.Remove( go.transform );
+                go.transform._parent = null;
                 DestroyTree( go );
             }
             else if( obj is Component c )
@@ -129,11 +129,11 @@ namespace UnityEngine
 
         static void DestroyTree( GameObject go )
         {
-            foreach( Transform child in go.transform.Children.ToArray() )
-                DestroyTree( child.gameObject );
             foreach( Component c in go.Components.ToArray() )
                 if( !(c is Transform) )
                     c.DestroyComponent();
+            foreach( Transform child in go.transform.Children.ToArray() )
+                DestroyTree( child.gameObject );
             go.MarkDestroyed();
             Objects.Remove( go );
         }
