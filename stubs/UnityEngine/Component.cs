@@ -21,6 +21,7 @@ namespace UnityEngine
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>( bool includeInactive = false ) { return _gameObject.GetComponentInChildren<T>( includeInactive ); }
         public T[] GetComponentsInChildren<T>( bool includeInactive = false ) { return _gameObject.GetComponentsInChildren<T>( includeInactive ); }
+        public void SendMessage( string methodName, object value = null ) { _gameObject.SendMessage( methodName, value ); }
 
         internal virtual void Activate() { }
         internal virtual void Deactivate() { }

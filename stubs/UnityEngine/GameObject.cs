@@ -88,6 +88,17 @@ namespace UnityEngine
                 Collect( child.gameObject, includeInactive, list );
         }
 
+        public void SendMessage( string methodName, object value = null )
+        {
+            foreach( MonoBehaviour b in GetComponents<MonoBehaviour>() )
+            {
+                if( value == null )
+                    b.Send( methodName );
+                else
+                    b.Send( methodName, value );
+            }
+        }
+
         public static GameObject Find( string name )
         {
             return World.Objects.FirstOrDefault( g => g.name == name && g.activeInHierarchy );

@@ -3,6 +3,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using System.Reflection;
 
 namespace UnityEngine
@@ -32,6 +33,11 @@ namespace UnityEngine
         public static void Destroy( Object obj ) { World.Destroy( obj, 0f ); }
         public static void Destroy( Object obj, float t ) { World.Destroy( obj, t ); }
         public static void DestroyImmediate( Object obj ) { World.DestroyNow( obj ); }
+
+        public static T[] FindObjectsOfType<T>() where T : Object
+        {
+            return World.Objects.Where( g => g.activeInHierarchy ).SelectMany( g => g.GetComponents<T>() ).ToArray();
+        }
 
         public static void DontDestroyOnLoad( Object target )
         {

@@ -1,16 +1,14 @@
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Ixrito.UI;
-using Ixrito.Language.Texts;
+using static Ixrito.Language.Texts;
 using Ixrito.GPG;
 using UnityEngine.Analytics;
 using Ixrito.Graphics;
 using Ixrito.ResourceManagement;
 using Ixrito.Persistence;
-using Ixrito.Game;
 using SkyWriter.Controls;
 using Ixrito.Language;
-using Ixrito.Analytics;
 using Ixrito.Core;
 
 namespace SkyWriter
