@@ -10,6 +10,7 @@ namespace UnityEngine
     {
         public static Action<string> Log = Console.WriteLine;
         public static bool QuitRequested;
+        public static readonly List<(Vector3 position, Color color)> Drawn = new List<(Vector3, Color)>(); // GL vertices of the last frame
         public static List<string> ResourceFolders = DefaultFolders();
         public static RuntimePlatform Platform = RuntimePlatform.Android;
         public static SystemLanguage Language = SystemLanguage.English;

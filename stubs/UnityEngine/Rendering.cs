@@ -144,12 +144,13 @@ namespace UnityEngine
         public static void PopMatrix() { }
         public static void LoadOrtho() { }
         public static void LoadProjectionMatrix( Matrix4x4 mat ) { }
-        public static void Begin( int mode ) { }
+        static Color _color = UnityEngine.Color.white;
+        public static void Begin( int mode ) { _color = UnityEngine.Color.white; }
         public static void End() { }
-        public static void Vertex3( float x, float y, float z ) { }
-        public static void Vertex( Vector3 v ) { }
+        public static void Vertex3( float x, float y, float z ) { Vertex( new Vector3( x, y, z ) ); }
+        public static void Vertex( Vector3 v ) { Host.Drawn.Add( (v, _color) ); }
         public static void TexCoord2( float x, float y ) { }
-        public static void Color( Color c ) { }
+        public static void Color( Color c ) { _color = c; }
     }
 
     public class ParticleSystem : Component

@@ -53,6 +53,7 @@ namespace UnityEngine
             AudioSource.Advance( Time.unscaledDeltaTime );
             Physics.CheckTriggers( _touching );
 
+            Host.Drawn.Clear();
             foreach( Camera cam in Camera.allCameras.OrderBy( c => c.depth ).ToArray() )
             {
                 Camera.current = cam;
