@@ -15,6 +15,7 @@ namespace UnityEngine
         public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
         public bool CompareTag( string t ) { return _gameObject.tag == t; }
+        public void SendMessage( string methodName ) { _gameObject.SendMessage( methodName ); }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent( Type type ) { return _gameObject.GetComponent( type ); }
@@ -123,7 +124,7 @@ namespace UnityEngine
             StopOwn();
         }
 
-        internal void Send( string message, params object[] args )
+        internal bool Send( string message, params object[] args )
         {
             Type type = GetType();
             var key = (type, message, args.Length);
@@ -139,7 +140,7 @@ namespace UnityEngine
                 _methods[key] = m;
             }
             if( m == null )
-                return;
+                return false;
             try
             {
                 object r = m.Invoke( this, args );
@@ -150,6 +151,7 @@ namespace UnityEngine
             {
                 Debug.LogException( e.InnerException );
             }
+            return true;
         }
     }
 }

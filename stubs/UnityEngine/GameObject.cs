@@ -88,6 +88,15 @@ namespace UnityEngine
                 Collect( child.gameObject, includeInactive, list );
         }
 
+        public void SendMessage( string methodName )
+        {
+            bool received = false;
+            foreach( MonoBehaviour b in GetComponents<MonoBehaviour>() )
+                received |= b.Send( methodName );
+            if( !received )
+                Debug.LogError( "SendMessage " + methodName + " has no receiver!" );
+        }
+
         public static GameObject Find( string name )
         {
             return World.Objects.FirstOrDefault( g => g.name == name && g.activeInHierarchy );

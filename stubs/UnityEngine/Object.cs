@@ -4,6 +4,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.Reflection;
+using System.Runtime.CompilerServices;
 
 namespace UnityEngine
 {
@@ -43,9 +44,11 @@ namespace UnityEngine
         public static Object Instantiate( Object original ) { return Cloner.Clone( original, 0, default, default, null ); }
         public static Object Instantiate( Object original, Vector3 position, Quaternion rotation ) { return Cloner.Clone( original, 1, position, rotation, null ); }
         public static Object Instantiate( Object original, Transform parent ) { return Cloner.Clone( original, 2, default, default, parent ); }
+        public static Object Instantiate( Object original, Vector3 position, Quaternion rotation, Transform parent ) { return Cloner.Clone( original, 3, position, rotation, parent ); }
         public static T Instantiate<T>( T original ) where T : Object { return (T)Instantiate( (Object)original ); }
         public static T Instantiate<T>( T original, Vector3 position, Quaternion rotation ) where T : Object { return (T)Instantiate( (Object)original, position, rotation ); }
         public static T Instantiate<T>( T original, Transform parent ) where T : Object { return (T)Instantiate( (Object)original, parent ); }
+        public static T Instantiate<T>( T original, Vector3 position, Quaternion rotation, Transform parent ) where T : Object { return (T)Instantiate( (Object)original, position, rotation, parent ); }
     }
 
     internal static class Cloner
@@ -79,15 +82,20 @@ namespace UnityEngine
                 t._localPosition = root.transform.position;
                 t._localRotation = root.transform.rotation;
             }
-            else if( mode == 1 )
+            else if( mode != 2 )
             {
                 t._localPosition = position;
                 t._localRotation = rotation;
             }
-            else if( parent != null )
+            if( mode >= 2 && parent != null )
             {
                 t._parent = parent;
                 parent.Children.Add( t );
+                if( mode == 3 )
+                {
+                    t.position = position;
+                    t.rotation = rotation;
+                }
             }
             copy.Register();
             copy.RefreshActive();
@@ -163,6 +171,12 @@ namespace UnityEngine
             return IsCustom( t );
         }
 
+        internal static object New( Type t )
+        {
+            return t.IsValueType || t.GetConstructor( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, Type.EmptyTypes ) != null
+                ? Activator.CreateInstance( t, true ) : RuntimeHelpers.GetUninitializedObject( t );
+        }
+
         static bool IsCustom( Type t )
         {
             return (t.Attributes & TypeAttributes.Serializable) != 0 && !t.IsAbstract && !t.IsGenericType && !t.IsPrimitive
@@ -178,7 +192,7 @@ namespace UnityEngine
                 if( type.IsArray )
                     return Array.CreateInstance( type.GetElementType(), 0 );
                 if( type.IsGenericType && type.GetGenericTypeDefinition() == typeof( List<> ) || IsCustom( type ) )
-                    return Activator.CreateInstance( type, true );
+                    return New( type );
                 return null;
             }
             if( v is Object o )
@@ -204,7 +218,7 @@ namespace UnityEngine
             }
             if( IsCustom( vt ) )
             {
-                object n = Activator.CreateInstance( vt, true );
+                object n = New( vt );
                 foreach( FieldInfo f in Fields( vt ) )
                     f.SetValue( n, CopyValue( f.GetValue( v ), f.FieldType, map, depth + 1, engine ) );
                 return n;

@@ -78,10 +78,10 @@ namespace UnityEngine
 
     public static class JsonUtility
     {
-        public static T FromJson<T>( string json ) { return (T)Read( JsonNode.Parse( json ), typeof( T ) ); }
+        public static T FromJson<T>( string json ) { return (T)Read( JsonNode.Parse( json ), typeof( T ), null ); }
         public static string ToJson( object obj ) { return Write( obj, obj?.GetType() )?.ToJsonString() ?? ""; }
 
-        static object Read( JsonNode node, Type type )
+        static object Read( JsonNode node, Type type, object into )
         {
             if( node == null )
                 return type.IsValueType ? Activator.CreateInstance( type ) : null;
@@ -96,18 +96,18 @@ namespace UnityEngine
                 Type et = type.IsArray ? type.GetElementType() : type.GetGenericArguments()[0];
                 IList list = (IList)Activator.CreateInstance( typeof( List<> ).MakeGenericType( et ) );
                 foreach( JsonNode e in node.AsArray() )
-                    list.Add( Read( e, et ) );
+                    list.Add( Read( e, et, null ) );
                 if( !type.IsArray )
                     return list;
                 Array a = Array.CreateInstance( et, list.Count );
                 list.CopyTo( a, 0 );
                 return a;
             }
-            object obj = Activator.CreateInstance( type, true );
+            object obj = into ?? Cloner.New( type );
             JsonObject o = node.AsObject();
             foreach( FieldInfo f in Cloner.Fields( type ) )
                 if( o.TryGetPropertyValue( f.Name, out JsonNode v ) )
-                    f.SetValue( obj, Read( v, f.FieldType ) );
+                    f.SetValue( obj, Read( v, f.FieldType, type.IsValueType ? null : f.GetValue( obj ) ) );
             return obj;
         }
 
