@@ -15,13 +15,13 @@ namespace UnityEngine
         public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
         public bool CompareTag( string t ) { return _gameObject.tag == t; }
-        public void SendMessage( string methodName ) { _gameObject.SendMessage( methodName ); }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
         public Component GetComponent( Type type ) { return _gameObject.GetComponent( type ); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>( bool includeInactive = false ) { return _gameObject.GetComponentInChildren<T>( includeInactive ); }
         public T[] GetComponentsInChildren<T>( bool includeInactive = false ) { return _gameObject.GetComponentsInChildren<T>( includeInactive ); }
+        public void SendMessage( string methodName, object value = null ) { _gameObject.SendMessage( methodName, value ); }
 
         internal virtual void Activate() { }
         internal virtual void Deactivate() { }

@@ -88,11 +88,11 @@ namespace UnityEngine
                 Collect( child.gameObject, includeInactive, list );
         }
 
-        public void SendMessage( string methodName )
+        public void SendMessage( string methodName, object value = null )
         {
             bool received = false;
             foreach( MonoBehaviour b in GetComponents<MonoBehaviour>() )
-                received |= b.Send( methodName );
+                received |= value == null ? b.Send( methodName ) : b.Send( methodName, value );
             if( !received )
                 Debug.LogError( "SendMessage " + methodName + " has no receiver!" );
         }
