@@ -103,7 +103,8 @@ namespace UnityEngine
                     t.rotation = rotation;
                 }
             }
-            copy.Register();
+            if( t._parent == null || t._parent.gameObject._live )
+                copy.Register();
             copy.RefreshActive();
             return (Object)map[original];
         }

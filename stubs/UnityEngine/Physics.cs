@@ -113,11 +113,13 @@ namespace UnityEngine
         internal static void CheckTriggers( HashSet<(Collider, Collider)> touching )
         {
             Collider[] all = Live().ToArray();
+            Bounds[] bounds = all.Select( c => c.bounds ).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for( int i = 0; i < all.Length; ++i )
-                for( int j = i + 1; j < all.Length; ++j )
-                    if( (all[i].isTrigger || all[j].isTrigger) && all[i].gameObject != all[j].gameObject && all[i].bounds.Intersects( all[j].bounds ) )
-                        now.Add( (all[i], all[j]) );
+                if( all[i].isTrigger )
+                    for( int j = 0; j < all.Length; ++j )
+                        if( (!all[j].isTrigger || j > i) && all[i].gameObject != all[j].gameObject && bounds[i].Intersects( bounds[j] ) )
+                            now.Add( (all[i], all[j]) );
             foreach( var p in now.Where( p => !touching.Contains( p ) ).ToArray() )
             {
                 Send( p.Item1, "OnTriggerEnter", p.Item2 );

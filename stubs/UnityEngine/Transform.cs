@@ -66,8 +66,10 @@ namespace UnityEngine
                 Vector3 ps = p == null ? Vector3.one : p.lossyScale;
                 _localScale = new Vector3( Div( scale.x, ps.x ), Div( scale.y, ps.y ), Div( scale.z, ps.z ) );
             }
-            if( p != null && p.gameObject._live && !gameObject._live )
+            if( p != null && p.gameObject._live && !gameObject._live && !_destroyed )
                 gameObject.Register();
+            else if( p != null && !p.gameObject._live && gameObject._live )
+                gameObject.MakeAsset();
             gameObject.RefreshActive();
         }
 
