@@ -124,7 +124,7 @@ namespace UnityEngine
             StopOwn();
         }
 
-        internal void Send( string message, params object[] args )
+        internal bool Send( string message, params object[] args )
         {
             Type type = GetType();
             var key = (type, message, args.Length);
@@ -140,7 +140,7 @@ namespace UnityEngine
                 _methods[key] = m;
             }
             if( m == null )
-                return;
+                return false;
             try
             {
                 object r = m.Invoke( this, args );
@@ -151,6 +151,7 @@ namespace UnityEngine
             {
                 Debug.LogException( e.InnerException );
             }
+            return true;
         }
     }
 }

@@ -90,13 +90,11 @@ namespace UnityEngine
 
         public void SendMessage( string methodName, object value = null )
         {
+            bool received = false;
             foreach( MonoBehaviour b in GetComponents<MonoBehaviour>() )
-            {
-                if( value == null )
-                    b.Send( methodName );
-                else
-                    b.Send( methodName, value );
-            }
+                received |= value == null ? b.Send( methodName ) : b.Send( methodName, value );
+            if( !received )
+                Debug.LogError( "SendMessage " + methodName + " has no receiver!" );
         }
 
         public static GameObject Find( string name )
