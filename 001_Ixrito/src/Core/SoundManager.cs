@@ -95,7 +95,7 @@ namespace Ixrito.Core
         /// <summary>
         /// Does nothing until an instance has started or after it is destroyed.
         /// </summary>
-        static public void PlaySound( int clip, bool skipIfStillPlaying )
+        static public void PlaySound( int clip, bool skipIfStillPlaying = false )
         {
             if( _instance != null )
                 _instance.Play( clip, skipIfStillPlaying );
