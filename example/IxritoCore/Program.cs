@@ -46,7 +46,7 @@ static class Program
         Host.Log = line => Console.WriteLine( "  log: " + line );
 
         Console.WriteLine( "ResolutionSetter" );
-        Screen.SetResolution( 1920, 1080, true );
+        Host.SetScreen( 1920, 1080 );
         Make<ResolutionSetter>( "resolution" );
         Host.Frame();
         Console.WriteLine( "  1920x1080 capped to " + Screen.width + "x" + Screen.height );
@@ -135,7 +135,7 @@ static class Program
         TextMesh text = Make<TextMesh>( "fps text" );
         Set( fps, "_debugText", text );
         for( int i = 0; i < 101; ++i )
-            Host.Frame( 0.025f );
+            Host.Frame( 0.03125f );
         Console.WriteLine( "  text: " + text.text );
 
         Console.WriteLine( "Mover" );

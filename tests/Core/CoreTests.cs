@@ -34,14 +34,14 @@ namespace Tests.Core
         public void ResolutionSetterCapsTheLongerSideKeepingTheAspect()
         {
             Host.Reset();
-            Screen.SetResolution( 1920, 1080, true );
+            Host.SetScreen( 1920, 1080 );
             Make<ResolutionSetter>();
             Host.Frame();
             Assert.Equal( 960, Screen.width );
             Assert.Equal( 540, Screen.height );
 
             Host.Reset();
-            Screen.SetResolution( 1080, 1920, true );
+            Host.SetScreen( 1080, 1920 );
             Make<ResolutionSetter>().MaxHeight = 800;
             Host.Frame();
             Assert.Equal( 450, Screen.width );
