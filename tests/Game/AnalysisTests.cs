@@ -1,4 +1,5 @@
 using System.Reflection;
+using Ixrito.Graphics.TileEngine;
 using SkyWriter;
 using UnityEngine;
 using Xunit;
@@ -50,6 +51,31 @@ namespace Tests.Game
             Assert.Same( black, look.sharedMaterial );
             quad.SetPos( Vector3.zero, AnalyzeQuad.MODE.NEUTRAL );
             Assert.Same( white, look.sharedMaterial );
+        }
+
+        [Fact]
+        public void AnalyzeAccuracyWaitsForTheLevelThenStepsOnceThroughEachRelevantCell()
+        {
+            Host.Reset();
+            SmokeLevel level = new GameObject( "level" ).AddComponent<SmokeLevel>();
+            TileRenderer tiles = new GameObject( "grid" ).AddComponent<TileRenderer>();
+            AnalyzeAccuracy analyze = new GameObject( "analyze" ).AddComponent<AnalyzeAccuracy>();
+            Set( analyze, "_gridPos", tiles.transform );
+            Set( analyze, "_smokeLevel", level );
+            Set( analyze, "_renderer", tiles );
+            int steps = 0;
+            analyze.OnStep += () => ++steps;
+            analyze.Go();
+            Host.Run( 0.2f );
+            Assert.Equal( 0, steps );
+
+            // Test_Line has 7 drawing cells; smoke on one of them and on one empty cell.
+            level.Load( Resources.Load<Texture2D>( "Levels/Bitmaps/Test_Line" ) );
+            level.Mark( 3, 1 );
+            level.Mark( 0, 0 );
+            Assert.True( Host.RunUntil( analyze.IsDone, 1f ) );
+            Assert.Equal( 8, steps );
+            Assert.Equal( 8, analyze.GetSteps() );
         }
     }
 }
