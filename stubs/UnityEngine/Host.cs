@@ -29,6 +29,7 @@ namespace UnityEngine
             AudioListener.volume = 1f; AudioListener.pause = false;
             ResourceFolders = DefaultFolders();
             QuitRequested = false;
+            GooglePlayGames.PlayGamesPlatform.Reset();
             SetScreen( 1920, 1080 );
             UsePath( persistentDataPath );
         }

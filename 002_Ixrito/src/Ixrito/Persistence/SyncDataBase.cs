@@ -73,6 +73,9 @@ namespace Ixrito.Persistence
 				(excludeSaveTag || (_googleID == other._googleID && _saveTime == other._saveTime));
 		}
 
+		internal string GoogleID { get { return _googleID; } set { _googleID = value; } }
+		internal long SaveTime { get { return _saveTime; } }
+
 		internal void TagSave ()
 		{
 			_saveTime = DateTime.UtcNow.Ticks;
