@@ -2,6 +2,7 @@ using UnityEngine;
 using System.Collections.Generic;
 using Ixrito.UI;
 using Ixrito.UI.Menu;
+using Touch = Ixrito.UI.Touch;
 using Ixrito.Core;
 using Ixrito.Persistence;
 using UnityEngine.Advertisements;

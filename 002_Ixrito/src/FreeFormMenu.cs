@@ -2,6 +2,7 @@ using UnityEngine;
 
 using Ixrito.UI;
 using Ixrito.UI.Menu;
+using Touch = Ixrito.UI.Touch;
 using Ixrito.Core;
 using Ixrito.Persistence;
 using UnityEngine.Analytics;
@@ -125,6 +126,7 @@ public class FreeFormMenu : MenuBase {
     if (show) {
       _updateUI = true;
       BackgroundSetting backgroundSetting = _store.GetBackground(LocalData.SelectedBackground);
+      SessionData.Background = backgroundSetting;
       _previewSelect.sprite = backgroundSetting.Preview;
       _previewBuy.sprite = backgroundSetting.Preview;
       _buyButton.gameObject.SetActive(false);
@@ -184,6 +186,7 @@ public class FreeFormMenu : MenuBase {
     ItemLock lockSetting = _store.ObjectList[buttonID].Lock;
     if (!PersistenceManager<SyncData>.ItemIsLocked(lockSetting)) {
       LocalData.SelectedBackground = lockSetting.ID;
+      SessionData.Background = _store.ObjectList[buttonID];
       LocalData.Dirty = true;
     }
   }

@@ -28,7 +28,7 @@ public class LevelItem
     public string Hard = "";
 
     public LevelSettings Settings;
-    public LevelLock Lock;
+    public Ixrito.Persistence.ItemLock Lock;
 }
 
 [Serializable]

@@ -4,5 +4,8 @@
 /// </summary>
 public static class SessionData
 {
+	public static LevelSettings Settings;
+	public static LevelStoreItem LevelItem;
+	public static BackgroundSetting Background;
 	public static string NextLevel;
 }

@@ -459,7 +459,7 @@ namespace SkyWriter
                 case MENU.LANGUAGE:
                     if (_languageMenu != null)
                     {
-                        _languageMenu.Show(show, showBackButton ? LanguageMenu.VIEW.BUTTON_VIEW : LanguageMenu.VIEW.REDUCED_VIEW);
+                        _languageMenu.Show(show, showBackButton ? LanguageMenu.VIEW.DEFAULT : LanguageMenu.VIEW.NO_BACK_BUTTON);
                     }
                     break;
                 

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using Ixrito.Language;
-using Ixrito.Language.Texts;
+using static Ixrito.Language.Texts;
 
 namespace Ixrito.UI.Menu
 {
@@ -227,8 +227,8 @@ namespace Ixrito.UI.Menu
                 for (int i2 = 0; i2 < _pages[p].Count; ++i2)
                 {
                     int elementIndex = _pages[p][i2];
-                    // The button index is compared as a PAGE_ITEM value, so the index equal to
-                    // PADDING is never placed, though the slot still advances.
+                    // The button index is compared as a PAGE_ITEM value; PADDING is -1, so every
+                    // button is placed.
                     switch ((PAGE_ITEM)elementIndex)
                     {
                         case PAGE_ITEM.PADDING:

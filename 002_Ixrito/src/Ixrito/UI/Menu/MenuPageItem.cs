@@ -1,6 +1,6 @@
 using System;
 using UnityEngine;
-using Ixrito.Language.Texts;
+using static Ixrito.Language.Texts;
 
 namespace Ixrito.UI.Menu
 {
