@@ -1,0 +1,118 @@
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using Ixrito;
+using Ixrito.GPG;
+using Ixrito.Language;
+using Ixrito.Persistence;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Services
+{
+	public class SplashTests
+	{
+		List<string> _log = new List<string> ();
+		bool _menuLoaded;
+		SplashManager _splash;
+		Ixrito.UI.Touch _login;
+		Ixrito.UI.Touch _skip;
+		TextMesh _loadingText;
+
+		static void Set (object target, string field, object value)
+		{
+			target.GetType ().GetField (field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue (target, value);
+		}
+
+		// The splash scene: the manager with its sync and score reporter, the buttons and the loading text.
+		void StartSplash ()
+		{
+			Host.Log = _log.Add;
+			Host.RegisterScene ("main_menu", () => _menuLoaded = true);
+			new GameObject ("Texts").AddComponent<Texts> ();
+			GameObject go = new GameObject ("Splash");
+			_splash = go.AddComponent<SplashManager> ();
+			Set (_splash, "_sync", go.AddComponent<GPGSyncData> ());
+			Set (_splash, "_syncScore", go.AddComponent<GPGScoreReporter> ());
+			_login = new GameObject ("Login").AddComponent<Ixrito.UI.Touch> ();
+			_skip = new GameObject ("Skip").AddComponent<Ixrito.UI.Touch> ();
+			_login.gameObject.SetActive (false);
+			_skip.gameObject.SetActive (false);
+			Set (_splash, "_loginButton", _login);
+			Set (_splash, "_skipButton", _skip);
+			_loadingText = new GameObject ("Loading").AddComponent<TextMesh> ();
+			_loadingText.font = new Font ();
+			_loadingText.gameObject.AddComponent<MeshRenderer> ();
+			MultiLanguageText text = _loadingText.gameObject.AddComponent<MultiLanguageText> ();
+			Set (text, "_text", new[] { _loadingText });
+			Set (_splash, "_loadingText", text);
+			Host.Frame ();
+			_splash.Go ();
+		}
+
+		[Fact]
+		public void LoginSyncsSaveReportsScoresThenLoadsMenu ()
+		{
+			Host.Reset ();
+			File.WriteAllBytes (Path.Combine (Application.persistentDataPath, "persist.bin"), new byte[] { 1, 2, 3 });
+			StartSplash ();
+			Host.Frame ();
+			Host.Frame ();
+			Assert.Contains ("Analytics: Save.File.Corrupt", _log);
+			Assert.Equal (25, PersistenceManager<SyncData>.Data.Blocks);
+			LevelSyncData level = PersistenceManager<SyncData>.Data.GetLevelStats ("D0_007");
+			level.LeaderboardIndex = 6;
+			level.Score = 300;
+			PersistenceManager<SyncData>.Data.UnlockedAchievements.UnLock ("ACHIEVEMENT_ID_PLACEHOLDER_1");
+
+			Host.Run (0.9f);
+			Assert.False (_login.gameObject.activeSelf);
+			Host.Run (0.2f);
+			Assert.True (_login.gameObject.activeSelf && _skip.gameObject.activeSelf);
+
+			Host.Click (_login.gameObject);
+			Host.Frame ();
+			Assert.False (_login.gameObject.activeSelf);
+			Assert.Equal ("Syncing...", _loadingText.text);
+			Assert.True (Host.RunUntil (() => _menuLoaded, 5f));
+
+			Assert.True (GPGInterface.IsAuthenticated ());
+			Assert.True (File.Exists (Path.Combine (Application.persistentDataPath, "SavedGames", "persist.bin")));
+			Assert.Contains ("GPG: report score 300 to PLACEHOLDER_ID_leaderboard_contract_7", _log);
+			Assert.Contains ("GPG: unlock achievement ACHIEVEMENT_ID_PLACEHOLDER_1", _log);
+			PersistenceManager<SyncData>.Load ();
+			Assert.False (PersistenceManager<SyncData>.Data.ReportedAchievements.IsItemLocked ("ACHIEVEMENT_ID_PLACEHOLDER_1"));
+		}
+
+		[Fact]
+		public void SkipOrFailedSignInLoadsMenuWithoutSync ()
+		{
+			Host.Reset ();
+			StartSplash ();
+			Host.Run (1.1f);
+			Host.Click (_skip.gameObject);
+			Assert.True (Host.RunUntil (() => _menuLoaded, 5f));
+			Assert.Equal ("Loading...", _loadingText.text);
+			Assert.DoesNotContain (_log, line => line.StartsWith ("GPG: sign"));
+
+			// AutoLogin from an earlier sign-in: the next start signs in at once, here with no network.
+			GPGInterface.Login ();
+			Host.Reset (Application.persistentDataPath);
+			Host.Reachability = NetworkReachability.NotReachable;
+			try
+			{
+				_menuLoaded = false;
+				StartSplash ();
+				Assert.True (Host.RunUntil (() => _menuLoaded, 5f));
+				Assert.False (_login.gameObject.activeSelf);
+				Assert.Contains ("GPG: sign-in failed, no network", _log);
+				Assert.DoesNotContain (_log, line => line.StartsWith ("GPG: read saved game"));
+				Assert.Equal ("Loading...", _loadingText.text);
+			}
+			finally
+			{
+				Host.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			}
+		}
+	}
+}
