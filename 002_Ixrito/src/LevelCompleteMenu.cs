@@ -2,6 +2,7 @@ using UnityEngine;
 using Ixrito.UI;
 using Ixrito.UI.Menu;
 using Ixrito.Core;
+using Touch = Ixrito.UI.Touch;
 
 /// <summary>
 /// Plays the results in order: time line, bonus line, two score lines, a one-second pause, then

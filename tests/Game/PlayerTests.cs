@@ -1,0 +1,113 @@
+using System.Linq;
+using Ixrito.Graphics;
+using Ixrito.Persistence;
+using Ixrito.ResourceManagement;
+using SkyWriter.Controls;
+using UnityEngine;
+using Xunit;
+
+namespace Tests.Game
+{
+	public class PlayerTests
+	{
+		Material _paint = new Material((Shader)null), _outfit = new Material((Shader)null);
+		PlaneControl _control;
+
+		static T Item<T>(string path, string id) where T : Component
+		{
+			GameObject go = new GameObject(id);
+			ItemLock itemLock = go.AddComponent<ItemLock>();
+			itemLock.ID = id;
+			Wiring.Set(go.AddComponent<T>(), "Lock", itemLock);
+			Host.RegisterResource(path, go);
+			return go.GetComponent<T>();
+		}
+
+		// The game scene's player with its stores, and the shipped pieces it loads: the first plane
+		// (settings from Resources "PlaneSettings/Plane001"), paint job, pilot, outfit and smoke.
+		Player Player()
+		{
+			LocalData.Load();
+			PersistenceManager<SyncData>.Load();
+			Camera cam = Wiring.Make<Camera>("camera");
+			cam.orthographic = true;
+			cam.transform.position = new Vector3(0, 0, -10);
+
+			Item<PaintJob>("PaintJobs/PlanePaint001", "PaintJob001").Skin = _paint;
+			Item<Outfit>("PilotOutfits/Outfit001", "Outfit001").Skin = _outfit;
+			Pilot pilot = Item<Pilot>("Pilots/Pilot001", "Pilot001");
+			Wiring.Set(pilot, "_renderer", pilot.gameObject.AddComponent<MeshRenderer>());
+			CharacterAnimator animator = pilot.gameObject.AddComponent<CharacterAnimator>();
+			animator.enabled = false;
+			Wiring.Set(animator, "_head", pilot.transform);
+			Wiring.Set(animator, "_leftShoulder", pilot.transform);
+			Wiring.Set(pilot, "_animator", animator);
+
+			Plane plane = Wiring.Make<Plane>("Plane001");
+			Wiring.Set(plane, "_trailAnchor", Wiring.Make<Transform>("trailAnchor", plane.transform).gameObject);
+			Wiring.Set(plane, "_pilotAnchor", Wiring.Make<Transform>("pilotAnchor", plane.transform).gameObject);
+			Wiring.Set(plane, "_renderers", new Renderer[] { plane.gameObject.AddComponent<MeshRenderer>() });
+			Wiring.Set(plane, "_engineSound", plane.gameObject.AddComponent<AudioSource>());
+			PlaneSettings settings = plane.gameObject.AddComponent<PlaneSettings>();
+			settings.PlaneID = 1;
+			settings.Speed = 0;
+			Host.RegisterResource("Planes/Plane001", plane.gameObject);
+
+			MegaTrailRenderer smoke = Wiring.Make<MegaTrailRenderer>("Smoke000");
+			Wiring.Set(smoke, "_material", new Material((Shader)null));
+			Host.RegisterResource("Smokes/Smoke000", smoke.gameObject);
+
+			StoreManager stores = Wiring.Make<StoreManager>("stores");
+			Player player = Wiring.Make<Player>("player");
+			_control = player.gameObject.AddComponent<PlaneControl>();
+			Wiring.Set(player, "_teleportCamera", cam);
+			Wiring.Set(player, "_control", _control);
+			Wiring.Set(player, "_storeManager", stores);
+			Wiring.Set(player, "_paintStore", Wiring.Make<PaintStore>("paint", stores.transform));
+			Wiring.Set(player, "_pilotStore", Wiring.Make<CharacterStore>("pilots", stores.transform));
+			Wiring.Set(player, "_outfitStore", Wiring.Make<OutfitStore>("outfits", stores.transform));
+			Wiring.Set(player, "_smokeSound", player.gameObject.AddComponent<AudioSource>());
+			stores.Go();
+			return player;
+		}
+
+		[Fact]
+		public void PlayerFliesTheChosenPlaneAndWrapsWithTheSmokeCut()
+		{
+			Host.Reset();
+			Player player = Player();
+			Assert.True(Host.RunUntil(player.IsReady, 2));
+			Plane plane = player.GetComponentInChildren<Plane>();
+			Assert.Same(_paint, plane.GetComponent<MeshRenderer>().sharedMaterial);
+			Pilot pilot = plane.GetComponentInChildren<Pilot>();
+			Assert.Same(_outfit, pilot.GetComponent<MeshRenderer>().sharedMaterial);
+			Assert.True(pilot.GetComponent<CharacterAnimator>().enabled);
+			Assert.NotNull(player.GetTrailAnchor().GetComponentInChildren<MegaTrailRenderer>());
+
+			// Plane001's settings file: speed 1.5 and its turn values.
+			Host.Run(0.1f);
+			Assert.Equal(0, player.transform.position.y);
+			player.Go();
+			Host.Run(1f);
+			Assert.Equal(1.5f, player.transform.position.y, 1);
+			Assert.Equal(50, _control.MaxTurnSpeed);
+
+			// Heading 90 flies left, out of the screen's left edge (x = -5 * 16 / 9) and back in
+			// one unit inside the right edge, the smoke not drawn across the jump.
+			_control.Angle = 90;
+			player.transform.position = new Vector3(-7, 0, 0);
+			player.PopSmoke();
+			Host.Run(2f);
+			Assert.True(player.SmokeOn());
+			Assert.InRange(player.transform.position.x, 6, 7.5f);
+			Assert.NotEmpty(Host.Drawn);
+			for (int i = 0; i < Host.Drawn.Count; i += 4)
+			{
+				Assert.InRange(Mathf.Abs(Host.Drawn[i].position.x - Host.Drawn[i + 2].position.x), 0, 1);
+			}
+
+			player.DiscardSmoke();
+			Assert.False(player.SmokeOn());
+		}
+	}
+}
