@@ -8,4 +8,6 @@ public static class SessionData
 	public static LevelStoreItem LevelItem;
 	public static BackgroundSetting Background;
 	public static string NextLevel;
+	public static SkyWriter.SmokeGrid.SMOKE_MODE SmokeMode;
+	public static SkyWriter.SmokeGrid.MARKER_MODE MarkerMode;
 }

@@ -2,6 +2,7 @@ using System.Linq;
 using System.Reflection;
 using Ixrito.Core;
 using Ixrito.Graphics.SpriteAnimation;
+using Ixrito.Persistence;
 using SkyWriter;
 using UnityEngine;
 using Xunit;
@@ -16,7 +17,7 @@ namespace Tests.Game
         }
 
         [Fact]
-        public void TouchedBalloonPopsWithSoundAndAnimationThenFloatsUpOutOfSight()
+        public void BalloonTouchedByThePlayerGivesBlocksPopsAndFloatsUpOutOfSight()
         {
             Host.Reset();
             AudioClip[] clips = Enumerable.Range( 0, 5 ).Select( i => AudioClip.Create( "clip" + i, 44100, 1, 44100, false ) ).ToArray();
@@ -24,6 +25,7 @@ namespace Tests.Game
             Set( sounds, "_clips", clips );
 
             Balloon balloon = new GameObject( "balloon" ).AddComponent<Balloon>();
+            balloon.gameObject.layer = 20;
             balloon.gameObject.AddComponent<SphereCollider>().isTrigger = true;
             SimpleAnimation pop = balloon.gameObject.AddComponent<SimpleAnimation>();
             SpriteRenderer sprite = balloon.gameObject.AddComponent<SpriteRenderer>();
@@ -31,14 +33,17 @@ namespace Tests.Game
             Set( pop, "_renderer", sprite );
             Set( pop, "_frames", frames );
             Set( balloon, "_animation", pop );
-            GameObject plane = new GameObject( "plane" );
-            plane.AddComponent<BoxCollider>();
-            plane.transform.position = new Vector3( -3, 0, 0 );
-            Host.Run( 0.1f );
+            Player player = new PlayerTests().Player();
+            player.gameObject.AddComponent<BoxCollider>();
+            player.transform.position = new Vector3( -3, 0, 0 );
+            Assert.True( Host.RunUntil( player.IsReady, 2 ) );
+            int blocks = PersistenceManager<SyncData>.Data.Blocks;
             Assert.Null( sprite.sprite );
 
-            plane.transform.position = Vector3.zero;
+            player.transform.position = new Vector3( 0, 0.5f, 0 );
             Host.Frame();
+            Assert.Equal( blocks + 5, PersistenceManager<SyncData>.Data.Blocks );
+            Assert.Equal( 1, player.BalloonsPickedUp );
             Host.Frame();
             Assert.Contains( sounds.GetComponents<AudioSource>(), s => s.clip == clips[GameSounds.BalloonPop1] && s.isPlaying );
             Assert.Equal( 0f, balloon.transform.position.y );

@@ -25,7 +25,7 @@ namespace Tests.Game
 
 		// The game scene's player with its stores, and the shipped pieces it loads: the first plane
 		// (settings from Resources "PlaneSettings/Plane001"), paint job, pilot, outfit and smoke.
-		Player Player()
+		internal Player Player()
 		{
 			LocalData.Load();
 			PersistenceManager<SyncData>.Load();

@@ -1,6 +1,9 @@
 using System.Linq;
 using System.Reflection;
 using Ixrito.Graphics;
+using Ixrito.Persistence;
+using Ixrito.ResourceManagement;
+using SkyWriter;
 using Ixrito.Tools.Motion;
 using Ixrito.Tools.Phaser;
 using UnityEngine;
@@ -115,6 +118,39 @@ namespace Tests.Game
             Host.Run( 1.5f );
             Assert.InRange( Host.Drawn.Count / 4, 20, 27 );
             Assert.All( Host.Drawn, v => Assert.Equal( Color.yellow, v.color ) );
+        }
+
+        [Fact]
+        public void SmokeSwitcherGivesThePlayerTheStoredTrail()
+        {
+            Host.Reset();
+            Player player = new PlayerTests().Player();
+            SmokeStore store = Wiring.Make<SmokeStore>( "smokes", GameObject.Find( "stores" ).transform );
+            foreach( string id in new[] { "Smoke001", "Smoke002" } )
+            {
+                Smoke item = Wiring.Make<Smoke>( id );
+                item.Lock = item.gameObject.AddComponent<ItemLock>();
+                item.Lock.ID = id;
+                item.Col = id == "Smoke001" ? Color.red : Color.green;
+                item.StartWidth = item.EndWidth = 0.4f;
+                Host.RegisterResource( "SmokeSettings/" + id, item.gameObject );
+            }
+            SmokeSwitcher switcher = Wiring.Make<SmokeSwitcher>( "switcher" );
+            Set( switcher, "_smokeStore", store );
+            Set( switcher, "_player", player );
+            Assert.True( Host.RunUntil( player.IsReady, 2 ) );
+            player.Go();
+            Host.Frame();
+
+            PersistentData.Trail = "Smoke002";
+            switcher.SwitchSmoke();
+            Host.Frame();
+            player.PopSmoke();
+            Host.Run( 1f );
+
+            Assert.NotEmpty( Host.Drawn );
+            Assert.All( Host.Drawn, v => Assert.Equal( Color.green, v.color ) );
+            Assert.Equal( 0.4f, Width( 0 ), 3 );
         }
     }
 }

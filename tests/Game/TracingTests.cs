@@ -1,3 +1,7 @@
+using Ixrito.Graphics.SpriteAnimation;
+using Ixrito.Graphics.TileEngine;
+using Ixrito.Persistence;
+using SkyWriter;
 using UnityEngine;
 using Xunit;
 
@@ -43,6 +47,98 @@ namespace Tests.Game
             level.Mark( 0, 4 );
             Assert.Equal( SmokeLevel.DRAWING | SmokeLevel.SMOKE, cells[1 * 10 + 2] );
             Assert.Equal( SmokeLevel.SMOKE, cells[1 * 10 + 0] );
+            Assert.Equal( 6f / 11f, level.Accuracy(), 5 );
+            Assert.Equal( 6f / 7f, level.Completion(), 5 );
+        }
+
+        static Marker Marker( Transform level, float x )
+        {
+            Marker marker = Wiring.Make<Marker>( "marker", level );
+            marker.transform.localPosition = new Vector3( x, -0.0875f, 0 );
+            marker.gameObject.AddComponent<SphereCollider>().radius = 0.05f;
+            marker.GetComponent<SphereCollider>().isTrigger = true;
+            Wiring.Set( marker, "_text", marker.gameObject.AddComponent<TextMesh>() );
+            Wiring.Set( marker, "_sphere", Wiring.Make<Transform>( "sphere", marker.transform ) );
+            return marker;
+        }
+
+        [Fact]
+        public void FlyingTheCourseWithSmokeMarksTheGridAndCompletesAfterTheMarkersInOrder()
+        {
+            Host.Reset();
+            Player player = new PlayerTests().Player();
+            player.gameObject.AddComponent<BoxCollider>().size = new Vector3( 0.1f, 0.1f, 0.1f );
+
+            // The level's prefab: Test_Line's settings with markers 1 (cell 6) and 2 (cell 3) of the
+            // row the drawing is on, the grid centred on (0, 0) with 0.175 per cell.
+            LevelSettings settings = Wiring.Make<LevelSettings>( "Level001" );
+            settings.BitmapName = "Test_Line";
+            Marker( settings.transform, 0.2625f );
+            Marker( settings.transform, -0.2625f );
+            Host.RegisterResource( "Levels/Diff0/Level001", settings.gameObject );
+            SessionData.Settings = settings;
+
+            Balloon balloon = Wiring.Make<Balloon>( "balloon" );
+            balloon.gameObject.layer = 20;
+            balloon.gameObject.AddComponent<SphereCollider>().radius = 0.05f;
+            balloon.GetComponent<SphereCollider>().isTrigger = true;
+            SimpleAnimation pop = balloon.gameObject.AddComponent<SimpleAnimation>();
+            Wiring.Set( pop, "_frames", new Sprite[0] );
+            Wiring.Set( balloon, "_animation", pop );
+            Host.RegisterResource( "Balloon", balloon.gameObject );
+            FinishMarker finish = Wiring.Make<FinishMarker>( "finish" );
+            finish.gameObject.AddComponent<BoxCollider>().isTrigger = true;
+
+            TileRenderer tiles = Wiring.Make<TileRenderer>( "tiles" );
+            Wiring.Set( tiles, "_camera", Camera.main );
+            Wiring.Set( tiles, "_material", new Material( (Shader)null ) );
+            SmokeLevel level = Wiring.Make<SmokeLevel>( "level" );
+            SmokeGrid game = Wiring.Make<SmokeGrid>( "game" );
+            Wiring.Set( game, "_level", level );
+            Wiring.Set( game, "_renderer", tiles );
+            Wiring.Set( game, "_player", player );
+            Wiring.Set( game, "_balloonPrefab", balloon );
+            Wiring.Set( game, "_finish", finish );
+            bool complete = false;
+            game.OnComplete += () => complete = true;
+
+            game.Go();
+            game.ShowBonusItems( false );
+            Assert.True( Host.RunUntil( player.IsReady, 2 ) );
+            Host.Run( 0.1f );
+
+            // The drawing's 7 cells as guide tiles, the balloon and the finish on their cells.
+            Assert.Equal( 7 * 4, Host.Drawn.Count );
+            Balloon shown = game.GetComponentInChildren<Balloon>( true );
+            Assert.False( shown.gameObject.activeSelf );
+            game.ShowBonusItems( true );
+            Assert.True( shown.gameObject.activeSelf );
+            Assert.Equal( -0.6125f, shown.transform.position.x, 4 );
+            Assert.Equal( -0.0875f, shown.transform.position.y, 4 );
+            Assert.Equal( 0.7875f, finish.transform.position.x, 4 );
+            Assert.Equal( -0.0875f, finish.transform.position.y, 4 );
+            Marker[] markers = game.GetComponentsInChildren<Marker>();
+            Assert.Equal( new[] { "1", "2" }, System.Array.ConvertAll( markers, m => m.GetComponent<TextMesh>().text ) );
+            game.ShowGrid( false );
+            Host.Frame();
+            Assert.Empty( Host.Drawn );
+
+            // Flying right along the row passes marker 2 first (out of order), then marker 1, then
+            // the finish with marker 2 still to fly: not complete yet.
+            SkyWriter.Controls.PlaneControl control = player.GetComponent<SkyWriter.Controls.PlaneControl>();
+            control.Angle = -90;
+            player.transform.position = new Vector3( -1.5f, -0.0875f, 0 );
+            player.Go();
+            player.PopSmoke();
+            Assert.True( Host.RunUntil( () => player.transform.position.x > 1.2f, 3 ) );
+            Assert.False( complete );
+            Assert.False( markers[0].gameObject.activeSelf );
+            Assert.True( markers[1].gameObject.activeSelf );
+            Assert.Equal( 1, player.BalloonsPickedUp );
+
+            // Round the screen (wrapping at its right edge) and through marker 2 and the finish.
+            Assert.True( Host.RunUntil( () => complete, 15 ) );
+            Assert.False( markers[1].gameObject.activeSelf );
             Assert.Equal( 6f / 11f, level.Accuracy(), 5 );
             Assert.Equal( 6f / 7f, level.Completion(), 5 );
         }
