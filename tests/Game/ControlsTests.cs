@@ -1,3 +1,4 @@
+using Ixrito.Persistence;
 using SkyWriter.Controls;
 using UnityEngine;
 using Xunit;
@@ -48,6 +49,50 @@ namespace Tests.Game
 		{
 			Vector3 s = _cam.WorldToScreenPoint(world);
 			return new UnityEngine.Touch { position = new Vector2(s.x, s.y) };
+		}
+
+		[Fact]
+		public void SwitcherFollowsTheStoredModeAndDirectControlsTurn()
+		{
+			Host.Reset();
+			PersistenceManager<SyncData>.Load();
+			PlaneControl control = Control();
+			DirectControls direct = Wiring.Make<DirectControls>("direct");
+			Ixrito.UI.Touch left = Wiring.Make<Ixrito.UI.Touch>("left");
+			Wiring.Set(direct, "_control", control);
+			Wiring.Set(direct, "_leftButton", left);
+			Wiring.Set(direct, "_rightButton", Wiring.Make<Ixrito.UI.Touch>("right"));
+			ControlSwitcher switcher = Wiring.Make<ControlSwitcher>("switcher");
+			RudderInput rudder = Input(RudderInput.MODE.FOLLOW_TOUCH, control);
+			GameObject directUI = new GameObject("directUI"), stickUI = new GameObject("stickUI");
+			Wiring.Set(switcher, "_direct", direct);
+			Wiring.Set(switcher, "_rudder", rudder);
+			Wiring.Set(switcher, "_directUI", directUI);
+			Wiring.Set(switcher, "_stickUI", stickUI);
+			switcher.Go();
+			Host.Run(0.1f);
+			Assert.True(directUI.activeSelf);
+			Assert.False(stickUI.activeSelf);
+
+			Host.Press(left.gameObject);
+			Host.Run(0.2f);
+			Assert.InRange(control.TurnSpeed, 40, 90);
+			Host.Release(left.gameObject);
+			Host.SetKey(KeyCode.RightArrow, true);
+			Host.Run(0.5f);
+			Assert.InRange(control.TurnSpeed, -90, -40);
+			Host.SetKey(KeyCode.RightArrow, false);
+
+			PersistentData.ControlMode = MODE.STICK;
+			Host.Run(0.1f);
+			Assert.False(directUI.activeSelf);
+			Assert.True(stickUI.activeSelf);
+			Assert.Equal(RudderInput.MODE.STICK, rudder.Mode);
+
+			// The stick now steers: a push to the right heads the plane at -90.
+			Host.SetTouches(Finger(_stick.position + new Vector3(3, 0, 0)));
+			Host.Run(3f);
+			Assert.InRange(Mathf.DeltaAngle(control.Angle, -90), -25, 25);
 		}
 
 		[Fact]

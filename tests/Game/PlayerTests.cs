@@ -109,5 +109,35 @@ namespace Tests.Game
 			player.DiscardSmoke();
 			Assert.False(player.SmokeOn());
 		}
+
+		[Fact]
+		public void PlayerWrapsAtEveryEdgeAndStops()
+		{
+			Host.Reset();
+			Player player = Player();
+			Assert.True(Host.RunUntil(player.IsReady, 2));
+			player.Go();
+			Host.Run(0.1f);
+
+			// Edges: x from -5 * 16 / 9 to 0.98 of +5 * 16 / 9, y from -5 to 4.9.
+			float left = -5f * 16 / 9, right = 0.98f * 5 * 16 / 9;
+			_control.Angle = 0;
+			player.transform.position = new Vector3(0, 4.89f, 0);
+			Host.Frame();
+			Assert.Equal(-4, player.transform.position.y, 3);
+			_control.Angle = 180;
+			player.transform.position = new Vector3(0, -4.99f, 0);
+			Host.Frame();
+			Assert.Equal(3.9f, player.transform.position.y, 3);
+			_control.Angle = 270;
+			player.transform.position = new Vector3(right - 0.01f, 0, 0);
+			Host.Frame();
+			Assert.Equal(left + 1, player.transform.position.x, 3);
+
+			player.Stop();
+			Vector3 stopped = player.transform.position;
+			Host.Run(0.5f);
+			Assert.Equal(stopped, player.transform.position);
+		}
 	}
 }

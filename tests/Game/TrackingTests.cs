@@ -1,3 +1,4 @@
+using Ixrito.ResourceManagement;
 using UnityEngine;
 using Xunit;
 
@@ -39,6 +40,32 @@ namespace Tests.Game
 			player.transform.position = new Vector3(3, 1, 0);
 			Host.Run(0.1f);
 			Assert.False(arrow.activeSelf || icon.activeSelf || distance.gameObject.activeSelf);
+		}
+
+		[Fact]
+		public void LoadingCameraIntroRisesWithThePlaneAndEndsInDone()
+		{
+			Host.Reset();
+			LoadingGameCamera intro = Wiring.Make<LoadingGameCamera>("loadingCamera");
+			Camera cam = Wiring.Make<Camera>("planeCamera");
+			ParticleSystem clouds = Wiring.Make<ParticleSystem>("clouds");
+			Player player = Wiring.Make<Player>("player");
+			Wiring.Set(player, "_storeManager", Wiring.Make<StoreManager>("stores"));
+			Wiring.Set(intro, "_playerPos", player.transform);
+			Wiring.Set(intro, "_planeCamera", cam);
+			Wiring.Set(intro, "_clouds", clouds);
+			Wiring.Set(intro, "_player", player);
+			clouds.gameObject.SetActive(false);
+			intro.Go();
+			Host.Frame();
+			Assert.True(clouds.gameObject.activeSelf);
+			Assert.Equal(new Vector3(0, -10, -0.4f), cam.transform.position);
+
+			Assert.True(Host.RunUntil(intro.IsDone, 20));
+			Assert.InRange(cam.transform.position.y, -0.1f, 0.1f);
+			Assert.False(cam.enabled || clouds.gameObject.activeSelf);
+			Assert.Equal(CameraClearFlags.Depth, cam.clearFlags);
+			Assert.True(player.transform.rotation == Quaternion.Euler(0, 0, -90));
 		}
 	}
 }
