@@ -66,7 +66,9 @@ namespace Tests.Game
 			Wiring.Set(player, "_paintStore", Wiring.Make<PaintStore>("paint", stores.transform));
 			Wiring.Set(player, "_pilotStore", Wiring.Make<CharacterStore>("pilots", stores.transform));
 			Wiring.Set(player, "_outfitStore", Wiring.Make<OutfitStore>("outfits", stores.transform));
-			Wiring.Set(player, "_smokeSound", player.gameObject.AddComponent<AudioSource>());
+			AudioSource smokeSound = player.gameObject.AddComponent<AudioSource>();
+			smokeSound.enabled = false;
+			Wiring.Set(player, "_smokeSound", smokeSound);
 			stores.Go();
 			return player;
 		}
@@ -98,7 +100,8 @@ namespace Tests.Game
 			player.transform.position = new Vector3(-7, 0, 0);
 			player.PopSmoke();
 			Host.Run(2f);
-			Assert.True(player.SmokeOn());
+			AudioSource smokeSound = player.GetComponent<AudioSource>();
+			Assert.True(player.SmokeOn() && smokeSound.enabled);
 			Assert.InRange(player.transform.position.x, 6, 7.5f);
 			Assert.NotEmpty(Host.Drawn);
 			for (int i = 0; i < Host.Drawn.Count; i += 4)
@@ -107,7 +110,7 @@ namespace Tests.Game
 			}
 
 			player.DiscardSmoke();
-			Assert.False(player.SmokeOn());
+			Assert.False(player.SmokeOn() || smokeSound.enabled);
 		}
 
 		[Fact]
