@@ -1,10 +1,11 @@
 // Stand-in for the Unity engine's Camera: projection between screen, viewport and world (nothing is drawn).
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
 namespace UnityEngine
 {
-    public enum CameraClearFlags { Skybox = 1, Color = 2, SolidColor = 2, Depth = 3, Nothing = 4 }
+    public enum CameraClearFlags { Skybox = 1, Depth = 3 }
 
     public sealed class Camera : Behaviour
     {
@@ -13,10 +14,8 @@ namespace UnityEngine
         public float fieldOfView = 60f;
         public float nearClipPlane = 0.3f;
         public float farClipPlane = 1000f;
-        public float depth;
         public int cullingMask = -1;
         public CameraClearFlags clearFlags = CameraClearFlags.Skybox;
-        float _aspect = -1f;
 
         public static Camera current { get; internal set; }
 
@@ -27,10 +26,10 @@ namespace UnityEngine
 
         public static Camera main
         {
-            get { return allCameras.FirstOrDefault( c => c.CompareTag( "MainCamera" ) ) ?? allCameras.FirstOrDefault(); }
+            get { return allCameras.FirstOrDefault( c => c.gameObject.tag == "MainCamera" ) ?? allCameras.FirstOrDefault(); }
         }
 
-        public float aspect { get { return _aspect > 0f ? _aspect : (float)pixelWidth / pixelHeight; } set { _aspect = value; } }
+        public float aspect { get { return (float)pixelWidth / pixelHeight; } }
         public int pixelWidth { get { return Screen.width; } }
         public int pixelHeight { get { return Screen.height; } }
 
@@ -47,7 +46,7 @@ namespace UnityEngine
 
         Vector2 HalfExtents( float distance )
         {
-            float h = orthographic ? orthographicSize : Mathf.Tan( fieldOfView * 0.5f * Mathf.Deg2Rad ) * distance;
+            float h = orthographic ? orthographicSize : MathF.Tan( fieldOfView * 0.5f * Mathf.Deg2Rad ) * distance;
             return new Vector2( h * aspect, h );
         }
 

@@ -14,10 +14,8 @@ namespace UnityEngine
         public Transform transform { get { return _gameObject.transform; } }
         public override string name { get { return _gameObject.name; } set { _gameObject.name = value; } }
         public string tag { get { return _gameObject.tag; } set { _gameObject.tag = value; } }
-        public bool CompareTag( string t ) { return _gameObject.tag == t; }
 
         public T GetComponent<T>() { return _gameObject.GetComponent<T>(); }
-        public Component GetComponent( Type type ) { return _gameObject.GetComponent( type ); }
         public T[] GetComponents<T>() { return _gameObject.GetComponents<T>(); }
         public T GetComponentInChildren<T>( bool includeInactive = false ) { return _gameObject.GetComponentInChildren<T>( includeInactive ); }
         public T[] GetComponentsInChildren<T>( bool includeInactive = false ) { return _gameObject.GetComponentsInChildren<T>( includeInactive ); }
@@ -74,14 +72,6 @@ namespace UnityEngine
             c.Step();
             return c;
         }
-
-        public void StopCoroutine( Coroutine routine )
-        {
-            if( routine != null )
-                routine.Done = true;
-        }
-
-        public void StopAllCoroutines() { StopOwn(); }
 
         void StopOwn()
         {

@@ -11,7 +11,6 @@ namespace UnityEngine
         internal bool _activeSelf = true;
         internal bool _live;
         internal bool _wasActive;
-        internal bool _dontDestroyOnLoad;
         readonly Transform _transform;
 
         public int layer;
@@ -38,7 +37,6 @@ namespace UnityEngine
         public GameObject gameObject { get { return this; } }
         public bool activeSelf { get { return _activeSelf; } }
         public bool activeInHierarchy { get { return _activeSelf && (_transform.parent == null || _transform.parent.gameObject.activeInHierarchy); } }
-        public bool CompareTag( string t ) { return tag == t; }
 
         public void SetActive( bool value )
         {
@@ -100,11 +98,6 @@ namespace UnityEngine
         public static GameObject Find( string name )
         {
             return World.Objects.FirstOrDefault( g => g.name == name && g.activeInHierarchy );
-        }
-
-        public static GameObject FindWithTag( string tag )
-        {
-            return World.Objects.FirstOrDefault( g => g.tag == tag && g.activeInHierarchy );
         }
 
         internal void Register()

@@ -26,7 +26,7 @@ namespace UnityEngine
             Input.Reset();
             Resources.Reset();
             SceneManager.Reset();
-            AudioListener.volume = 1f; AudioListener.pause = false;
+            AudioListener.volume = 1f;
             ResourceFolders = DefaultFolders();
             QuitRequested = false;
             GooglePlayGames.PlayGamesPlatform.Reset();
@@ -45,7 +45,7 @@ namespace UnityEngine
 
         public static void SetScreen( int width, int height )
         {
-            Screen.currentResolution = new Resolution { width = width, height = height, refreshRate = 60 };
+            Screen.currentResolution = new Resolution { width = width, height = height };
             Screen.width = width; Screen.height = height;
         }
 

@@ -3,16 +3,11 @@ using System.Collections.Generic;
 
 namespace UnityEngine
 {
-    public enum KeyCode { None = 0, Escape = 27, Space = 32, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
-
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
+    public enum KeyCode { Escape = 27, RightArrow = 275, LeftArrow = 276, Mouse0 = 323 }
 
     public struct Touch
     {
-        public int fingerId { get; set; }
         public Vector2 position { get; set; }
-        public Vector2 deltaPosition { get; set; }
-        public TouchPhase phase { get; set; }
     }
 
     public static class Input
@@ -27,10 +22,9 @@ namespace UnityEngine
         public static Touch GetTouch( int index ) { return _touches[index]; }
         public static bool GetKey( KeyCode key ) { return _held.Contains( key ); }
         public static bool GetKeyDown( KeyCode key ) { return _down.Contains( key ); }
-        public static bool GetKeyUp( KeyCode key ) { return _up.Contains( key ); }
         public static bool GetMouseButton( int button ) { return GetKey( KeyCode.Mouse0 + button ); }
         public static bool GetMouseButtonDown( int button ) { return GetKeyDown( KeyCode.Mouse0 + button ); }
-        public static bool GetMouseButtonUp( int button ) { return GetKeyUp( KeyCode.Mouse0 + button ); }
+        public static bool GetMouseButtonUp( int button ) { return _up.Contains( KeyCode.Mouse0 + button ); }
 
         internal static void SetKey( KeyCode key, bool down ) { _pending[key] = down; }
         internal static void SetMouse( Vector3 position, bool leftButtonDown ) { _pendingMouse = position; _pending[KeyCode.Mouse0] = leftButtonDown; }

@@ -8,12 +8,8 @@ namespace UnityEngine
         public float x, y;
         public Vector2( float x, float y ) { this.x = x; this.y = y; }
         public static Vector2 zero { get { return new Vector2( 0, 0 ); } }
-        public static Vector2 one { get { return new Vector2( 1, 1 ); } }
         public float magnitude { get { return MathF.Sqrt( x * x + y * y ); } }
-        public static Vector2 operator +( Vector2 a, Vector2 b ) { return new Vector2( a.x + b.x, a.y + b.y ); }
         public static Vector2 operator -( Vector2 a, Vector2 b ) { return new Vector2( a.x - b.x, a.y - b.y ); }
-        public static Vector2 operator *( Vector2 a, float d ) { return new Vector2( a.x * d, a.y * d ); }
-        public static Vector2 operator /( Vector2 a, float d ) { return new Vector2( a.x / d, a.y / d ); }
         public static implicit operator Vector3( Vector2 v ) { return new Vector3( v.x, v.y, 0 ); }
         public static implicit operator Vector2( Vector3 v ) { return new Vector2( v.x, v.y ); }
         public static float Distance( Vector2 a, Vector2 b ) { return (a - b).magnitude; }
@@ -24,27 +20,18 @@ namespace UnityEngine
     {
         public float x, y, z;
         public Vector3( float x, float y, float z ) { this.x = x; this.y = y; this.z = z; }
-        public Vector3( float x, float y ) { this.x = x; this.y = y; z = 0; }
 
         public static Vector3 zero { get { return new Vector3( 0, 0, 0 ); } }
         public static Vector3 one { get { return new Vector3( 1, 1, 1 ); } }
         public static Vector3 right { get { return new Vector3( 1, 0, 0 ); } }
-        public static Vector3 left { get { return new Vector3( -1, 0, 0 ); } }
         public static Vector3 up { get { return new Vector3( 0, 1, 0 ); } }
-        public static Vector3 down { get { return new Vector3( 0, -1, 0 ); } }
         public static Vector3 forward { get { return new Vector3( 0, 0, 1 ); } }
-        public static Vector3 back { get { return new Vector3( 0, 0, -1 ); } }
 
-        public float this[int i]
-        {
-            get { return i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException( "Invalid Vector3 index!" ); }
-            set { if( i == 0 ) x = value; else if( i == 1 ) y = value; else if( i == 2 ) z = value; else throw new IndexOutOfRangeException( "Invalid Vector3 index!" ); }
-        }
+        public float this[int i] { get { return i == 0 ? x : i == 1 ? y : i == 2 ? z : throw new IndexOutOfRangeException( "Invalid Vector3 index!" ); } }
 
         public float magnitude { get { return MathF.Sqrt( x * x + y * y + z * z ); } }
         public float sqrMagnitude { get { return x * x + y * y + z * z; } }
         public Vector3 normalized { get { float m = magnitude; return m > 1e-5f ? this / m : zero; } }
-        public void Normalize() { this = normalized; }
 
         public static Vector3 operator +( Vector3 a, Vector3 b ) { return new Vector3( a.x + b.x, a.y + b.y, a.z + b.z ); }
         public static Vector3 operator -( Vector3 a, Vector3 b ) { return new Vector3( a.x - b.x, a.y - b.y, a.z - b.z ); }
@@ -59,10 +46,8 @@ namespace UnityEngine
         public override string ToString() { return string.Format( "({0:F1}, {1:F1}, {2:F1})", x, y, z ); }
 
         public static Vector3 Scale( Vector3 a, Vector3 b ) { return new Vector3( a.x * b.x, a.y * b.y, a.z * b.z ); }
-        public static float Dot( Vector3 a, Vector3 b ) { return a.x * b.x + a.y * b.y + a.z * b.z; }
         public static Vector3 Cross( Vector3 a, Vector3 b ) { return new Vector3( a.y * b.z - a.z * b.y, a.z * b.x - a.x * b.z, a.x * b.y - a.y * b.x ); }
         public static float Distance( Vector3 a, Vector3 b ) { return (a - b).magnitude; }
-        public static Vector3 Lerp( Vector3 a, Vector3 b, float t ) { t = Mathf.Clamp01( t ); return a + (b - a) * t; }
         public static Vector3 Min( Vector3 a, Vector3 b ) { return new Vector3( Math.Min( a.x, b.x ), Math.Min( a.y, b.y ), Math.Min( a.z, b.z ) ); }
         public static Vector3 Max( Vector3 a, Vector3 b ) { return new Vector3( Math.Max( a.x, b.x ), Math.Max( a.y, b.y ), Math.Max( a.z, b.z ) ); }
 
@@ -148,7 +133,6 @@ namespace UnityEngine
                 }
                 return new Vector3( Wrap( ex * Mathf.Rad2Deg ), Wrap( ey * Mathf.Rad2Deg ), Wrap( ez * Mathf.Rad2Deg ) );
             }
-            set { this = Euler( value ); }
         }
 
         static float Wrap( float a )
@@ -158,77 +142,11 @@ namespace UnityEngine
                 a += 360f;
             return a >= 360f || a == 0f ? 0f : a;
         }
-
-        public static Quaternion Lerp( Quaternion a, Quaternion b, float t )
-        {
-            t = Mathf.Clamp01( t );
-            if( Dot( a, b ) < 0f )
-                b = new Quaternion( -b.x, -b.y, -b.z, -b.w );
-            return new Quaternion( a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t ).Normalized();
-        }
-
-        public static Quaternion Slerp( Quaternion a, Quaternion b, float t )
-        {
-            t = Mathf.Clamp01( t );
-            float d = Dot( a, b );
-            if( d < 0f )
-            {
-                b = new Quaternion( -b.x, -b.y, -b.z, -b.w );
-                d = -d;
-            }
-            if( d > 0.9995f )
-                return Lerp( a, b, t );
-            float th = MathF.Acos( d ), s = MathF.Sin( th );
-            float wa = MathF.Sin( (1 - t) * th ) / s, wb = MathF.Sin( t * th ) / s;
-            return new Quaternion( a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb );
-        }
-
-        public static Quaternion LookRotation( Vector3 forward, Vector3 up )
-        {
-            Vector3 f = forward.normalized;
-            if( f.sqrMagnitude < 1e-10f )
-                return identity;
-            Vector3 r = Vector3.Cross( up, f ).normalized;
-            if( r.sqrMagnitude < 1e-10f )
-                r = Vector3.Cross( Vector3.right, f ).normalized;
-            Vector3 u = Vector3.Cross( f, r );
-            float trace = r.x + u.y + f.z;
-            Quaternion q;
-            if( trace > 0f )
-            {
-                float s = MathF.Sqrt( trace + 1f ) * 2f;
-                q = new Quaternion( (u.z - f.y) / s, (f.x - r.z) / s, (r.y - u.x) / s, 0.25f * s );
-            }
-            else if( r.x > u.y && r.x > f.z )
-            {
-                float s = MathF.Sqrt( 1f + r.x - u.y - f.z ) * 2f;
-                q = new Quaternion( 0.25f * s, (u.x + r.y) / s, (f.x + r.z) / s, (u.z - f.y) / s );
-            }
-            else if( u.y > f.z )
-            {
-                float s = MathF.Sqrt( 1f + u.y - r.x - f.z ) * 2f;
-                q = new Quaternion( (u.x + r.y) / s, 0.25f * s, (f.y + u.z) / s, (f.x - r.z) / s );
-            }
-            else
-            {
-                float s = MathF.Sqrt( 1f + f.z - r.x - u.y ) * 2f;
-                q = new Quaternion( (f.x + r.z) / s, (f.y + u.z) / s, 0.25f * s, (r.y - u.x) / s );
-            }
-            return q.Normalized();
-        }
-
-        public static float Angle( Quaternion a, Quaternion b )
-        {
-            float d = Math.Min( Math.Abs( Dot( a.Normalized(), b.Normalized() ) ), 1f );
-            return d > 0.999999f ? 0f : MathF.Acos( d ) * 2f * Mathf.Rad2Deg;
-        }
     }
 
     public struct Matrix4x4
     {
         public float m00, m01, m02, m03, m10, m11, m12, m13, m20, m21, m22, m23, m30, m31, m32, m33;
-
-        public static Matrix4x4 identity { get { return new Matrix4x4 { m00 = 1, m11 = 1, m22 = 1, m33 = 1 }; } }
 
         public static Matrix4x4 Ortho( float left, float right, float bottom, float top, float near, float far )
         {
@@ -255,12 +173,6 @@ namespace UnityEngine
     {
         public float x, y, width, height;
         public Rect( float x, float y, float width, float height ) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public float xMin { get { return x; } }
-        public float yMin { get { return y; } }
-        public float xMax { get { return x + width; } }
-        public float yMax { get { return y + height; } }
-        public Vector2 center { get { return new Vector2( x + width / 2f, y + height / 2f ); } }
-        public bool Contains( Vector2 p ) { return p.x >= x && p.x < xMax && p.y >= y && p.y < yMax; }
     }
 
     public static class Mathf
@@ -268,101 +180,39 @@ namespace UnityEngine
         public const float PI = MathF.PI;
         public const float Deg2Rad = MathF.PI / 180f;
         public const float Rad2Deg = 180f / MathF.PI;
-        public const float Infinity = float.PositiveInfinity;
-        public static readonly float Epsilon = float.Epsilon;
 
         public static float Sin( float f ) { return MathF.Sin( f ); }
         public static float Cos( float f ) { return MathF.Cos( f ); }
-        public static float Tan( float f ) { return MathF.Tan( f ); }
-        public static float Asin( float f ) { return MathF.Asin( f ); }
-        public static float Acos( float f ) { return MathF.Acos( f ); }
-        public static float Atan( float f ) { return MathF.Atan( f ); }
         public static float Atan2( float y, float x ) { return MathF.Atan2( y, x ); }
-        public static float Sqrt( float f ) { return MathF.Sqrt( f ); }
-        public static float Pow( float f, float p ) { return MathF.Pow( f, p ); }
         public static float Abs( float f ) { return Math.Abs( f ); }
-        public static int Abs( int v ) { return Math.Abs( v ); }
-        public static float Min( float a, float b ) { return a < b ? a : b; }
-        public static int Min( int a, int b ) { return a < b ? a : b; }
-        public static float Max( float a, float b ) { return a > b ? a : b; }
-        public static int Max( int a, int b ) { return a > b ? a : b; }
-        public static float Sign( float f ) { return f >= 0f ? 1f : -1f; }
-        public static float Floor( float f ) { return MathF.Floor( f ); }
-        public static float Ceil( float f ) { return MathF.Ceiling( f ); }
-        public static float Round( float f ) { return MathF.Round( f ); }
         public static int FloorToInt( float f ) { return (int)MathF.Floor( f ); }
-        public static int CeilToInt( float f ) { return (int)MathF.Ceiling( f ); }
         public static int RoundToInt( float f ) { return (int)MathF.Round( f ); }
-        public static float Clamp( float v, float min, float max ) { return v < min ? min : v > max ? max : v; }
-        public static int Clamp( int v, int min, int max ) { return v < min ? min : v > max ? max : v; }
         public static float Clamp01( float v ) { return v < 0f ? 0f : v > 1f ? 1f : v; }
         public static float Lerp( float a, float b, float t ) { return a + (b - a) * Clamp01( t ); }
-        public static float LerpUnclamped( float a, float b, float t ) { return a + (b - a) * t; }
-        public static float InverseLerp( float a, float b, float v ) { return a != b ? Clamp01( (v - a) / (b - a) ) : 0f; }
-        public static float Repeat( float t, float length ) { return Clamp( t - Floor( t / length ) * length, 0f, length ); }
-        public static float PingPong( float t, float length ) { t = Repeat( t, length * 2f ); return length - Abs( t - length ); }
-        public static bool Approximately( float a, float b ) { return Abs( b - a ) < Max( 1e-6f * Max( Abs( a ), Abs( b ) ), Epsilon * 8f ); }
 
         public static float DeltaAngle( float current, float target )
         {
-            float d = Repeat( target - current, 360f );
+            float d = (target - current) % 360f;
+            if( d < 0f )
+                d += 360f;
             return d > 180f ? d - 360f : d;
         }
 
-        public static float LerpAngle( float a, float b, float t ) { return a + DeltaAngle( a, b ) * Clamp01( t ); }
-
         public static float MoveTowards( float current, float target, float maxDelta )
         {
-            return Abs( target - current ) <= maxDelta ? target : current + Sign( target - current ) * maxDelta;
+            return Math.Abs( target - current ) <= maxDelta ? target : current + Math.Sign( target - current ) * maxDelta;
         }
 
-        public static float MoveTowardsAngle( float current, float target, float maxDelta )
-        {
-            float d = DeltaAngle( current, target );
-            return -maxDelta < d && d < maxDelta ? target : MoveTowards( current, current + d, maxDelta );
-        }
-
-        public static float SmoothDamp( float current, float target, ref float velocity, float smoothTime )
-        {
-            return SmoothDamp( current, target, ref velocity, smoothTime, Infinity, Time.deltaTime );
-        }
-
-        public static float SmoothDamp( float current, float target, ref float velocity, float smoothTime, float maxSpeed, float deltaTime )
-        {
-            smoothTime = Max( 0.0001f, smoothTime );
-            float omega = 2f / smoothTime, x = omega * deltaTime;
-            float exp = 1f / (1f + x + 0.48f * x * x + 0.235f * x * x * x);
-            float change = current - target, original = target, maxChange = maxSpeed * smoothTime;
-            change = Clamp( change, -maxChange, maxChange );
-            target = current - change;
-            float temp = (velocity + omega * change) * deltaTime;
-            velocity = (velocity - omega * temp) * exp;
-            float result = target + (change + temp) * exp;
-            if( original - current > 0f == result > original )
-            {
-                result = original;
-                velocity = (result - original) / deltaTime;
-            }
-            return result;
-        }
     }
 
     public struct Color
     {
         public float r, g, b, a;
         public Color( float r, float g, float b, float a ) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public Color( float r, float g, float b ) : this( r, g, b, 1f ) { }
         public static Color white { get { return new Color( 1, 1, 1, 1 ); } }
-        public static Color black { get { return new Color( 0, 0, 0, 1 ); } }
         public static Color red { get { return new Color( 1, 0, 0, 1 ); } }
         public static Color green { get { return new Color( 0, 1, 0, 1 ); } }
         public static Color yellow { get { return new Color( 1, 0.92156863f, 0.015686275f, 1 ); } }
-        public static Color clear { get { return new Color( 0, 0, 0, 0 ); } }
-        public static Color Lerp( Color x, Color y, float t )
-        {
-            t = Mathf.Clamp01( t );
-            return new Color( x.r + (y.r - x.r) * t, x.g + (y.g - x.g) * t, x.b + (y.b - x.b) * t, x.a + (y.a - x.a) * t );
-        }
         public static bool operator ==( Color x, Color y ) { return x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a; }
         public static bool operator !=( Color x, Color y ) { return !(x == y); }
         public override bool Equals( object o ) { return o is Color c && this == c; }
@@ -375,10 +225,5 @@ namespace UnityEngine
     {
         public byte r, g, b, a;
         public Color32( byte r, byte g, byte b, byte a ) { this.r = r; this.g = g; this.b = b; this.a = a; }
-        public static implicit operator Color32( Color c )
-        {
-            return new Color32( B( c.r ), B( c.g ), B( c.b ), B( c.a ) );
-        }
-        static byte B( float f ) { return (byte)Math.Round( Mathf.Clamp01( f ) * 255f ); }
     }
 }

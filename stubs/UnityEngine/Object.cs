@@ -33,18 +33,10 @@ namespace UnityEngine
 
         public static void Destroy( Object obj ) { World.Destroy( obj, 0f ); }
         public static void Destroy( Object obj, float t ) { World.Destroy( obj, t ); }
-        public static void DestroyImmediate( Object obj ) { World.DestroyNow( obj ); }
 
         public static T[] FindObjectsOfType<T>() where T : Object
         {
             return World.Objects.Where( g => g.activeInHierarchy ).SelectMany( g => g.GetComponents<T>() ).ToArray();
-        }
-
-        public static void DontDestroyOnLoad( Object target )
-        {
-            GameObject go = target as GameObject ?? (target as Component)?.gameObject;
-            if( go != null )
-                go.transform.root.gameObject._dontDestroyOnLoad = true;
         }
 
         public static Object Instantiate( Object original ) { return Cloner.Clone( original, 0, default, default, null ); }
@@ -152,7 +144,7 @@ namespace UnityEngine
         {
             for( Type t = type; t != null && t != typeof( object ) && t != typeof( MonoBehaviour ) && t != typeof( Behaviour ) && t != typeof( Component ) && t != typeof( Object ); t = t.BaseType )
                 foreach( FieldInfo f in t.GetFields( BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly ) )
-                    if( t.Assembly == Engine || IsSerialized( f ) )
+                    if( t.Assembly == Engine ? !f.IsNotSerialized : IsSerialized( f ) )
                         yield return f;
         }
 

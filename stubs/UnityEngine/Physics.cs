@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine's physics: colliders as world-space boxes, raycasts and trigger messages.
+using System;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -9,14 +10,11 @@ namespace UnityEngine
         public Vector3 origin { get; set; }
         public Vector3 direction { get; set; }
         public Ray( Vector3 origin, Vector3 direction ) { this.origin = origin; this.direction = direction.normalized; }
-        public Vector3 GetPoint( float distance ) { return origin + direction * distance; }
     }
 
     public struct Bounds
     {
         public Vector3 min, max;
-        public Vector3 center { get { return (min + max) * 0.5f; } }
-        public Vector3 size { get { return max - min; } }
         public bool Intersects( Bounds b ) { return min.x <= b.max.x && max.x >= b.min.x && min.y <= b.max.y && max.y >= b.min.y && min.z <= b.max.z && max.z >= b.min.z; }
     }
 
@@ -30,7 +28,6 @@ namespace UnityEngine
 
     public class BoxCollider : Collider
     {
-        public Vector3 center;
         public Vector3 size = Vector3.one;
 
         public override Bounds bounds
@@ -38,11 +35,11 @@ namespace UnityEngine
             get
             {
                 Vector3 h = size * 0.5f;
-                Vector3 first = transform.TransformPoint( center - h );
+                Vector3 first = transform.TransformPoint( -h );
                 Bounds b = new Bounds { min = first, max = first };
                 for( int i = 1; i < 8; ++i )
                 {
-                    Vector3 p = transform.TransformPoint( center + new Vector3( (i & 1) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 4) != 0 ? h.z : -h.z ) );
+                    Vector3 p = transform.TransformPoint( new Vector3( (i & 1) != 0 ? h.x : -h.x, (i & 2) != 0 ? h.y : -h.y, (i & 4) != 0 ? h.z : -h.z ) );
                     b.min = Vector3.Min( b.min, p );
                     b.max = Vector3.Max( b.max, p );
                 }
@@ -53,7 +50,6 @@ namespace UnityEngine
 
     public class SphereCollider : Collider
     {
-        public Vector3 center;
         public float radius = 0.5f;
 
         public override Bounds bounds
@@ -61,18 +57,14 @@ namespace UnityEngine
             get
             {
                 Vector3 s = transform.lossyScale;
-                float r = radius * Mathf.Max( Mathf.Abs( s.x ), Mathf.Max( Mathf.Abs( s.y ), Mathf.Abs( s.z ) ) );
-                Vector3 c = transform.TransformPoint( center ), e = new Vector3( r, r, r );
+                float r = radius * Math.Max( Math.Abs( s.x ), Math.Max( Math.Abs( s.y ), Math.Abs( s.z ) ) );
+                Vector3 c = transform.position, e = new Vector3( r, r, r );
                 return new Bounds { min = c - e, max = c + e };
             }
         }
     }
 
-    public class Collision
-    {
-        public Collider collider { get; internal set; }
-        public GameObject gameObject { get { return collider.gameObject; } }
-    }
+    public class Collision { }
 
     public static class Physics
     {
@@ -95,15 +87,15 @@ namespace UnityEngine
             for( int i = 0; i < 3; ++i )
             {
                 float o = ray.origin[i], d = ray.direction[i];
-                if( Mathf.Abs( d ) < 1e-8f )
+                if( Math.Abs( d ) < 1e-8f )
                 {
                     if( o < b.min[i] || o > b.max[i] )
                         return false;
                     continue;
                 }
                 float t1 = (b.min[i] - o) / d, t2 = (b.max[i] - o) / d;
-                near = Mathf.Max( near, Mathf.Min( t1, t2 ) );
-                far = Mathf.Min( far, Mathf.Max( t1, t2 ) );
+                near = Math.Max( near, Math.Min( t1, t2 ) );
+                far = Math.Min( far, Math.Max( t1, t2 ) );
                 if( near > far )
                     return false;
             }

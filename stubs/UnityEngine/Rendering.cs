@@ -1,4 +1,5 @@
 // Stand-in for the Unity engine's rendering types: renderers, materials, text, textures, sprites and GL (nothing is drawn).
+using System;
 using System.Collections.Generic;
 using StbImageSharp;
 
@@ -10,7 +11,7 @@ namespace UnityEngine
         public Material sharedMaterial;
         public string sortingLayerName = "Default";
         public int sortingOrder;
-        bool _ownMaterial;
+        [NonSerialized] bool _ownMaterial;
 
         public Material material
         {
@@ -47,18 +48,12 @@ namespace UnityEngine
         public Vector3 GetPosition( int index ) { return _positions[index]; }
     }
 
-    public class Shader : Object
-    {
-        public static Shader Find( string name ) { return new Shader { name = name }; }
-    }
+    public class Shader : Object { }
 
     public class Material : Object
     {
-        public Shader shader;
-        public Color color = Color.white;
         public Texture mainTexture;
-        public Material( Shader shader ) { this.shader = shader; }
-        public Material( Material source ) { shader = source.shader; color = source.color; mainTexture = source.mainTexture; }
+        public Material( Shader shader ) { }
         Material() { }
         public int passCount { get { return 1; } }
         public bool SetPass( int pass ) { return pass == 0; }
@@ -69,16 +64,12 @@ namespace UnityEngine
         public Material material;
     }
 
-    public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-
     public class TextMesh : Component
     {
         public string text = "";
         public Font font;
-        public Color color = Color.white;
         public float characterSize = 1f;
         public float lineSpacing = 1f;
-        public TextAnchor anchor;
     }
 
     public class Texture : Object
@@ -101,8 +92,7 @@ namespace UnityEngine
         Texture2D() { }
 
         public Color32[] GetPixels32() { return (Color32[])_pixels.Clone(); }
-        public Color GetPixel( int x, int y ) { return _pixels[Mathf.Clamp( y, 0, height - 1 ) * width + Mathf.Clamp( x, 0, width - 1 )]; }
-        public void SetPixel( int x, int y, Color color ) { if( x >= 0 && y >= 0 && x < width && y < height ) _pixels[y * width + x] = color; }
+        public Color GetPixel( int x, int y ) { return _pixels[Math.Clamp( y, 0, height - 1 ) * width + Math.Clamp( x, 0, width - 1 )]; }
         public void SetPixels32( Color32[] colors ) { _pixels = (Color32[])colors.Clone(); }
         public void Apply() { }
         public void ReadPixels( Rect source, int destX, int destY ) { }
@@ -126,23 +116,18 @@ namespace UnityEngine
     public class Sprite : Object
     {
         public Texture2D texture { get; private set; }
-        public Rect rect { get; private set; }
-        public Vector2 pivot { get; private set; }
-        public float pixelsPerUnit { get; private set; }
 
-        public static Sprite Create( Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit = 100f )
+        public static Sprite Create( Texture2D texture, Rect rect, Vector2 pivot )
         {
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2( pivot.x * rect.width, pivot.y * rect.height ), pixelsPerUnit = pixelsPerUnit, name = texture.name };
+            return new Sprite { texture = texture, name = texture.name };
         }
     }
 
     public static class GL
     {
-        public const int LINES = 1;
         public const int QUADS = 7;
         public static void PushMatrix() { }
         public static void PopMatrix() { }
-        public static void LoadOrtho() { }
         public static void LoadProjectionMatrix( Matrix4x4 mat ) { }
         static Color _color = UnityEngine.Color.white;
         public static void Begin( int mode ) { _color = UnityEngine.Color.white; }
@@ -153,13 +138,7 @@ namespace UnityEngine
         public static void Color( Color c ) { _color = c; }
     }
 
-    public class ParticleSystem : Component
-    {
-        bool _playing;
-        public bool isPlaying { get { return _playing && gameObject.activeInHierarchy; } }
-        public void Play() { _playing = true; }
-        public void Stop() { _playing = false; }
-    }
+    public class ParticleSystem : Component { }
 
     public class AnimationClip : Object
     {
@@ -169,11 +148,10 @@ namespace UnityEngine
     public class Animation : Behaviour
     {
         public AnimationClip clip;
-        float _end = -1f;
-        string _playing;
+        [NonSerialized] float _end = -1f;
+        [NonSerialized] string _playing;
 
         public bool isPlaying { get { return _playing != null && Time.time < _end; } }
-        public bool IsPlaying( string name ) { return isPlaying && _playing == name; }
 
         public bool Play()
         {
@@ -184,6 +162,5 @@ namespace UnityEngine
             return true;
         }
 
-        public void Stop() { _playing = null; }
     }
 }

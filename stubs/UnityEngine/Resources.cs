@@ -26,7 +26,7 @@ namespace UnityEngine
         public static Object Load( string path ) { return Load( path, typeof( Object ) ); }
         public static T Load<T>( string path ) where T : Object { return (T)Load( path, typeof( T ) ); }
 
-        public static Object Load( string path, Type type )
+        static Object Load( string path, Type type )
         {
             if( _registered.TryGetValue( path, out Object obj ) || _loaded.TryGetValue( path, out obj ) || (obj = LoadFile( path )) != null )
             {
@@ -70,16 +70,13 @@ namespace UnityEngine
     public class TextAsset : Object
     {
         readonly byte[] _bytes;
-        public TextAsset( string text ) { _bytes = Encoding.UTF8.GetBytes( text ); }
         internal TextAsset( byte[] bytes ) { _bytes = bytes; }
         public string text { get { return new UTF8Encoding( false ).GetString( _bytes ).TrimStart( '\uFEFF' ); } }
-        public byte[] bytes { get { return _bytes; } }
     }
 
     public static class JsonUtility
     {
         public static T FromJson<T>( string json ) { return (T)Read( JsonNode.Parse( json ), typeof( T ), null ); }
-        public static string ToJson( object obj ) { return Write( obj, obj?.GetType() )?.ToJsonString() ?? ""; }
 
         static object Read( JsonNode node, Type type, object into )
         {
@@ -109,31 +106,6 @@ namespace UnityEngine
                 if( o.TryGetPropertyValue( f.Name, out JsonNode v ) )
                     f.SetValue( obj, Read( v, f.FieldType, type.IsValueType ? null : f.GetValue( obj ) ) );
             return obj;
-        }
-
-        static JsonNode Write( object v, Type type )
-        {
-            if( v == null )
-                return null;
-            if( v is string s )
-                return JsonValue.Create( s );
-            if( v is bool b )
-                return JsonValue.Create( b );
-            if( type.IsPrimitive )
-                return JsonValue.Create( Convert.ToDouble( v ) );
-            if( type.IsEnum )
-                return JsonValue.Create( Convert.ToInt64( v ) );
-            if( v is IList list )
-            {
-                JsonArray a = new JsonArray();
-                foreach( object e in list )
-                    a.Add( Write( e, e?.GetType() ) );
-                return a;
-            }
-            JsonObject o = new JsonObject();
-            foreach( FieldInfo f in Cloner.Fields( type ) )
-                o[f.Name] = Write( f.GetValue( v ), f.FieldType );
-            return o;
         }
     }
 }

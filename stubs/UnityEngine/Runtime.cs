@@ -16,7 +16,7 @@ namespace UnityEngine
         public static float time { get; private set; }
         public static float unscaledTime { get; private set; }
         public static float timeSinceLevelLoad { get; private set; }
-        public static float fixedDeltaTime { get; set; } = 0.02f;
+        public static float fixedDeltaTime { get { return 0.02f; } }
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
@@ -25,7 +25,6 @@ namespace UnityEngine
             _deltaTime = unscaledDeltaTime = time = unscaledTime = timeSinceLevelLoad = 0f;
             frameCount = 0;
             timeScale = 1f;
-            fixedDeltaTime = 0.02f;
         }
 
         internal static void BeginFrame( float dt )
@@ -44,7 +43,6 @@ namespace UnityEngine
     public static class Random
     {
         static System.Random _random = new System.Random();
-        public static float value { get { return (float)_random.NextDouble(); } }
         public static int Range( int min, int max ) { return max <= min ? min : _random.Next( min, max ); }
         public static float Range( float min, float max ) { return min + (float)(_random.NextDouble() * (max - min)); }
     }
@@ -52,29 +50,28 @@ namespace UnityEngine
     public static class Debug
     {
         public static void Log( object message ) { Host.Log?.Invoke( message?.ToString() ?? "Null" ); }
-        public static void LogWarning( object message ) { Host.Log?.Invoke( "Warning: " + message ); }
         public static void LogError( object message ) { Host.Log?.Invoke( "Error: " + message ); }
         public static void LogException( Exception e ) { Host.Log?.Invoke( "Exception: " + e ); }
     }
 
     public struct Resolution
     {
-        public int width, height, refreshRate;
+        public int width, height;
     }
 
     public static class Screen
     {
         public static int width { get; internal set; } = 1920;
         public static int height { get; internal set; } = 1080;
-        public static Resolution currentResolution { get; internal set; } = new Resolution { width = 1920, height = 1080, refreshRate = 60 };
+        public static Resolution currentResolution { get; internal set; } = new Resolution { width = 1920, height = 1080 };
         public static void SetResolution( int w, int h, bool fullscreen ) { width = w; height = h; }
     }
 
-    public enum RuntimePlatform { OSXEditor = 0, OSXPlayer = 1, WindowsPlayer = 2, WindowsEditor = 7, IPhonePlayer = 8, Android = 11, LinuxPlayer = 13, LinuxEditor = 16 }
+    public enum RuntimePlatform { WindowsEditor = 7, IPhonePlayer = 8, Android = 11 }
 
-    public enum SystemLanguage { Chinese = 6, Dutch = 9, English = 10, French = 14, German = 15, Italian = 21, Portuguese = 28, Russian = 30, Spanish = 34, Unknown = 42 }
+    public enum SystemLanguage { Chinese = 6, Dutch = 9, English = 10, French = 14, German = 15, Italian = 21, Portuguese = 28, Russian = 30, Spanish = 34 }
 
-    public enum NetworkReachability { NotReachable, ReachableViaCarrierDataNetwork, ReachableViaLocalAreaNetwork }
+    public enum NetworkReachability { NotReachable, ReachableViaLocalAreaNetwork = 2 }
 
     public static class Application
     {
@@ -98,14 +95,9 @@ namespace UnityEngine
 
         static Dictionary<string, object> Prefs { get { if( _file == null ) Host.UsePath( null ); return _prefs; } }
         public static int GetInt( string key, int defaultValue = 0 ) { return Prefs.TryGetValue( key, out object v ) && v is int i ? i : defaultValue; }
-        public static float GetFloat( string key, float defaultValue = 0f ) { return Prefs.TryGetValue( key, out object v ) && v is float f ? f : defaultValue; }
         public static string GetString( string key, string defaultValue = "" ) { return Prefs.TryGetValue( key, out object v ) && v is string s ? s : defaultValue; }
         public static void SetInt( string key, int value ) { Prefs[key] = value; }
-        public static void SetFloat( string key, float value ) { Prefs[key] = value; }
         public static void SetString( string key, string value ) { Prefs[key] = value; }
-        public static bool HasKey( string key ) { return Prefs.ContainsKey( key ); }
-        public static void DeleteKey( string key ) { Prefs.Remove( key ); }
-        public static void DeleteAll() { Prefs.Clear(); }
 
         public static void Save()
         {
@@ -123,7 +115,6 @@ namespace UnityEngine
                 rows[kv.Key] = kv.Value switch
                 {
                     int i => new[] { "int", i.ToString( CultureInfo.InvariantCulture ) },
-                    float f => new[] { "float", f.ToString( "R", CultureInfo.InvariantCulture ) },
                     _ => new[] { "string", (string)kv.Value },
                 };
             File.WriteAllText( _file, JsonSerializer.Serialize( rows ) );
@@ -139,7 +130,6 @@ namespace UnityEngine
                 _prefs[kv.Key] = kv.Value[0] switch
                 {
                     "int" => int.Parse( kv.Value[1], CultureInfo.InvariantCulture ),
-                    "float" => float.Parse( kv.Value[1], CultureInfo.InvariantCulture ),
                     _ => (object)kv.Value[1],
                 };
         }

@@ -35,7 +35,7 @@ namespace UnityEngine.SceneManagement
                 return;
             string name = _pending;
             _pending = null;
-            foreach( GameObject go in World.Objects.Where( g => g.transform.parent == null && !g._dontDestroyOnLoad ).ToArray() )
+            foreach( GameObject go in World.Objects.Where( g => g.transform.parent == null ).ToArray() )
                 World.DestroyNow( go );
             _active = name;
             Time.LevelLoaded();

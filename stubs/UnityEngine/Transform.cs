@@ -1,12 +1,11 @@
 // Stand-in for the Unity engine's Transform: the hierarchy with local and world position, rotation and scale.
-using System.Collections;
 using System.Collections.Generic;
 
 namespace UnityEngine
 {
     public enum Space { World, Self }
 
-    public class Transform : Component, IEnumerable
+    public class Transform : Component
     {
         internal Vector3 _localPosition;
         internal Quaternion _localRotation = Quaternion.identity;
@@ -31,24 +30,16 @@ namespace UnityEngine
             set { _localRotation = (_parent == null ? value : Quaternion.Inverse( _parent.rotation ) * value).Normalized(); }
         }
 
-        public Vector3 eulerAngles { get { return rotation.eulerAngles; } set { rotation = Quaternion.Euler( value ); } }
+        public Vector3 eulerAngles { get { return rotation.eulerAngles; } }
 
         public Vector3 lossyScale
         {
             get { return _parent == null ? _localScale : Vector3.Scale( _parent.lossyScale, _localScale ); }
         }
 
-        public Vector3 right { get { return rotation * Vector3.right; } }
-        public Vector3 up { get { return rotation * Vector3.up; } }
         public Vector3 forward { get { return rotation * Vector3.forward; } }
 
         public Transform parent { get { return _parent; } set { SetParent( value, true ); } }
-        public Transform root { get { return _parent == null ? this : _parent.root; } }
-        public int childCount { get { return Children.Count; } }
-        public Transform GetChild( int index ) { return Children[index]; }
-        public IEnumerator GetEnumerator() { return Children.ToArray().GetEnumerator(); }
-
-        public void SetParent( Transform p ) { SetParent( p, true ); }
 
         public void SetParent( Transform p, bool worldPositionStays )
         {
@@ -102,7 +93,6 @@ namespace UnityEngine
         }
 
         public Vector3 TransformDirection( Vector3 d ) { return rotation * d; }
-        public Vector3 InverseTransformDirection( Vector3 d ) { return Quaternion.Inverse( rotation ) * d; }
 
         public void Translate( Vector3 translation ) { Translate( translation, Space.Self ); }
 
@@ -111,10 +101,7 @@ namespace UnityEngine
             position += relativeTo == Space.World ? translation : TransformDirection( translation );
         }
 
-        public void Translate( float x, float y, float z ) { Translate( new Vector3( x, y, z ), Space.Self ); }
         public void Translate( float x, float y, float z, Space relativeTo ) { Translate( new Vector3( x, y, z ), relativeTo ); }
-
-        public void Rotate( Vector3 eulers ) { Rotate( eulers, Space.Self ); }
 
         public void Rotate( Vector3 eulers, Space relativeTo )
         {
@@ -125,18 +112,6 @@ namespace UnityEngine
                 rotation = q * rotation;
         }
 
-        public void Rotate( float x, float y, float z ) { Rotate( new Vector3( x, y, z ), Space.Self ); }
         public void Rotate( float x, float y, float z, Space relativeTo ) { Rotate( new Vector3( x, y, z ), relativeTo ); }
-        public void Rotate( Vector3 axis, float angle, Space relativeTo )
-        {
-            Quaternion q = Quaternion.AngleAxis( angle, axis );
-            if( relativeTo == Space.Self )
-                localRotation = _localRotation * q;
-            else
-                rotation = q * rotation;
-        }
-
-        public void LookAt( Transform target ) { LookAt( target.position ); }
-        public void LookAt( Vector3 worldPosition ) { rotation = Quaternion.LookRotation( worldPosition - position, Vector3.up ); }
     }
 }

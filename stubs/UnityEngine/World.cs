@@ -54,7 +54,7 @@ namespace UnityEngine
             Physics.CheckTriggers( _touching );
 
             Host.Drawn.Clear();
-            foreach( Camera cam in Camera.allCameras.OrderBy( c => c.depth ).ToArray() )
+            foreach( Camera cam in Camera.allCameras.ToArray() )
             {
                 Camera.current = cam;
                 Call( "OnRenderObject" );
@@ -152,12 +152,6 @@ namespace UnityEngine
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
 
-    public sealed class WaitForSeconds : YieldInstruction
-    {
-        internal float Seconds;
-        public WaitForSeconds( float seconds ) { Seconds = seconds; }
-    }
-
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour Owner;
@@ -165,7 +159,6 @@ namespace UnityEngine
         internal bool Done;
         object _wait;
         int _frame;
-        float _until;
 
         internal Coroutine( MonoBehaviour owner, IEnumerator routine )
         {
@@ -179,8 +172,6 @@ namespace UnityEngine
                 return endOfFrame;
             if( endOfFrame || Time.frameCount <= _frame )
                 return false;
-            if( _wait is WaitForSeconds )
-                return Time.time >= _until;
             if( _wait is Coroutine c )
                 return c.Done;
             if( _wait is AsyncOperation op )
@@ -219,8 +210,6 @@ namespace UnityEngine
                 }
                 _wait = y;
                 _frame = Time.frameCount;
-                if( y is WaitForSeconds w )
-                    _until = Time.time + w.Seconds;
                 return;
             }
             Done = true;
