@@ -25,7 +25,7 @@ namespace Tests.Game
 
 		// The game scene's player with its stores, and the shipped pieces it loads: the first plane
 		// (settings from Resources "PlaneSettings/Plane001"), paint job, pilot, outfit and smoke.
-		Player Player()
+		internal Player Player()
 		{
 			LocalData.Load();
 			PersistenceManager<SyncData>.Load();
@@ -66,7 +66,9 @@ namespace Tests.Game
 			Wiring.Set(player, "_paintStore", Wiring.Make<PaintStore>("paint", stores.transform));
 			Wiring.Set(player, "_pilotStore", Wiring.Make<CharacterStore>("pilots", stores.transform));
 			Wiring.Set(player, "_outfitStore", Wiring.Make<OutfitStore>("outfits", stores.transform));
-			Wiring.Set(player, "_smokeSound", player.gameObject.AddComponent<AudioSource>());
+			AudioSource smokeSound = player.gameObject.AddComponent<AudioSource>();
+			smokeSound.enabled = false;
+			Wiring.Set(player, "_smokeSound", smokeSound);
 			stores.Go();
 			return player;
 		}
@@ -98,7 +100,8 @@ namespace Tests.Game
 			player.transform.position = new Vector3(-7, 0, 0);
 			player.PopSmoke();
 			Host.Run(2f);
-			Assert.True(player.SmokeOn());
+			AudioSource smokeSound = player.GetComponent<AudioSource>();
+			Assert.True(player.SmokeOn() && smokeSound.enabled);
 			Assert.InRange(player.transform.position.x, 6, 7.5f);
 			Assert.NotEmpty(Host.Drawn);
 			for (int i = 0; i < Host.Drawn.Count; i += 4)
@@ -107,7 +110,37 @@ namespace Tests.Game
 			}
 
 			player.DiscardSmoke();
-			Assert.False(player.SmokeOn());
+			Assert.False(player.SmokeOn() || smokeSound.enabled);
+		}
+
+		[Fact]
+		public void PlayerWrapsAtEveryEdgeAndStops()
+		{
+			Host.Reset();
+			Player player = Player();
+			Assert.True(Host.RunUntil(player.IsReady, 2));
+			player.Go();
+			Host.Run(0.1f);
+
+			// Edges: x from -5 * 16 / 9 to 0.98 of +5 * 16 / 9, y from -5 to 4.9.
+			float left = -5f * 16 / 9, right = 0.98f * 5 * 16 / 9;
+			_control.Angle = 0;
+			player.transform.position = new Vector3(0, 4.89f, 0);
+			Host.Frame();
+			Assert.Equal(-4, player.transform.position.y, 3);
+			_control.Angle = 180;
+			player.transform.position = new Vector3(0, -4.99f, 0);
+			Host.Frame();
+			Assert.Equal(3.9f, player.transform.position.y, 3);
+			_control.Angle = 270;
+			player.transform.position = new Vector3(right - 0.01f, 0, 0);
+			Host.Frame();
+			Assert.Equal(left + 1, player.transform.position.x, 3);
+
+			player.Stop();
+			Vector3 stopped = player.transform.position;
+			Host.Run(0.5f);
+			Assert.Equal(stopped, player.transform.position);
 		}
 	}
 }
