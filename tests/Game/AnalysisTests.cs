@@ -1,4 +1,3 @@
-using System.Reflection;
 using Ixrito.Graphics.TileEngine;
 using SkyWriter;
 using UnityEngine;
@@ -8,24 +7,18 @@ namespace Tests.Game
 {
     public class AnalysisTests
     {
-        static void Set( object target, string field, object value )
-        {
-            FieldInfo info = target.GetType().GetField( field, BindingFlags.Instance | BindingFlags.NonPublic );
-            info.SetValue( target, value );
-        }
-
         [Fact]
         public void DebugGridMarksItsCubesAndAnalyzeQuadTakesTheMaterialOfItsMode()
         {
             Host.Reset();
             Material black = new Material( (Shader)null ), white = new Material( (Shader)null ), point = new Material( (Shader)null );
             DebugCube cube = new GameObject( "cube" ).AddComponent<DebugCube>();
-            Set( cube, "_renderer", cube.gameObject.AddComponent<MeshRenderer>() );
-            Set( cube, "_black", black );
-            Set( cube, "_white", white );
-            Set( cube, "_point", point );
+            Wiring.Set( cube, "_renderer", cube.gameObject.AddComponent<MeshRenderer>() );
+            Wiring.Set( cube, "_black", black );
+            Wiring.Set( cube, "_white", white );
+            Wiring.Set( cube, "_point", point );
             DebugGrid grid = new GameObject( "grid" ).AddComponent<DebugGrid>();
-            Set( grid, "_debugCubePrefab", cube );
+            Wiring.Set( grid, "_debugCubePrefab", cube );
 
             grid.SetLevel( new[] { 0, 1, 2, 3, 0, 1 }, 3, 2, 2f, new Vector3( 10, 0, 0 ) );
             Host.Frame();
@@ -40,10 +33,10 @@ namespace Tests.Game
 
             AnalyzeQuad quad = new GameObject( "quad" ).AddComponent<AnalyzeQuad>();
             MeshRenderer look = quad.gameObject.AddComponent<MeshRenderer>();
-            Set( quad, "_renderer", look );
-            Set( quad, "_neutral", white );
-            Set( quad, "_wrong", black );
-            Set( quad, "_right", point );
+            Wiring.Set( quad, "_renderer", look );
+            Wiring.Set( quad, "_neutral", white );
+            Wiring.Set( quad, "_wrong", black );
+            Wiring.Set( quad, "_right", point );
             quad.SetPos( new Vector3( 1, 2, 0 ), AnalyzeQuad.MODE.RIGHT );
             Assert.Same( point, look.sharedMaterial );
             Assert.Equal( new Vector3( 1, 2, 0 ), quad.transform.position );
@@ -60,9 +53,9 @@ namespace Tests.Game
             SmokeLevel level = new GameObject( "level" ).AddComponent<SmokeLevel>();
             TileRenderer tiles = new GameObject( "grid" ).AddComponent<TileRenderer>();
             AnalyzeAccuracy analyze = new GameObject( "analyze" ).AddComponent<AnalyzeAccuracy>();
-            Set( analyze, "_gridPos", tiles.transform );
-            Set( analyze, "_smokeLevel", level );
-            Set( analyze, "_renderer", tiles );
+            Wiring.Set( analyze, "_gridPos", tiles.transform );
+            Wiring.Set( analyze, "_smokeLevel", level );
+            Wiring.Set( analyze, "_renderer", tiles );
             int steps = 0;
             analyze.OnStep += () => ++steps;
             analyze.Go();

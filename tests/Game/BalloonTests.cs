@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Ixrito.Core;
 using Ixrito.Graphics.SpriteAnimation;
 using Ixrito.Persistence;
@@ -11,18 +10,13 @@ namespace Tests.Game
 {
     public class BalloonTests
     {
-        static void Set( object target, string field, object value )
-        {
-            target.GetType().GetField( field, BindingFlags.Instance | BindingFlags.NonPublic ).SetValue( target, value );
-        }
-
         [Fact]
         public void BalloonTouchedByThePlayerGivesBlocksPopsAndFloatsUpOutOfSight()
         {
             Host.Reset();
             AudioClip[] clips = Enumerable.Range( 0, 5 ).Select( i => AudioClip.Create( "clip" + i, 44100, 1, 44100, false ) ).ToArray();
             SoundManager sounds = new GameObject( "sounds" ).AddComponent<SoundManager>();
-            Set( sounds, "_clips", clips );
+            Wiring.Set( sounds, "_clips", clips );
 
             Balloon balloon = new GameObject( "balloon" ).AddComponent<Balloon>();
             balloon.gameObject.layer = 20;
@@ -30,9 +24,9 @@ namespace Tests.Game
             SimpleAnimation pop = balloon.gameObject.AddComponent<SimpleAnimation>();
             SpriteRenderer sprite = balloon.gameObject.AddComponent<SpriteRenderer>();
             Sprite[] frames = Enumerable.Range( 0, 3 ).Select( i => Sprite.Create( new Texture2D( 2, 2 ), new Rect( 0, 0, 2, 2 ), Vector2.zero ) ).ToArray();
-            Set( pop, "_renderer", sprite );
-            Set( pop, "_frames", frames );
-            Set( balloon, "_animation", pop );
+            Wiring.Set( pop, "_renderer", sprite );
+            Wiring.Set( pop, "_frames", frames );
+            Wiring.Set( balloon, "_animation", pop );
             Player player = new PlayerTests().Player();
             player.gameObject.AddComponent<BoxCollider>();
             player.transform.position = new Vector3( -3, 0, 0 );

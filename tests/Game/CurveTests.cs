@@ -1,4 +1,3 @@
-using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -13,7 +12,7 @@ namespace Tests.Game
             CurveLine curve = new GameObject( "curve" ).AddComponent<CurveLine>();
             LineRenderer line = curve.gameObject.AddComponent<LineRenderer>();
             line.positionCount = 10;
-            typeof( CurveLine ).GetField( "_line", BindingFlags.Instance | BindingFlags.NonPublic ).SetValue( curve, line );
+            Wiring.Set( curve, "_line", line );
             curve.StartPos = new GameObject( "start" ).transform;
             curve.EndPos = new GameObject( "end" ).transform;
             curve.EndPos.position = new Vector3( 9, 3, 0 );

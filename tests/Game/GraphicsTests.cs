@@ -1,5 +1,4 @@
 using System.Linq;
-using System.Reflection;
 using Ixrito.Graphics;
 using Ixrito.Graphics.TileEngine;
 using UnityEngine;
@@ -9,11 +8,6 @@ namespace Tests.Game
 {
     public class GraphicsTests
     {
-        static void Set( object target, string field, object value )
-        {
-            target.GetType().GetField( field, BindingFlags.Instance | BindingFlags.NonPublic ).SetValue( target, value );
-        }
-
         [Fact]
         public void TileRendererDrawsItsTilesCentredForItsCameraAndTheTilesAnimate()
         {
@@ -22,8 +16,8 @@ namespace Tests.Game
             new GameObject( "other cam" ).AddComponent<Camera>();
             TileRenderer grid = new GameObject( "grid" ).AddComponent<TileRenderer>();
             grid.transform.position = new Vector3( 1, 2, 0 );
-            Set( grid, "_camera", cam );
-            Set( grid, "_material", new Material( (Shader)null ) );
+            Wiring.Set( grid, "_camera", cam );
+            Wiring.Set( grid, "_material", new Material( (Shader)null ) );
             grid.TilesPerLine = 4;
             grid.Lines = 2;
             Assert.True( Host.RunUntil( grid.IsReady, 1f ) );
@@ -58,8 +52,8 @@ namespace Tests.Game
             Marker marker = new GameObject( "marker" ).AddComponent<Marker>();
             TextMesh text = new GameObject( "text" ).AddComponent<TextMesh>();
             Transform sphere = new GameObject( "sphere" ).transform;
-            Set( marker, "_text", text );
-            Set( marker, "_sphere", sphere );
+            Wiring.Set( marker, "_text", text );
+            Wiring.Set( marker, "_sphere", sphere );
 
             marker.SetNumber( 3 );
             Assert.Equal( "3", text.text );
@@ -79,8 +73,8 @@ namespace Tests.Game
             SpriteRenderer flag = finish.gameObject.AddComponent<SpriteRenderer>();
             ParticleSystem confetti = new GameObject( "confetti" ).AddComponent<ParticleSystem>();
             confetti.gameObject.SetActive( false );
-            Set( finish, "_sprite", flag );
-            Set( finish, "_particles", confetti );
+            Wiring.Set( finish, "_sprite", flag );
+            Wiring.Set( finish, "_particles", confetti );
             finish.Animate();
             Assert.False( flag.enabled );
             Assert.True( confetti.gameObject.activeSelf );

@@ -13,16 +13,10 @@ namespace Tests.Game
 {
     public class SmokeTests
     {
-        static void Set( object target, string field, object value )
-        {
-            FieldInfo info = target.GetType().GetField( field, BindingFlags.Instance | BindingFlags.NonPublic );
-            info.SetValue( target, info.FieldType.IsEnum ? System.Enum.ToObject( info.FieldType, value ) : value );
-        }
-
         static MegaTrailRenderer Trail( string name )
         {
             MegaTrailRenderer trail = new GameObject( name ).AddComponent<MegaTrailRenderer>();
-            Set( trail, "_material", new Material( (Shader)null ) );
+            Wiring.Set( trail, "_material", new Material( (Shader)null ) );
             return trail;
         }
 
@@ -84,18 +78,18 @@ namespace Tests.Game
             new GameObject( "other cam" ).AddComponent<Camera>();
             MegaTrailRenderer trail = Trail( "pen" );
             trail.transform.position = new Vector3( 0, 2, 0 );
-            Set( trail, "_goOnStart", true );
+            Wiring.Set( trail, "_goOnStart", true );
             Phaser phaser = trail.gameObject.AddComponent<Phaser>();
-            Set( phaser, "_channels", new[] {
+            Wiring.Set( phaser, "_channels", new[] {
                 new Channel { Amplitude = 2, Frequency = Mathf.PI },
                 new Channel { Amplitude = 2, Frequency = Mathf.PI, Shift = 90 },
                 new Channel() } );
             TransformPhaser mover = trail.gameObject.AddComponent<TransformPhaser>();
-            Set( mover, "_phaser", phaser );
-            Set( mover, "_mode", 1 );
+            Wiring.Set( mover, "_phaser", phaser );
+            Wiring.Set( mover, "_mode", System.Enum.ToObject( typeof( TransformPhaser ).GetNestedType( "MODE", BindingFlags.NonPublic ), 1 ) );
             TrailPreview preview = new GameObject( "preview" ).AddComponent<TrailPreview>();
-            Set( preview, "_trailRenderer", trail );
-            Set( preview, "_phaser", mover );
+            Wiring.Set( preview, "_trailRenderer", trail );
+            Wiring.Set( preview, "_phaser", mover );
             Smoke smoke = new GameObject( "smoke" ).AddComponent<Smoke>();
             smoke.Col = Color.green;
             smoke.MinVertexDistance = 0.25f;
@@ -136,8 +130,8 @@ namespace Tests.Game
                 Host.RegisterResource( "SmokeSettings/" + id, item.gameObject );
             }
             SmokeSwitcher switcher = Wiring.Make<SmokeSwitcher>( "switcher" );
-            Set( switcher, "_smokeStore", store );
-            Set( switcher, "_player", player );
+            Wiring.Set( switcher, "_smokeStore", store );
+            Wiring.Set( switcher, "_player", player );
             Assert.True( Host.RunUntil( player.IsReady, 2 ) );
             player.Go();
             Host.Frame();
