@@ -10,4 +10,5 @@ public static class SessionData
 	public static string NextLevel;
 	public static SkyWriter.SmokeGrid.SMOKE_MODE SmokeMode;
 	public static SkyWriter.SmokeGrid.MARKER_MODE MarkerMode;
+	public static SkyWriter.GameRoot.GAME_MODE GameMode;
 }

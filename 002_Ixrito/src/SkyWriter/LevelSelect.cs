@@ -132,6 +132,7 @@ namespace SkyWriter
 				PersistentData.SetSelectedLevel(levelID, _levelManager.GetNextLevelID(levelID));
 				SessionData.Settings = _levelManager.GetSettings(levelID);
 				SessionData.LevelItem = _levelManager.GetStoreItem(levelID);
+				SessionData.GameMode = GameRoot.GAME_MODE.TRACE;
 				if (OnSelected != null)
 				{
 					OnSelected(buttonID);
