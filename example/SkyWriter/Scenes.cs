@@ -247,16 +247,17 @@ namespace SkyWriterHost
             (string name, B id, int step, Object parent)[] bar = { ("GoButton", B.START, 0, barUI), ("LevelButton", B.SELECT_LEVEL, 0, barUI), ("OptionsButton", B.OPTIONS, 0, barUI),
                 ("GoogleButton", B.SHOW_GOOGLE_BUTTONS, 0, barUI), ("TrailButton", B.SELECT_TRAIL, 3, barUI), ("PaintButton", B.SELECT_SKIN, 4, barUI), ("PilotButton", B.CHARACTER_SHOP, 5, barUI),
                 ("AchievementsButton", B.SHOW_ACHIEVEMENTS, 0, drawer), ("LeaderboardsButton", B.SHOW_LEADERBOARDS, 0, drawer), ("QuestsButton", B.SHOW_QUESTS, 0, drawer) };
-            Touch barLevel = Button( "SelectedLevel", barUI, -1 );
+            GameObject barLevel = Obj( "SelectedLevel", barUI );
             MenuBar menuBar = Add<MenuBar>( Obj( "MenuBar", root ), "_ui", barUI, "_buttons", bar.Select( b => Button( b.name, b.parent, b.id ) ).ToArray(), "_tutorialStep", bar.Select( b => b.step ).ToArray(),
                 "_smokeStore", smokes, "_outfitStore", outfits, "_paintStore", paints, "_backgroundStore", backgrounds, "_trail", Sprite( "SelectedTrail", barUI ), "_outfit", Sprite( "SelectedOutfit", barUI ),
                 "_paintjob", Sprite( "SelectedPaintJob", barUI ), "_background", Sprite( "SelectedBackground", barUI ),
-                "_level", Add<LevelSelectMenuItem>( barLevel, "Button", barLevel, "_image", Add<SpriteRenderer>( barLevel ), "_lock", Obj( "Locked", barLevel, false ) ) );
+                "_level", Add<LevelSelectMenuItem>( barLevel, "_image", Add<SpriteRenderer>( barLevel ), "_lock", Obj( "Locked", barLevel, false ) ) );
 
             // The hangar: a carousel of pedestals, one a plane, and the pilot's seat of the character shop.
             GameObject hangarUI = Obj( "HangarUI", root, false ), carouselGo = Obj( "Carousel", root );
             GameObject pilotPos = Obj( "PilotPosition", root );
-            Pedestal[] pedestals = PLANES.Select( ( p, i ) => Add<Pedestal>( Obj( "Pedestal" + N( i ), carouselGo ), "_rotator", Add<Rotator>( Obj( "Rotator", carouselGo ), "Speed", new Vector3( 0, 30, 0 ) ) ) ).ToArray();
+            Pedestal[] pedestals = PLANES.Select( ( p, i ) => Obj( "Pedestal" + N( i ), carouselGo ) )
+                .Select( go => Add<Pedestal>( go, "_rotator", Add<Rotator>( Obj( "Rotator", go ), "Speed", new Vector3( 0, 30, 0 ) ) ) ).ToArray();
             GameObject bars = Obj( "SpeedBars", hangarUI );
             CharacterMenu character = CharacterMenu( root, pilotPos, pilots, outfits );
             PlaneCarousel carousel = Add<PlaneCarousel>( carouselGo, "_pedestal", pedestals, "_planeSpecs", Text( "PlaneSpecs", hangarUI ), "_planeStore", planes, "_characterMenu", character,
@@ -323,7 +324,7 @@ namespace SkyWriterHost
             Common( GAME );
             Camera cam = Cam( "GameCamera", null, true ), ui = Cam( "UICamera", null, true ), planeCam = Cam( "PlaneCamera", null, false ), loadingOut = Cam( "LoadingOutCamera", null, true, false );
             cam.tag = "MainCamera";
-            Set( cam, "orthographicSize", 2.5f );
+            cam.orthographicSize = 2.5f;
             cam.transform.position = new Vector3( 0, 0, -10 );
 
             GameObject stores = Obj( "Stores" );
@@ -361,16 +362,15 @@ namespace SkyWriterHost
             Touch[] buttons = { Button( "PauseButton", hud, 0 ), Button( "SmokeButton", hud, 1 ), Button( "GoButton", intro, 2 ), Button( "TrailsButton", hud, 3 ), Button( "ShareButton", hud, 4 ),
                 Button( "ShareDoneButton", shareUI, 5 ), Button( "ShareAgainButton", shareUI, 4 ) };
             GameObject hardUI = Obj( "HardLevel", root, false );
-            Touch hardTouch = Button( "HardBadge", hardUI, -1 );
 
             GameObject gameRoot = Obj( "GameRoot" );
             Add<GameRoot>( gameRoot, "_storeManager", storeManager, "_smokeStore", smokes, "_smokeSwitcher", Add<SmokeSwitcher>( Obj( "SmokeSwitcher" ), "_smokeStore", smokes, "_player", player ),
-                "_menuRoot", root.transform, "_backgroundSelector", Add<BackgroundSelector>( Obj( "Background" ), "_backgroundSprite", Sprite( "Sprite", cam ) ),
+                "_menuRoot", root.transform, "_backgroundSelector", Add<BackgroundSelector>( Obj( "Background" ), "_backgroundSprite", Sprite( "BackgroundSprite", cam ) ),
                 "_loading", Add<LoadingGameCamera>( Obj( "Loading" ), "_playerPos", playerGo.transform, "_planeCamera", planeCam, "_clouds", Add<ParticleSystem>( Obj( "Clouds", root, false ) ), "_player", player ),
                 "_tutorialMessage", Label( "TutorialText", tutorial, T.NONE ), "_tutorialControlMessage", Off( Label( "ControlsHelp", root, T.DIRECT_CONTROLS_HELP ) ),
                 "_smokeOnGraphics", Obj( "SmokeOn", hud, false ), "_smokeOffGraphics", Obj( "SmokeOff", hud ), "_accuracyProgress", AccuracyUI( root ),
                 "_screenshot", Add<ScreenShot>( Obj( "ScreenShot" ), "_mat", Material( "Drawing" ) ), "_timeContainer", time, "_time", Text( "TimeText", time ), "_timeShadow", Text( "TimeShadow", time ),
-                "_hardLevel", Add<LevelSelectMenuItem>( hardUI, "Button", hardTouch, "_image", Sprite( "Drawing", hardUI ), "_lock", Obj( "Locked", hardUI, false ) ),
+                "_hardLevel", Add<LevelSelectMenuItem>( hardUI, "_image", Sprite( "Drawing", hardUI ), "_lock", Obj( "Locked", hardUI, false ) ),
                 "_finishMarker", finishMarker, "_buttons", buttons, "_intro", intro, "_hud", hud, "_freeFormHud", freeHud, "_moneyContainer", money, "_uiCamera", ui, "_loadingOutCamera", loadingOut,
                 "_shareMenu", Add<ShareMenu>( Obj( "ShareMenu", root ), "_nativeShare", Add<NativeShare>( Obj( "NativeShare" ) ), "_ui", shareUI ),
                 "_pauseMenu", PauseMenu( root ), "_completeMenu", CompleteMenu( root ), "_failedMenu", FailedMenu( root ), "_finalResultMenu", FinalMenu( root ),

@@ -320,7 +320,7 @@ namespace Tests.Scenes
             Until( () => In( Scenes.GAME ) );
             Assert.Equal( GameRoot.GAME_MODE.FREE_FORM, SessionData.GameMode );
             Tap( "GoButton" );
-            Assert.Equal( "background_02", GameObject.Find( "Sprite" ).GetComponent<SpriteRenderer>().sprite.name );
+            Assert.Equal( "background_02", GameObject.Find( "BackgroundSprite" ).GetComponent<SpriteRenderer>().sprite.name );
 
             // Back from free form to its menu, another background bought, and out: yes saves,
             // syncs the change and quits.
