@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's math types: Vector2, Vector3, Quaternion, Mathf, Matrix4x4, Rect.
+// Stand-in for the Unity engine's math types: Vector2, Vector3, Quaternion, Mathf, Matrix4x4, Rect, Color, Color32.
 using System;
 
 namespace UnityEngine

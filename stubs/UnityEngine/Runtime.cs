@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine's runtime services: Time, Random, Debug, Screen, Application, PlayerPrefs.
+// Stand-in for the Unity engine's runtime services: Time, Random, Debug, Screen, Application, PlayerPrefs, attributes.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
