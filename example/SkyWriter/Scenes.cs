@@ -6,8 +6,6 @@ using Ixrito.Core;
 using Ixrito.Graphics;
 using Ixrito.Graphics.SpriteAnimation;
 using Ixrito.Graphics.TileEngine;
-using Ixrito.Language;
-using Ixrito.Persistence;
 using Ixrito.ResourceManagement;
 using Ixrito.Tools.Motion;
 using Ixrito.Tools.Phaser;

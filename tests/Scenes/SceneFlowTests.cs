@@ -7,7 +7,6 @@ using Ixrito.Language;
 using Ixrito.Persistence;
 using Ixrito.Tools.Motion;
 using SkyWriter;
-using SkyWriterHost;
 using UnityEngine;
 using UnityEngine.SceneManagement;
 using Xunit;
