@@ -20,7 +20,9 @@ namespace SkyWriterHost
         public static int Main( string[] args )
         {
             TextReader input = args.Length > 0 ? new StreamReader( args[0] ) : Console.In;
-            Host.Reset();
+            // The save and settings are kept from one start to the next, as on the phone.
+            string data = Environment.GetEnvironmentVariable( "SKYWRITER_DATA" );
+            Host.Reset( string.IsNullOrEmpty( data ) ? Path.Combine( Environment.GetFolderPath( Environment.SpecialFolder.LocalApplicationData ), "SkyWriter" ) : data );
             Host.Log = line => Console.WriteLine( "  " + line );
             Scenes.Register();
             Scenes.Start();

@@ -16,6 +16,9 @@ namespace UnityEngine
         public static SystemLanguage Language = SystemLanguage.English;
         public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
+        // The player writes PlayerPrefs to disk when the application exits.
+        static Host() { AppDomain.CurrentDomain.ProcessExit += ( s, e ) => PlayerPrefs.Flush(); }
+
         static List<string> DefaultFolders() { return new List<string> { Path.Combine( AppContext.BaseDirectory, "Resources" ) }; }
 
         public static void Reset( string persistentDataPath = null )
