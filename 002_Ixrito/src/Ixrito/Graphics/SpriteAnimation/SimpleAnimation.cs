@@ -17,7 +17,7 @@ namespace Ixrito.Graphics.SpriteAnimation
         [SerializeField]
         private SpriteRenderer _renderer;
         [SerializeField]
-        private Sprite[] _frames;
+        private Sprite[] _frames = new Sprite[0];
         [SerializeField]
         private float _frameTime = 0.05f;
 
