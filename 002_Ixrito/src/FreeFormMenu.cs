@@ -126,7 +126,6 @@ public class FreeFormMenu : MenuBase {
     if (show) {
       _updateUI = true;
       BackgroundSetting backgroundSetting = _store.GetBackground(LocalData.SelectedBackground);
-      SessionData.Background = backgroundSetting;
       _previewSelect.sprite = backgroundSetting.Preview;
       _previewBuy.sprite = backgroundSetting.Preview;
       _buyButton.gameObject.SetActive(false);
@@ -186,7 +185,6 @@ public class FreeFormMenu : MenuBase {
     ItemLock lockSetting = _store.ObjectList[buttonID].Lock;
     if (!PersistenceManager<SyncData>.ItemIsLocked(lockSetting)) {
       LocalData.SelectedBackground = lockSetting.ID;
-      SessionData.Background = _store.ObjectList[buttonID];
       LocalData.Dirty = true;
     }
   }

@@ -203,7 +203,6 @@ namespace Tests.Menus
             SpriteRenderer preview = (SpriteRenderer)Get(s.FreeForm, "_previewSelect");
             s.Manager.ShowMenu(MenuManager.MENU.FREE_FORM_MENU, true);
             Host.Frame();
-            Assert.Equal("BCK_001", SessionData.Background.Lock.ID);
             ShopButton locked = ButtonOf(s.FreeForm, 1).GetComponent<ShopButton>();
             Assert.True(Child(locked, "_currencySymbol").activeSelf);
             Assert.False(Child(ButtonOf(s.FreeForm, 0).GetComponent<ShopButton>(), "_currencySymbol").activeSelf);
@@ -217,7 +216,7 @@ namespace Tests.Menus
 
             s.Manager.BuyBackground(1);
             Host.Frame();
-            Assert.Equal((5, "BCK_002", "BCK_002"), (Blocks, LocalData.SelectedBackground, SessionData.Background.Lock.ID));
+            Assert.Equal((5, "BCK_002"), (Blocks, LocalData.SelectedBackground));
             Assert.False(buy.activeSelf);
             Assert.False(Child(locked, "_currencySymbol").activeSelf);
 

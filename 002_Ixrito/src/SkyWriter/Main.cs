@@ -1297,20 +1297,20 @@ namespace SkyWriter
             if(newState == STATE.GOING_TO_LEVEL_SELECT)
             {
                 _cameraDone = false;
-                _cameraMover.SetTarget((int)Ixrito.Tools.Motion.CAMERA_POSITION.LEVEL);
+                _cameraMover.SetTarget(Ixrito.Tools.Motion.CAMERA_POSITION.LEVEL);
                 _cameraMover.GoToTarget();
             }
             else if(newState == STATE.GOING_TO_PAINTJOB_SHOP)
             {
                 _cameraDone = false;
-                _cameraMover.SetTarget((int)Ixrito.Tools.Motion.CAMERA_POSITION.PAINT_JOB);
+                _cameraMover.SetTarget(Ixrito.Tools.Motion.CAMERA_POSITION.PAINT_JOB);
                 _cameraMover.GoToTarget();
                 _menuManager.HighlightSelectedPlane();
             }
             else if(newState == STATE.GOING_TO_HUB_MENU)
             {
                 _cameraDone = false;
-                _cameraMover.SetTarget((int)Ixrito.Tools.Motion.CAMERA_POSITION.HUB_MENU);
+                _cameraMover.SetTarget(Ixrito.Tools.Motion.CAMERA_POSITION.HUB_MENU);
                 _cameraMover.GoToTarget();
                 // Entering the hub is one of the points where local and synced data are flushed to
                 // storage. Shops, options, exit confirm and syncs all return through here.
@@ -1334,19 +1334,19 @@ namespace SkyWriter
                 // share one. Any other model leaves the mover on its previous target.
                 if(PersistentData.PlaneModel.Equals("Plane001"))
                 {
-                    _cameraMover.SetTarget((int)Ixrito.Tools.Motion.CAMERA_POSITION.CHARACTER);
+                    _cameraMover.SetTarget(Ixrito.Tools.Motion.CAMERA_POSITION.CHARACTER);
                 }
                 else if(PersistentData.PlaneModel.Equals("Plane002"))
                 {
-                    _cameraMover.SetTarget((int)Ixrito.Tools.Motion.CAMERA_POSITION.CHARACTER_PLANE_002);
+                    _cameraMover.SetTarget(Ixrito.Tools.Motion.CAMERA_POSITION.CHARACTER_PLANE_002);
                 }
                 else if(PersistentData.PlaneModel.Equals("Plane003"))  
                 {
-                    _cameraMover.SetTarget((int)Ixrito.Tools.Motion.CAMERA_POSITION.CHARACTER_PLANE_003);
+                    _cameraMover.SetTarget(Ixrito.Tools.Motion.CAMERA_POSITION.CHARACTER_PLANE_003);
                 }
                 else if(PersistentData.PlaneModel.Equals("Plane004"))  
                 {
-                    _cameraMover.SetTarget((int)Ixrito.Tools.Motion.CAMERA_POSITION.CHARACTER);
+                    _cameraMover.SetTarget(Ixrito.Tools.Motion.CAMERA_POSITION.CHARACTER);
                 }
                 // The selected plane is locked before the camera starts moving.
                 _menuManager.LockSelectedPlane();
@@ -1355,7 +1355,7 @@ namespace SkyWriter
             else if(newState == STATE.GOING_TO_SMOKE_SHOP)
             {
                 _cameraDone = false;
-                _cameraMover.SetTarget((int)Ixrito.Tools.Motion.CAMERA_POSITION.TRACE);
+                _cameraMover.SetTarget(Ixrito.Tools.Motion.CAMERA_POSITION.TRACE);
                 _cameraMover.GoToTarget();
             }
 

@@ -58,6 +58,11 @@ namespace Ixrito.Tools.Motion
             _newTarget = targetIndex;
         }
 
+        public void SetTarget( CAMERA_POSITION target )
+        {
+            SetTarget( (int)target );
+        }
+
         public void GoToTarget()
         {
             _go = true;
