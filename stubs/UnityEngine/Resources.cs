@@ -36,7 +36,11 @@ namespace UnityEngine
                 if( go != null && typeof( Component ).IsAssignableFrom( type ) )
                     return go.GetComponent( type );
                 if( obj is Texture2D tex && type == typeof( Sprite ) )
-                    return Sprite.Create( tex, new Rect( 0, 0, tex.width, tex.height ), new Vector2( 0.5f, 0.5f ) );
+                {
+                    if( !_loaded.TryGetValue( path + ":Sprite", out Object sprite ) )
+                        _loaded[path + ":Sprite"] = sprite = Sprite.Create( tex, new Rect( 0, 0, tex.width, tex.height ), new Vector2( 0.5f, 0.5f ) );
+                    return sprite;
+                }
             }
             return null;
         }
