@@ -10,7 +10,7 @@ using Touch = Ixrito.UI.Touch;
 
 namespace SkyWriterHost
 {
-    static class Build
+    public static class Build
     {
         static readonly List<GameObject> _roots = new List<GameObject>();
         static readonly Font _font = new Font { name = "Font", material = new Material( (Shader)null ) };

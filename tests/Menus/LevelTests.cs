@@ -3,6 +3,7 @@ using UnityEngine;
 using Xunit;
 using Ixrito.Persistence;
 using SkyWriter;
+using static SkyWriterHost.Build;
 using static Tests.Menus.MenuScene;
 
 namespace Tests.Menus
@@ -13,11 +14,11 @@ namespace Tests.Menus
         public void LevelSelectListsLevelsAndChoosesAnUnlockedOne()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             LevelManager levels = s.Levels;
-            Assert.Equal(5, levels.TotalLevels());
-            Assert.Equal(new[] { "T_001", "T_002", "T_003", "D0_001", "D0_002" }, new[] { 0, 1, 2, 3, 4 }.Select(levels.GetLevelID));
-            Assert.Equal("D0_001", levels.GetNextLevelID("T_003"));
+            Assert.Equal(8, levels.TotalLevels());
+            Assert.Equal(new[] { "T_001", "T_002", "T_003", "T_004", "T_005", "T_006", "D0_001", "D0_002" }, Enumerable.Range(0, 8).Select(levels.GetLevelID));
+            Assert.Equal("D0_001", levels.GetNextLevelID("T_006"));
             Assert.Equal("D0_002", levels.GetNextLevelID("D0_002"));
             Assert.True(levels.GetSettings("D0_002").Hard);
             Assert.Equal("T_002", levels.GetStoreItem("T_002").Lock.ID);
@@ -64,8 +65,8 @@ namespace Tests.Menus
             Assert.Equal((1, 1), (freeForm, back));
 
             // the bitmaps are packed once: a second manager keeps the same ones
-            LevelManager again = Add<LevelManager>("again");
-            Set(again, "_levelStore", Get(levels, "_levelStore"));
+            LevelManager again = Add<LevelManager>(Obj("again"), "_levelStore", Get(levels, "_levelStore"));
+            End();
             again.Go();
             Host.RunUntil(again.IsReady);
             Assert.Same(bitmap, LevelManager.GetBitmap("T_001"));

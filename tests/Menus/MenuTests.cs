@@ -6,6 +6,7 @@ using Ixrito.Core;
 using Ixrito.Language;
 using Ixrito.UI.Menu;
 using SkyWriter;
+using B = SkyWriterHost.Build;
 using static Tests.Menus.MenuScene;
 using Touch = Ixrito.UI.Touch;
 
@@ -17,7 +18,7 @@ namespace Tests.Menus
         public void MenuManagerTurnsButtonIdsIntoActionsAndShowsEveryMenu()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             var menus = new Dictionary<MenuManager.MENU, object>
             {
                 { MenuManager.MENU.BAR, s.Bar }, { MenuManager.MENU.START_MENU, s.Start },
@@ -55,6 +56,7 @@ namespace Tests.Menus
             bool sound = SoundManager.IsSoundOn;
             Host.Click(ButtonOf(s.Start, (int)BUTTONS.TOGGLE_SOUND));
             Host.Frame();
+            Host.Frame();
             Assert.Equal(!sound, SoundManager.IsSoundOn);
             object options = Get(s.Manager, "_optionsMenu");
             foreach (var b in new (object, BUTTONS)[] {
@@ -81,30 +83,23 @@ namespace Tests.Menus
         public void MenuPageSplitsButtonsIntoTitledPagesAndPagesThem()
         {
             Host.Reset();
-            Add<Texts>("texts");
-            MenuPage page = Add<MenuPage>("page");
-            page.LeftAnchor = Obj("left").transform;
-            page.LeftAnchor.position = new Vector3(-4.5f, 0, 0);
-            page.RightAnchor = Obj("right").transform;
-            page.RightAnchor.position = new Vector3(4.5f, 0, 0);
-            page.TopAnchor = Obj("top").transform;
-            page.BottomAnchor = Obj("bottom").transform;
-            page.BottomAnchor.position = new Vector3(0, -4, 0);
-            MultiLanguageText title = LangText("title", null);
+            B.Texts();
+            MenuPage page = B.Add<MenuPage>(B.Obj("page"), "LeftAnchor", B.Spot("left", null, -4.5f, 0), "RightAnchor", B.Spot("right", null, 4.5f, 0),
+                "TopAnchor", B.Spot("top", null, 0, 0), "BottomAnchor", B.Spot("bottom", null, 0, -4));
+            MultiLanguageText title = B.Label("title", null, Texts.TEXTS.NONE);
             TextMesh titleText = ((TextMesh[])Get(title, "_text"))[0];
-            Set(page, "_title", title);
+            B.Set(page, "_title", title);
             var buttons = new List<Touch>();
             for (int i = 0; i < 11; i++)
             {
-                buttons.Add(Button(i, null));
+                buttons.Add(B.Button("button", null, i));
                 if (i == 0 || i == 8)
                 {
-                    MenuPageItem separator = buttons[i].gameObject.AddComponent<MenuPageItem>();
-                    separator.Type = PAGE_ITEM.SEPERATOR;
-                    separator.Title = i == 0 ? Texts.TEXTS.EASY : Texts.TEXTS.HARD;
+                    B.Add<MenuPageItem>(buttons[i], "Type", PAGE_ITEM.SEPERATOR, "Title", i == 0 ? Texts.TEXTS.EASY : Texts.TEXTS.HARD);
                 }
             }
-            Touch next = Button(0, null, "next"), prev = Button(0, null, "prev");
+            Touch next = B.Button("next", null, 0), prev = B.Button("prev", null, 0);
+            B.End();
             var changes = new List<int>();
             page.OnPageChange += changes.Add;
             page.Setup(buttons.ToArray(), next, prev);
@@ -143,12 +138,13 @@ namespace Tests.Menus
         public void OptionsAndLanguageMenusDoTheirOwnButtons()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             bool sound = SoundManager.IsSoundOn;
             OptionsMenu options = (OptionsMenu)Get(s.Manager, "_optionsMenu");
             s.Manager.ShowMenu(MenuManager.MENU.OPTIONS_MENU, true);
             Host.Frame();
             Host.Click(ButtonOf(options, (int)BUTTONS.SOUND_TOGGLE));
+            Host.Frame();
             Host.Frame();
             Assert.Equal(!sound, SoundManager.IsSoundOn);
             TextMesh signIn = ((TextMesh[])Get(Get(options, "_gpgButtonText"), "_text"))[0];

@@ -19,7 +19,7 @@ namespace Tests.Menus
         public void HangarSelectsPlanesAndBuysALockedOneWithBlocks()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             Pedestal[] pedestals = (Pedestal[])Get(s.Carousel, "_pedestal");
             GameObject buy = Child(s.Hangar, "_buyButton");
             BuyButton price = (BuyButton)Get(s.Hangar, "_buyButtonPrice");
@@ -33,7 +33,7 @@ namespace Tests.Menus
             Host.Run(1f);
             Assert.Equal(120f, s.Carousel.Angle, 3);
             Assert.True(buy.activeSelf);
-            Assert.Equal("20", ((TextMesh)Get(price, "_priceText")).text);
+            Assert.Equal("150", ((TextMesh)Get(price, "_priceText")).text);
             Assert.Equal(2f / 3.1f * 0.7f, air.localScale.x, 4);
             Assert.Equal("Plane001", PersistentData.PlaneModel);
 
@@ -41,7 +41,7 @@ namespace Tests.Menus
             Host.Run(1f);
             Host.Click(ButtonOf(s.Hangar, 0));
             Host.Run(1f);
-            Assert.Equal("30", ((TextMesh)Get(price, "_priceText")).text);
+            Assert.Equal("300", ((TextMesh)Get(price, "_priceText")).text);
             SpriteRenderer priceBack = (SpriteRenderer)Get(price, "_background");
             Assert.Equal(price.NotEnoughColor, priceBack.color);
             Host.Click(buy);
@@ -50,7 +50,7 @@ namespace Tests.Menus
 
             int bought = 0;
             s.Manager.OnPlaneBought += () => bought++;
-            PersistenceManager<SyncData>.AddBlocks(5);
+            PersistenceManager<SyncData>.AddBlocks(275);
             Assert.Equal(price.EnoughColor, priceBack.color);
             Host.Click(buy);
             Host.Frame();
@@ -60,7 +60,7 @@ namespace Tests.Menus
             Assert.Equal("PaintJob003", PersistenceManager<SyncData>.Data.GetSkin("Plane003"));
             Assert.False(PersistenceManager<SyncData>.Data.Items.IsItemLocked("PaintJob003"));
             Plane plane = pedestals[2].GetComponentInChildren<Plane>();
-            Assert.Equal("paint003", Skin(((Renderer[])Get(plane, "_renderers"))[0]).name);
+            Assert.Equal("PaintJob003", Skin(((Renderer[])Get(plane, "_renderers"))[0]).name);
             Assert.Same(((GameObject)Get(plane, "_pilotAnchor")).transform, s.Characters.GetActivePilot().parent);
         }
 
@@ -68,7 +68,7 @@ namespace Tests.Menus
         public void CarouselFollowsADragAndSnapsToTheNearestPedestal()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             s.Manager.ShowMenu(MenuManager.MENU.SELECT_PLANE, true);
             Host.Run(0.5f);
             Host.SetMouse(new Vector3(Screen.width / 2f, Screen.height / 4f, 0), true);
@@ -86,7 +86,7 @@ namespace Tests.Menus
         public void CharacterShopTriesOnBuysAndPutsSavedOutfitsBack()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             int back = 0;
             s.Manager.OnBack += () => back++;
             Pilot pilot = s.Characters.GetActivePilot().GetComponent<Pilot>();
@@ -94,36 +94,37 @@ namespace Tests.Menus
             GameObject buy = Child(s.Characters, "_buyButton");
             s.Manager.ShowMenu(MenuManager.MENU.CHARACTER_MENU, true);
             Host.Frame();
-            Assert.True(ButtonOf(s.Characters, 1).activeSelf);
-            Assert.False(ButtonOf(s.Characters, 2).activeSelf);
-            Assert.Equal("outfit001", Skin(look).name);
+            Assert.True(ButtonOf(s.Characters, 2).activeSelf);
+            Assert.False(ButtonOf(s.Characters, 1).activeSelf);
+            Assert.Equal("Outfit001", Skin(look).name);
 
-            Host.Click(ButtonOf(s.Characters, 1));
+            Host.Click(ButtonOf(s.Characters, 2));
             Host.Frame();
-            Assert.Equal("outfit002", Skin(look).name);
+            Assert.Equal("Outfit003", Skin(look).name);
             Assert.True(buy.activeSelf);
             Host.Click(Child(s.Characters, "_backButton"));
             Host.Frame();
             Assert.Equal(1, back);
-            Assert.Equal("outfit001", Skin(look).name);
+            Assert.Equal("Outfit001", Skin(look).name);
             Assert.Equal("Pilot001", PersistentData.SelectedPilot);
 
-            Host.Click(ButtonOf(s.Characters, 1));
+            PersistenceManager<SyncData>.AddBlocks(25);
+            Host.Click(ButtonOf(s.Characters, 2));
             Host.Frame();
             Host.Click(buy);
             Host.Frame();
             Host.Frame();
-            Assert.Equal(5, Blocks);
+            Assert.Equal(0, Blocks);
             Assert.False(buy.activeSelf);
-            Assert.Equal("Outfit002", PersistenceManager<SyncData>.Data.GetOutfit("Pilot001"));
-            Assert.Equal("outfit002", Skin(look).name);
+            Assert.Equal("Outfit003", PersistenceManager<SyncData>.Data.GetOutfit("Pilot001"));
+            Assert.Equal("Outfit003", Skin(look).name);
         }
 
         [Fact]
         public void PaintShopPreviewsBuysAndSavesSkinsOfTheSelectedPlane()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             Renderer look = ((Renderer[])Get(((Pedestal[])Get(s.Carousel, "_pedestal"))[0].GetComponentInChildren<Plane>(), "_renderers"))[0];
             Transform door = ((Transform[])Get(Get(s.Door, "Left"), "_doors"))[0];
             GameObject buy = Child(s.Paint, "_buyButton");
@@ -135,16 +136,17 @@ namespace Tests.Menus
             Host.Click(ButtonOf(s.Paint, 2));
             Host.Frame();
             Host.Frame();
-            Assert.Equal("paint003", Skin(look).name);
+            Assert.Equal("PaintJob003", Skin(look).name);
             Assert.True(buy.activeSelf);
             Assert.Equal("PaintJob001", PersistenceManager<SyncData>.Data.GetSkin("Plane001"));
 
+            PersistenceManager<SyncData>.AddBlocks(15);
             Host.Click(ButtonOf(s.Paint, 1));
             Host.Frame();
             Host.Frame();
             Host.Click(buy);
             Host.Frame();
-            Assert.Equal(5, Blocks);
+            Assert.Equal(0, Blocks);
             Assert.False(buy.activeSelf);
             Assert.Equal("PaintJob002", PersistenceManager<SyncData>.Data.GetSkin("Plane001"));
 
@@ -155,14 +157,14 @@ namespace Tests.Menus
             s.Manager.ShowMenu(MenuManager.MENU.PAINTJOB_MENU, false);
             Host.Run(1f);
             Assert.Equal(0f, door.localPosition.z);
-            Assert.Equal("paint001", Skin(look).name);
+            Assert.Equal("PaintJob001", Skin(look).name);
         }
 
         [Fact]
         public void TrailShopPreviewsBuysAndSelectsTrails()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             TrailMenu trails = (TrailMenu)Get(s.Manager, "_trailSelectUI");
             int bought = 0, chosen = 0, back = 0;
             trails.OnBought += () => bought++;
@@ -178,9 +180,10 @@ namespace Tests.Menus
             Assert.Equal(Color.red, preview.Col);
             Assert.True(buy.activeSelf);
             Assert.Equal("Smoke001", PersistentData.Trail);
+            PersistenceManager<SyncData>.AddBlocks(25);
             Host.Click(buy);
             Host.Frame();
-            Assert.Equal((1, 5, "Smoke002"), (bought, Blocks, PersistentData.Trail));
+            Assert.Equal((1, 0, "Smoke002"), (bought, Blocks, PersistentData.Trail));
 
             Host.Click(ButtonOf(trails, 0));
             Host.Frame();
@@ -194,7 +197,7 @@ namespace Tests.Menus
         public void FreeFormMenuPreviewsBuysAndSelectsBackgrounds()
         {
             Host.Reset();
-            MenuScene s = Build();
+            MenuScene s = Load();
             int changed = -1, selected = 0;
             s.Manager.OnBackgroundChanged += id => changed = id;
             s.Manager.OnSelectBackground += () => selected++;
@@ -210,13 +213,14 @@ namespace Tests.Menus
             Host.Click(ButtonOf(s.FreeForm, 1));
             Assert.Equal(1, changed);
             s.Manager.SetSelectedBackground(1);
-            Assert.Equal("preview002", preview.sprite.name);
+            Assert.Equal("background_02", preview.sprite.name);
             Assert.True(buy.activeSelf);
             Assert.Equal("BCK_001", LocalData.SelectedBackground);
 
+            PersistenceManager<SyncData>.AddBlocks(5);
             s.Manager.BuyBackground(1);
             Host.Frame();
-            Assert.Equal((5, "BCK_002"), (Blocks, LocalData.SelectedBackground));
+            Assert.Equal((0, "BCK_002"), (Blocks, LocalData.SelectedBackground));
             Assert.False(buy.activeSelf);
             Assert.False(Child(locked, "_currencySymbol").activeSelf);
 
