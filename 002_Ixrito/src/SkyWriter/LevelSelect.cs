@@ -102,7 +102,7 @@ namespace SkyWriter
 				}
 				_page.ShowPageContainingItem(_levelManager.GetLevelButtonID(LocalData.SelectedLevel));
 				_backButton.gameObject.SetActive(_showBackButton);
-				_freeFormButton.gameObject.SetActive(_tutorial == null || _tutorial.IsCompleted() || _tutorial.Step >= FREE_FORM_STEP);
+				_freeFormButton.gameObject.SetActive(_tutorial == null || _tutorial.Step >= FREE_FORM_STEP);
 			}
 		}
 
