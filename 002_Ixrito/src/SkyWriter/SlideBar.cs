@@ -16,7 +16,7 @@ namespace SkyWriter
 		}
 
 		[SerializeField] Vector3 _openOffset = new Vector3(0f, -2f, 0f);
-		public float Speed = 10f;
+		[SerializeField] float _speed = 10f;
 
 		STATE _state;
 		Vector3 _closedPos;
@@ -75,7 +75,7 @@ namespace SkyWriter
 
 		bool Slide(Vector3 target)
 		{
-			transform.localPosition = Vector3.MoveTowards(transform.localPosition, target, Speed * Time.deltaTime);
+			transform.localPosition = Vector3.MoveTowards(transform.localPosition, target, _speed * Time.deltaTime);
 			return transform.localPosition == target;
 		}
 	}
