@@ -1,11 +1,11 @@
 using System.Collections.Generic;
 using System.IO;
-using System.Reflection;
 using Ixrito;
 using Ixrito.GPG;
 using Ixrito.Language;
 using Ixrito.Persistence;
 using UnityEngine;
+using Object = UnityEngine.Object;
 using Xunit;
 
 namespace Tests.Services
@@ -14,40 +14,21 @@ namespace Tests.Services
 	{
 		List<string> _log = new List<string> ();
 		bool _menuLoaded;
-		SplashManager _splash;
 		Ixrito.UI.Touch _login;
 		Ixrito.UI.Touch _skip;
 		TextMesh _loadingText;
 
-		static void Set (object target, string field, object value)
-		{
-			target.GetType ().GetField (field, BindingFlags.Instance | BindingFlags.NonPublic).SetValue (target, value);
-		}
-
-		// The splash scene: the manager with its sync and score reporter, the buttons and the loading text.
+		// The host program's splash scene, its menu scene only noted.
 		void StartSplash ()
 		{
 			Host.Log = _log.Add;
-			Host.RegisterScene ("main_menu", () => _menuLoaded = true);
-			new GameObject ("Texts").AddComponent<Texts> ();
-			GameObject go = new GameObject ("Splash");
-			_splash = go.AddComponent<SplashManager> ();
-			Set (_splash, "_sync", go.AddComponent<GPGSyncData> ());
-			Set (_splash, "_syncScore", go.AddComponent<GPGScoreReporter> ());
-			_login = new GameObject ("Login").AddComponent<Ixrito.UI.Touch> ();
-			_skip = new GameObject ("Skip").AddComponent<Ixrito.UI.Touch> ();
-			_login.gameObject.SetActive (false);
-			_skip.gameObject.SetActive (false);
-			Set (_splash, "_loginButton", _login);
-			Set (_splash, "_skipButton", _skip);
-			_loadingText = new GameObject ("Loading").AddComponent<TextMesh> ();
-			_loadingText.font = new Font ();
-			_loadingText.gameObject.AddComponent<MeshRenderer> ();
-			MultiLanguageText text = _loadingText.gameObject.AddComponent<MultiLanguageText> ();
-			Set (text, "_text", new[] { _loadingText });
-			Set (_splash, "_loadingText", text);
-			Host.Frame ();
-			_splash.Go ();
+			SkyWriterHost.Scenes.Register ();
+			Host.RegisterScene (SkyWriterHost.Scenes.MENU, () => _menuLoaded = true);
+			SkyWriterHost.Scenes.Start ();
+			SplashManager splash = Object.FindObjectsOfType<SplashManager> ()[0];
+			_login = (Ixrito.UI.Touch)Tests.Menus.MenuScene.Get (splash, "_loginButton");
+			_skip = (Ixrito.UI.Touch)Tests.Menus.MenuScene.Get (splash, "_skipButton");
+			_loadingText = ((TextMesh[])Tests.Menus.MenuScene.Get (Tests.Menus.MenuScene.Get (splash, "_loadingText"), "_text"))[0];
 		}
 
 		[Fact]
