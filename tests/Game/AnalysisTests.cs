@@ -1,5 +1,6 @@
 using Ixrito.Graphics.TileEngine;
 using SkyWriter;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -13,12 +14,9 @@ namespace Tests.Game
             Host.Reset();
             Material black = new Material( (Shader)null ), white = new Material( (Shader)null ), point = new Material( (Shader)null );
             DebugCube cube = new GameObject( "cube" ).AddComponent<DebugCube>();
-            Wiring.Set( cube, "_renderer", cube.gameObject.AddComponent<MeshRenderer>() );
-            Wiring.Set( cube, "_black", black );
-            Wiring.Set( cube, "_white", white );
-            Wiring.Set( cube, "_point", point );
+            Build.Set( cube, "_renderer", cube.gameObject.AddComponent<MeshRenderer>(), "_black", black, "_white", white, "_point", point );
             DebugGrid grid = new GameObject( "grid" ).AddComponent<DebugGrid>();
-            Wiring.Set( grid, "_debugCubePrefab", cube );
+            Build.Set( grid, "_debugCubePrefab", cube );
 
             grid.SetLevel( new[] { 0, 1, 2, 3, 0, 1 }, 3, 2, 2f, new Vector3( 10, 0, 0 ) );
             Host.Frame();
@@ -33,10 +31,7 @@ namespace Tests.Game
 
             AnalyzeQuad quad = new GameObject( "quad" ).AddComponent<AnalyzeQuad>();
             MeshRenderer look = quad.gameObject.AddComponent<MeshRenderer>();
-            Wiring.Set( quad, "_renderer", look );
-            Wiring.Set( quad, "_neutral", white );
-            Wiring.Set( quad, "_wrong", black );
-            Wiring.Set( quad, "_right", point );
+            Build.Set( quad, "_renderer", look, "_neutral", white, "_wrong", black, "_right", point );
             quad.SetPos( new Vector3( 1, 2, 0 ), AnalyzeQuad.MODE.RIGHT );
             Assert.Same( point, look.sharedMaterial );
             Assert.Equal( new Vector3( 1, 2, 0 ), quad.transform.position );
@@ -53,9 +48,7 @@ namespace Tests.Game
             SmokeLevel level = new GameObject( "level" ).AddComponent<SmokeLevel>();
             TileRenderer tiles = new GameObject( "grid" ).AddComponent<TileRenderer>();
             AnalyzeAccuracy analyze = new GameObject( "analyze" ).AddComponent<AnalyzeAccuracy>();
-            Wiring.Set( analyze, "_gridPos", tiles.transform );
-            Wiring.Set( analyze, "_smokeLevel", level );
-            Wiring.Set( analyze, "_renderer", tiles );
+            Build.Set( analyze, "_gridPos", tiles.transform, "_smokeLevel", level, "_renderer", tiles );
             int steps = 0;
             analyze.OnStep += () => ++steps;
             analyze.Go();

@@ -3,6 +3,7 @@ using Ixrito.Core;
 using Ixrito.Graphics.SpriteAnimation;
 using Ixrito.Persistence;
 using SkyWriter;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +17,7 @@ namespace Tests.Game
             Host.Reset();
             AudioClip[] clips = Enumerable.Range( 0, 5 ).Select( i => AudioClip.Create( "clip" + i, 44100, 1, 44100, false ) ).ToArray();
             SoundManager sounds = new GameObject( "sounds" ).AddComponent<SoundManager>();
-            Wiring.Set( sounds, "_clips", clips );
+            Build.Set( sounds, "_clips", clips );
 
             Balloon balloon = new GameObject( "balloon" ).AddComponent<Balloon>();
             balloon.gameObject.layer = 20;
@@ -24,9 +25,8 @@ namespace Tests.Game
             SimpleAnimation pop = balloon.gameObject.AddComponent<SimpleAnimation>();
             SpriteRenderer sprite = balloon.gameObject.AddComponent<SpriteRenderer>();
             Sprite[] frames = Enumerable.Range( 0, 3 ).Select( i => Sprite.Create( new Texture2D( 2, 2 ), new Rect( 0, 0, 2, 2 ), Vector2.zero ) ).ToArray();
-            Wiring.Set( pop, "_renderer", sprite );
-            Wiring.Set( pop, "_frames", frames );
-            Wiring.Set( balloon, "_animation", pop );
+            Build.Set( pop, "_renderer", sprite, "_frames", frames );
+            Build.Set( balloon, "_animation", pop );
             Player player = new PlayerTests().Player();
             player.gameObject.AddComponent<BoxCollider>();
             player.transform.position = new Vector3( -3, 0, 0 );

@@ -1,3 +1,4 @@
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -12,9 +13,7 @@ namespace Tests.Game
 			CharacterAnimator animator = Wiring.Make<CharacterAnimator>("pilot");
 			Transform head = Wiring.Make<Transform>("head", animator.transform);
 			Transform left = Wiring.Make<Transform>("leftShoulder", animator.transform);
-			Wiring.Set(animator, "_head", head);
-			Wiring.Set(animator, "_leftShoulder", left);
-			Wiring.Set(animator, "_rightShoulder", Wiring.Make<Transform>("rightShoulder", animator.transform));
+			Build.Set(animator, "_head", head, "_leftShoulder", left, "_rightShoulder", Wiring.Make<Transform>("rightShoulder", animator.transform));
 
 			Host.Run(1f);
 			Assert.True(head.localRotation == Quaternion.Euler(-50, -11.601f, 13.957f));

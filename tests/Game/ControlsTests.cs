@@ -1,5 +1,6 @@
 using Ixrito.Persistence;
 using SkyWriter.Controls;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -23,7 +24,7 @@ namespace Tests.Game
 		RudderInput Input(RudderInput.MODE mode, PlaneControl control)
 		{
 			Rudder rudder = Wiring.Make<Rudder>("rudder");
-			Wiring.Set(rudder, "_control", control);
+			Build.Set(rudder, "_control", control);
 			RudderInput input = Wiring.Make<RudderInput>("rudderInput");
 			_stick = new GameObject("stick").transform;
 			_stick.position = new Vector3(-6, -3, 0);
@@ -33,13 +34,8 @@ namespace Tests.Game
 			_cam = Wiring.Make<Camera>("cam");
 			_cam.orthographic = true;
 			_cam.transform.position = new Vector3(0, 0, -10);
-			Wiring.Set(input, "_rudder", rudder);
-			Wiring.Set(input, "_uiCamera", _cam);
-			Wiring.Set(input, "_worldCamera", _cam);
-			Wiring.Set(input, "_plane", _plane.gameObject);
-			Wiring.Set(input, "_targetPos", new GameObject("target"));
-			Wiring.Set(input, "_stickPos", _stick.gameObject);
-			Wiring.Set(input, "_hatPos", _hat.gameObject);
+			Build.Set(input, "_rudder", rudder, "_uiCamera", _cam, "_worldCamera", _cam, "_plane", _plane.gameObject, "_targetPos", new GameObject("target"),
+				"_stickPos", _stick.gameObject, "_hatPos", _hat.gameObject);
 			input.Mode = mode;
 			input.On();
 			return input;
@@ -59,16 +55,11 @@ namespace Tests.Game
 			PlaneControl control = Control();
 			DirectControls direct = Wiring.Make<DirectControls>("direct");
 			Ixrito.UI.Touch left = Wiring.Make<Ixrito.UI.Touch>("left");
-			Wiring.Set(direct, "_control", control);
-			Wiring.Set(direct, "_leftButton", left);
-			Wiring.Set(direct, "_rightButton", Wiring.Make<Ixrito.UI.Touch>("right"));
+			Build.Set(direct, "_control", control, "_leftButton", left, "_rightButton", Wiring.Make<Ixrito.UI.Touch>("right"));
 			ControlSwitcher switcher = Wiring.Make<ControlSwitcher>("switcher");
 			RudderInput rudder = Input(RudderInput.MODE.FOLLOW_TOUCH, control);
 			GameObject directUI = new GameObject("directUI"), stickUI = new GameObject("stickUI");
-			Wiring.Set(switcher, "_direct", direct);
-			Wiring.Set(switcher, "_rudder", rudder);
-			Wiring.Set(switcher, "_directUI", directUI);
-			Wiring.Set(switcher, "_stickUI", stickUI);
+			Build.Set(switcher, "_direct", direct, "_rudder", rudder, "_directUI", directUI, "_stickUI", stickUI);
 			switcher.Go();
 			Host.Run(0.1f);
 			Assert.True(directUI.activeSelf);

@@ -1,3 +1,4 @@
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +13,7 @@ namespace Tests.Game
             CurveLine curve = new GameObject( "curve" ).AddComponent<CurveLine>();
             LineRenderer line = curve.gameObject.AddComponent<LineRenderer>();
             line.positionCount = 10;
-            Wiring.Set( curve, "_line", line );
+            Build.Set( curve, "_line", line );
             curve.StartPos = new GameObject( "start" ).transform;
             curve.EndPos = new GameObject( "end" ).transform;
             curve.EndPos.position = new Vector3( 9, 3, 0 );

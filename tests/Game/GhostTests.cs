@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -16,14 +17,14 @@ namespace Tests.Game
         {
             Host.Reset();
             Plane plane = Wiring.Make<Plane>( "Plane002" );
-            Wiring.Set( plane, "_renderers", new Renderer[] { plane.gameObject.AddComponent<MeshRenderer>() } );
+            Build.Set( plane, "_renderers", new Renderer[] { plane.gameObject.AddComponent<MeshRenderer>() } );
             Host.RegisterResource( "Planes/Plane002", plane.gameObject );
             Ghost.Save( new List<GhostPoint> { Point( 0, 0, 0 ), Point( 0, 2, 0 ), Point( 0, 4, 90 ), Point( -2, 4, 90 ) } );
             Material look = new Material( (Shader)null );
             Ghost ghost = Wiring.Make<Ghost>( "ghost" );
             ghost.transform.position = new Vector3( 5, 5, 0 );
             ghost.PlaneModel = 2;
-            Wiring.Set( ghost, "_material", look );
+            Build.Set( ghost, "_material", look );
             Host.Run( 0.1f );
 
             Assert.Equal( Vector3.zero, ghost.transform.position );

@@ -1,6 +1,7 @@
 using System.Linq;
 using Ixrito.Graphics;
 using Ixrito.Graphics.TileEngine;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -16,8 +17,7 @@ namespace Tests.Game
             new GameObject( "other cam" ).AddComponent<Camera>();
             TileRenderer grid = new GameObject( "grid" ).AddComponent<TileRenderer>();
             grid.transform.position = new Vector3( 1, 2, 0 );
-            Wiring.Set( grid, "_camera", cam );
-            Wiring.Set( grid, "_material", new Material( (Shader)null ) );
+            Build.Set( grid, "_camera", cam, "_material", new Material( (Shader)null ) );
             grid.TilesPerLine = 4;
             grid.Lines = 2;
             Assert.True( Host.RunUntil( grid.IsReady, 1f ) );
@@ -52,8 +52,7 @@ namespace Tests.Game
             Marker marker = new GameObject( "marker" ).AddComponent<Marker>();
             TextMesh text = new GameObject( "text" ).AddComponent<TextMesh>();
             Transform sphere = new GameObject( "sphere" ).transform;
-            Wiring.Set( marker, "_text", text );
-            Wiring.Set( marker, "_sphere", sphere );
+            Build.Set( marker, "_text", text, "_sphere", sphere );
 
             marker.SetNumber( 3 );
             Assert.Equal( "3", text.text );
@@ -73,8 +72,7 @@ namespace Tests.Game
             SpriteRenderer flag = finish.gameObject.AddComponent<SpriteRenderer>();
             ParticleSystem confetti = new GameObject( "confetti" ).AddComponent<ParticleSystem>();
             confetti.gameObject.SetActive( false );
-            Wiring.Set( finish, "_sprite", flag );
-            Wiring.Set( finish, "_particles", confetti );
+            Build.Set( finish, "_sprite", flag, "_particles", confetti );
             finish.Animate();
             Assert.False( flag.enabled );
             Assert.True( confetti.gameObject.activeSelf );

@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.Reflection;
 using Ixrito.Core;
 using Ixrito.UI.Menu;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 using Touch = Ixrito.UI.Touch;
@@ -23,8 +24,7 @@ namespace Tests.Game
 				buttons[i] = Wiring.Make<Touch>(ids[i].ToString(), ui.transform);
 				buttons[i].ID = (int)ids[i];
 			}
-			Wiring.Set(menu, "_ui", ui);
-			Wiring.Set(menu, "_buttons", buttons);
+			Build.Set(menu, "_ui", ui, "_buttons", buttons);
 			menu.OnMenuButtonUp += _pressed.Add;
 			return menu;
 		}
@@ -43,9 +43,8 @@ namespace Tests.Game
 			Host.Reset();
 			PauseMenu menu = Menu<PauseMenu>(BUTTONS.RESUME, BUTTONS.SOUND_TOGGLE);
 			SoundToggle toggle = Wiring.Make<SoundToggle>("soundToggle");
-			Wiring.Set(toggle, "_on", new Renderer[0]);
-			Wiring.Set(toggle, "_off", new Renderer[0]);
-			Wiring.Set(menu, "_soundToggle", toggle);
+			Build.Set(toggle, "_on", new Renderer[0], "_off", new Renderer[0]);
+			Build.Set(menu, "_soundToggle", toggle);
 			Start(menu);
 
 			Host.SetKey(KeyCode.Escape, true);

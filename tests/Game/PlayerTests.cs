@@ -3,6 +3,7 @@ using Ixrito.Graphics;
 using Ixrito.Persistence;
 using Ixrito.ResourceManagement;
 using SkyWriter.Controls;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -18,7 +19,7 @@ namespace Tests.Game
 			GameObject go = new GameObject(id);
 			ItemLock itemLock = go.AddComponent<ItemLock>();
 			itemLock.ID = id;
-			Wiring.Set(go.AddComponent<T>(), "Lock", itemLock);
+			Build.Set(go.AddComponent<T>(), "Lock", itemLock);
 			Host.RegisterResource(path, go);
 			return go.GetComponent<T>();
 		}
@@ -36,39 +37,34 @@ namespace Tests.Game
 			Item<PaintJob>("PaintJobs/PlanePaint001", "PaintJob001").Skin = _paint;
 			Item<Outfit>("PilotOutfits/Outfit001", "Outfit001").Skin = _outfit;
 			Pilot pilot = Item<Pilot>("Pilots/Pilot001", "Pilot001");
-			Wiring.Set(pilot, "_renderer", pilot.gameObject.AddComponent<MeshRenderer>());
+			Build.Set(pilot, "_renderer", pilot.gameObject.AddComponent<MeshRenderer>());
 			CharacterAnimator animator = pilot.gameObject.AddComponent<CharacterAnimator>();
 			animator.enabled = false;
-			Wiring.Set(animator, "_head", pilot.transform);
-			Wiring.Set(animator, "_leftShoulder", pilot.transform);
-			Wiring.Set(pilot, "_animator", animator);
+			Build.Set(animator, "_head", pilot.transform, "_leftShoulder", pilot.transform);
+			Build.Set(pilot, "_animator", animator);
 
 			Plane plane = Wiring.Make<Plane>("Plane001");
-			Wiring.Set(plane, "_trailAnchor", Wiring.Make<Transform>("trailAnchor", plane.transform).gameObject);
-			Wiring.Set(plane, "_pilotAnchor", Wiring.Make<Transform>("pilotAnchor", plane.transform).gameObject);
-			Wiring.Set(plane, "_renderers", new Renderer[] { plane.gameObject.AddComponent<MeshRenderer>() });
-			Wiring.Set(plane, "_engineSound", plane.gameObject.AddComponent<AudioSource>());
+			Build.Set(plane, "_trailAnchor", Wiring.Make<Transform>("trailAnchor", plane.transform).gameObject,
+				"_pilotAnchor", Wiring.Make<Transform>("pilotAnchor", plane.transform).gameObject,
+				"_renderers", new Renderer[] { plane.gameObject.AddComponent<MeshRenderer>() }, "_engineSound", plane.gameObject.AddComponent<AudioSource>());
 			PlaneSettings settings = plane.gameObject.AddComponent<PlaneSettings>();
 			settings.PlaneID = 1;
 			settings.Speed = 0;
 			Host.RegisterResource("Planes/Plane001", plane.gameObject);
 
 			MegaTrailRenderer smoke = Wiring.Make<MegaTrailRenderer>("Smoke000");
-			Wiring.Set(smoke, "_material", new Material((Shader)null));
+			Build.Set(smoke, "_material", new Material((Shader)null));
 			Host.RegisterResource("Smokes/Smoke000", smoke.gameObject);
 
 			StoreManager stores = Wiring.Make<StoreManager>("stores");
 			Player player = Wiring.Make<Player>("player");
 			_control = player.gameObject.AddComponent<PlaneControl>();
-			Wiring.Set(player, "_teleportCamera", cam);
-			Wiring.Set(player, "_control", _control);
-			Wiring.Set(player, "_storeManager", stores);
-			Wiring.Set(player, "_paintStore", Wiring.Make<PaintStore>("paint", stores.transform));
-			Wiring.Set(player, "_pilotStore", Wiring.Make<CharacterStore>("pilots", stores.transform));
-			Wiring.Set(player, "_outfitStore", Wiring.Make<OutfitStore>("outfits", stores.transform));
+			Build.Set(player, "_teleportCamera", cam, "_control", _control, "_storeManager", stores,
+				"_paintStore", Wiring.Make<PaintStore>("paint", stores.transform), "_pilotStore", Wiring.Make<CharacterStore>("pilots", stores.transform),
+				"_outfitStore", Wiring.Make<OutfitStore>("outfits", stores.transform));
 			AudioSource smokeSound = player.gameObject.AddComponent<AudioSource>();
 			smokeSound.enabled = false;
-			Wiring.Set(player, "_smokeSound", smokeSound);
+			Build.Set(player, "_smokeSound", smokeSound);
 			stores.Go();
 			return player;
 		}

@@ -1,5 +1,6 @@
 using System.Linq;
 using Ixrito.Core;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -15,7 +16,7 @@ namespace Tests.Game
 		{
 			_clips = Enumerable.Range(0, 11).Select(i => AudioClip.Create("clip" + i, 44100 * 5, 1, 44100, false)).ToArray();
 			_sounds = Wiring.Make<SoundManager>("sounds");
-			Wiring.Set(_sounds, "_clips", _clips);
+			Build.Set(_sounds, "_clips", _clips);
 			AccuracyProgressUI ui = Wiring.Make<AccuracyProgressUI>("accuracy");
 			_flag = Wiring.Make<Animation>("flag", ui.transform);
 			_flag.clip = new AnimationClip { name = "wave", length = 10 };
@@ -24,14 +25,9 @@ namespace Tests.Game
 			AudioSource progressSound = Wiring.Make<AudioSource>("progressSound", ui.transform);
 			progressSound.clip = _clips[0];
 			progressSound.loop = true;
-			Wiring.Set(ui, "_ui", new GameObject("ui"));
-			Wiring.Set(ui, "_textBox", Wiring.Make<TextMesh>("text", ui.transform));
-			Wiring.Set(ui, "_textShadow", Wiring.Make<TextMesh>("shadow", ui.transform));
-			Wiring.Set(ui, "_progressBar", Wiring.Make<Transform>("bar", ui.transform));
-			Wiring.Set(ui, "_accuracyContainer", new GameObject("container"));
-			Wiring.Set(ui, "_flag", _flag);
-			Wiring.Set(ui, "_starFlag", _starFlag);
-			Wiring.Set(ui, "_progressSound", progressSound);
+			Build.Set(ui, "_ui", new GameObject("ui"), "_textBox", Wiring.Make<TextMesh>("text", ui.transform),
+				"_textShadow", Wiring.Make<TextMesh>("shadow", ui.transform), "_progressBar", Wiring.Make<Transform>("bar", ui.transform),
+				"_accuracyContainer", new GameObject("container"), "_flag", _flag, "_starFlag", _starFlag, "_progressSound", progressSound);
 			ui.TargetAccuracy = accuracy;
 			Host.Frame();
 			ui.Go();

@@ -1,3 +1,4 @@
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -12,7 +13,7 @@ namespace Tests.Game
 			Host.SetScreen(1080, 1920);
 			Material mat = new Material((Shader)null);
 			ScreenShot shot = Wiring.Make<ScreenShot>("screenShot");
-			Wiring.Set(shot, "_mat", mat);
+			Build.Set(shot, "_mat", mat);
 			int taken = 0;
 			shot.OnScreenShotTaken += () => taken++;
 			Host.Frame();
@@ -32,8 +33,7 @@ namespace Tests.Game
 			ShareMenu menu = Wiring.Make<ShareMenu>("shareMenu");
 			GameObject ui = new GameObject("ui");
 			ui.SetActive(false);
-			Wiring.Set(menu, "_ui", ui);
-			Wiring.Set(menu, "_nativeShare", Wiring.Make<NativeShare>("nativeShare"));
+			Build.Set(menu, "_ui", ui, "_nativeShare", Wiring.Make<NativeShare>("nativeShare"));
 			bool complete = false;
 			menu.OnShareComplete += () => complete = true;
 			Host.Frame();

@@ -6,6 +6,7 @@ using Ixrito.ResourceManagement;
 using SkyWriter;
 using Ixrito.Tools.Motion;
 using Ixrito.Tools.Phaser;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -16,7 +17,7 @@ namespace Tests.Game
         static MegaTrailRenderer Trail( string name )
         {
             MegaTrailRenderer trail = new GameObject( name ).AddComponent<MegaTrailRenderer>();
-            Wiring.Set( trail, "_material", new Material( (Shader)null ) );
+            Build.Set( trail, "_material", new Material( (Shader)null ) );
             return trail;
         }
 
@@ -78,18 +79,17 @@ namespace Tests.Game
             new GameObject( "other cam" ).AddComponent<Camera>();
             MegaTrailRenderer trail = Trail( "pen" );
             trail.transform.position = new Vector3( 0, 2, 0 );
-            Wiring.Set( trail, "_goOnStart", true );
+            Build.Set( trail, "_goOnStart", true );
             Phaser phaser = trail.gameObject.AddComponent<Phaser>();
-            Wiring.Set( phaser, "_channels", new[] {
+            Build.Set( phaser, "_channels", new[] {
                 new Channel { Amplitude = 2, Frequency = Mathf.PI },
                 new Channel { Amplitude = 2, Frequency = Mathf.PI, Shift = 90 },
                 new Channel() } );
             TransformPhaser mover = trail.gameObject.AddComponent<TransformPhaser>();
-            Wiring.Set( mover, "_phaser", phaser );
-            Wiring.Set( mover, "_mode", System.Enum.ToObject( typeof( TransformPhaser ).GetNestedType( "MODE", BindingFlags.NonPublic ), 1 ) );
+            Build.Set( mover, "_phaser", phaser,
+                "_mode", System.Enum.ToObject( typeof( TransformPhaser ).GetNestedType( "MODE", BindingFlags.NonPublic ), 1 ) );
             TrailPreview preview = new GameObject( "preview" ).AddComponent<TrailPreview>();
-            Wiring.Set( preview, "_trailRenderer", trail );
-            Wiring.Set( preview, "_phaser", mover );
+            Build.Set( preview, "_trailRenderer", trail, "_phaser", mover );
             Smoke smoke = new GameObject( "smoke" ).AddComponent<Smoke>();
             smoke.Col = Color.green;
             smoke.MinVertexDistance = 0.25f;
@@ -130,8 +130,7 @@ namespace Tests.Game
                 Host.RegisterResource( "SmokeSettings/" + id, item.gameObject );
             }
             SmokeSwitcher switcher = Wiring.Make<SmokeSwitcher>( "switcher" );
-            Wiring.Set( switcher, "_smokeStore", store );
-            Wiring.Set( switcher, "_player", player );
+            Build.Set( switcher, "_smokeStore", store, "_player", player );
             Assert.True( Host.RunUntil( player.IsReady, 2 ) );
             player.Go();
             Host.Frame();

@@ -2,6 +2,7 @@ using Ixrito.Graphics.SpriteAnimation;
 using Ixrito.Graphics.TileEngine;
 using Ixrito.Persistence;
 using SkyWriter;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -57,8 +58,7 @@ namespace Tests.Game
             marker.transform.localPosition = new Vector3( x, -0.0875f, 0 );
             marker.gameObject.AddComponent<SphereCollider>().radius = 0.05f;
             marker.GetComponent<SphereCollider>().isTrigger = true;
-            Wiring.Set( marker, "_text", marker.gameObject.AddComponent<TextMesh>() );
-            Wiring.Set( marker, "_sphere", Wiring.Make<Transform>( "sphere", marker.transform ) );
+            Build.Set( marker, "_text", marker.gameObject.AddComponent<TextMesh>(), "_sphere", Wiring.Make<Transform>( "sphere", marker.transform ) );
             return marker;
         }
 
@@ -83,22 +83,17 @@ namespace Tests.Game
             balloon.gameObject.AddComponent<SphereCollider>().radius = 0.05f;
             balloon.GetComponent<SphereCollider>().isTrigger = true;
             SimpleAnimation pop = balloon.gameObject.AddComponent<SimpleAnimation>();
-            Wiring.Set( pop, "_frames", new Sprite[0] );
-            Wiring.Set( balloon, "_animation", pop );
+            Build.Set( pop, "_frames", new Sprite[0] );
+            Build.Set( balloon, "_animation", pop );
             Host.RegisterResource( "Balloon", balloon.gameObject );
             FinishMarker finish = Wiring.Make<FinishMarker>( "finish" );
             finish.gameObject.AddComponent<BoxCollider>().isTrigger = true;
 
             TileRenderer tiles = Wiring.Make<TileRenderer>( "tiles" );
-            Wiring.Set( tiles, "_camera", Camera.main );
-            Wiring.Set( tiles, "_material", new Material( (Shader)null ) );
+            Build.Set( tiles, "_camera", Camera.main, "_material", new Material( (Shader)null ) );
             SmokeLevel level = Wiring.Make<SmokeLevel>( "level" );
             SmokeGrid game = Wiring.Make<SmokeGrid>( "game" );
-            Wiring.Set( game, "_level", level );
-            Wiring.Set( game, "_renderer", tiles );
-            Wiring.Set( game, "_player", player );
-            Wiring.Set( game, "_balloonPrefab", balloon );
-            Wiring.Set( game, "_finish", finish );
+            Build.Set( game, "_level", level, "_renderer", tiles, "_player", player, "_balloonPrefab", balloon, "_finish", finish );
             bool complete = false;
             game.OnComplete += () => complete = true;
 

@@ -1,4 +1,5 @@
 using Ixrito.ResourceManagement;
+using SkyWriterHost;
 using UnityEngine;
 using Xunit;
 
@@ -18,12 +19,7 @@ namespace Tests.Game
 			GameObject icon = Wiring.Make<Transform>("icon", tracker.transform).gameObject;
 			TextMesh distance = Wiring.Make<TextMesh>("distance", tracker.transform);
 			GameObject player = new GameObject("player");
-			Wiring.Set(tracker, "_camera", cam);
-			Wiring.Set(tracker, "_arrow", arrow);
-			Wiring.Set(tracker, "_plane", icon);
-			Wiring.Set(tracker, "_player", player);
-			Wiring.Set(tracker, "_maxDistance", 1f);
-			Wiring.Set(tracker, "_distance", distance);
+			Build.Set(tracker, "_camera", cam, "_arrow", arrow, "_plane", icon, "_player", player, "_maxDistance", 1f, "_distance", distance);
 			arrow.SetActive(false);
 			icon.SetActive(false);
 			distance.gameObject.SetActive(false);
@@ -50,11 +46,8 @@ namespace Tests.Game
 			Camera cam = Wiring.Make<Camera>("planeCamera");
 			ParticleSystem clouds = Wiring.Make<ParticleSystem>("clouds");
 			Player player = Wiring.Make<Player>("player");
-			Wiring.Set(player, "_storeManager", Wiring.Make<StoreManager>("stores"));
-			Wiring.Set(intro, "_playerPos", player.transform);
-			Wiring.Set(intro, "_planeCamera", cam);
-			Wiring.Set(intro, "_clouds", clouds);
-			Wiring.Set(intro, "_player", player);
+			Build.Set(player, "_storeManager", Wiring.Make<StoreManager>("stores"));
+			Build.Set(intro, "_playerPos", player.transform, "_planeCamera", cam, "_clouds", clouds, "_player", player);
 			clouds.gameObject.SetActive(false);
 			intro.Go();
 			Host.Frame();

@@ -24,7 +24,7 @@ namespace Tests.SaveData
 			TextMesh mesh = go.AddComponent<TextMesh> ();
 			mesh.font = new Font ();
 			MultiLanguageText text = go.AddComponent<MultiLanguageText> ();
-			typeof (MultiLanguageText).GetField ("_text", BindingFlags.NonPublic | BindingFlags.Instance).SetValue (text, new[] { mesh });
+			SkyWriterHost.Build.Set (text, "_text", new[] { mesh });
 			text.PreFix = preFix;
 			text.PostFix = postFix;
 			text.SetText (content);
