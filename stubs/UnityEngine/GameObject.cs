@@ -151,7 +151,8 @@ namespace UnityEngine
             _destroyed = true;
             _live = false;
             _wasActive = false;
-            _transform._destroyed = true;
+            foreach( Component c in Components )
+                c._destroyed = true;
         }
     }
 }
