@@ -26,7 +26,7 @@ namespace UnityEngine
 
         public static Camera main
         {
-            get { return allCameras.FirstOrDefault( c => c.gameObject.tag == "MainCamera" ) ?? allCameras.FirstOrDefault(); }
+            get { return allCameras.FirstOrDefault( c => c.gameObject.tag == "MainCamera" ); }
         }
 
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }

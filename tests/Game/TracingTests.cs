@@ -90,7 +90,7 @@ namespace Tests.Game
             finish.gameObject.AddComponent<BoxCollider>().isTrigger = true;
 
             TileRenderer tiles = Wiring.Make<TileRenderer>( "tiles" );
-            Wiring.Set( tiles, "_camera", Camera.main );
+            Wiring.Set( tiles, "_camera", GameObject.Find( "camera" ).GetComponent<Camera>() );
             Wiring.Set( tiles, "_material", new Material( (Shader)null ) );
             SmokeLevel level = Wiring.Make<SmokeLevel>( "level" );
             SmokeGrid game = Wiring.Make<SmokeGrid>( "game" );
