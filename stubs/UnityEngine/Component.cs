@@ -133,9 +133,7 @@ namespace UnityEngine
                 return false;
             try
             {
-                object r = m.Invoke( this, args );
-                if( r is IEnumerator e )
-                    StartCoroutine( e );
+                m.Invoke( this, args );
             }
             catch( TargetInvocationException e )
             {

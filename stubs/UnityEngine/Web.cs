@@ -5,10 +5,7 @@ using System.Threading.Tasks;
 
 namespace UnityEngine
 {
-    public class AsyncOperation : YieldInstruction
-    {
-        public bool isDone { get; internal set; }
-    }
+    public class AsyncOperation : YieldInstruction { }
 
     public class WWW : CustomYieldInstruction
     {

@@ -81,16 +81,8 @@ namespace UnityEngine
         static void RunCoroutines( bool endOfFrame )
         {
             foreach( Coroutine c in Coroutines.ToArray() )
-            {
-                if( c.Done || !c.Owner || !c.Owner.gameObject.activeInHierarchy )
-                {
-                    if( !c.Owner || !c.Owner.gameObject.activeInHierarchy )
-                        c.Done = true;
-                    continue;
-                }
-                if( c.Ready( endOfFrame ) )
+                if( !c.Done && c.Ready( endOfFrame ) )
                     c.Step();
-            }
             Coroutines.RemoveAll( c => c.Done );
         }
 
@@ -142,12 +134,9 @@ namespace UnityEngine
 
     public class YieldInstruction { }
 
-    public class CustomYieldInstruction : IEnumerator
+    public abstract class CustomYieldInstruction
     {
-        public virtual bool keepWaiting { get { return false; } }
-        public object Current { get { return null; } }
-        public bool MoveNext() { return keepWaiting; }
-        public void Reset() { }
+        public abstract bool keepWaiting { get; }
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
@@ -155,7 +144,7 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal readonly MonoBehaviour Owner;
-        internal readonly Stack<IEnumerator> Stack = new Stack<IEnumerator>();
+        readonly IEnumerator _routine;
         internal bool Done;
         object _wait;
         int _frame;
@@ -163,7 +152,7 @@ namespace UnityEngine
         internal Coroutine( MonoBehaviour owner, IEnumerator routine )
         {
             Owner = owner;
-            Stack.Push( routine );
+            _routine = routine;
         }
 
         internal bool Ready( bool endOfFrame )
@@ -172,47 +161,22 @@ namespace UnityEngine
                 return endOfFrame;
             if( endOfFrame || Time.frameCount <= _frame )
                 return false;
-            if( _wait is Coroutine c )
-                return c.Done;
-            if( _wait is AsyncOperation op )
-                return op.isDone;
-            if( _wait is CustomYieldInstruction y )
-                return !y.keepWaiting;
-            return true;
+            return !(_wait is CustomYieldInstruction y) || !y.keepWaiting;
         }
 
         internal void Step()
         {
-            while( Stack.Count > 0 )
+            try
             {
-                IEnumerator top = Stack.Peek();
-                bool more;
-                try
-                {
-                    more = top.MoveNext();
-                }
-                catch( Exception e )
-                {
-                    Debug.LogException( e );
-                    Done = true;
-                    return;
-                }
-                if( !more )
-                {
-                    Stack.Pop();
-                    continue;
-                }
-                object y = top.Current;
-                if( y is IEnumerator nested && !(y is CustomYieldInstruction) )
-                {
-                    Stack.Push( nested );
-                    continue;
-                }
-                _wait = y;
-                _frame = Time.frameCount;
-                return;
+                Done = !_routine.MoveNext();
             }
-            Done = true;
+            catch( Exception e )
+            {
+                Debug.LogException( e );
+                Done = true;
+            }
+            _wait = Done ? null : _routine.Current;
+            _frame = Time.frameCount;
         }
     }
 }
