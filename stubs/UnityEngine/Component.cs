@@ -87,23 +87,9 @@ namespace UnityEngine
                 _awoken = true;
                 Send( "Awake" );
             }
-            if( _enabled && _gameObject._wasActive && !_destroyed )
-                Send( "OnEnable" );
         }
 
-        internal override void Deactivate()
-        {
-            if( _enabled && _awoken )
-                Send( "OnDisable" );
-            StopOwn();
-        }
-
-        internal override void EnabledChanged()
-        {
-            if( !_awoken )
-                return;
-            Send( _enabled ? "OnEnable" : "OnDisable" );
-        }
+        internal override void Deactivate() { StopOwn(); }
 
         internal override void DestroyComponent()
         {

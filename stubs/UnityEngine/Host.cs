@@ -76,7 +76,7 @@ namespace UnityEngine
 
         public static void Click( GameObject go ) { Press( go ); Release( go ); }
         public static void Press( GameObject go ) { Mouse( go, "OnMouseDown" ); }
-        public static void Release( GameObject go ) { Mouse( go, "OnMouseUp" ); Mouse( go, "OnMouseUpAsButton" ); }
+        public static void Release( GameObject go ) { Mouse( go, "OnMouseUp" ); }
         static void Mouse( GameObject go, string message )
         {
             if( go != null && go._live && go.activeInHierarchy )
