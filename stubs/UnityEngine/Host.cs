@@ -17,13 +17,13 @@ namespace UnityEngine
         public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         // The player writes PlayerPrefs to disk when the application exits.
-        static Host() { AppDomain.CurrentDomain.ProcessExit += ( s, e ) => PlayerPrefs.Flush(); }
+        static Host() { AppDomain.CurrentDomain.ProcessExit += ( s, e ) => PlayerPrefs.Save(); }
 
         static List<string> DefaultFolders() { return new List<string> { Path.Combine( AppContext.BaseDirectory, "Resources" ) }; }
 
         public static void Reset( string persistentDataPath = null )
         {
-            PlayerPrefs.Flush();
+            PlayerPrefs.Save();
             World.Clear();
             Time.Reset();
             Input.Reset();

@@ -102,13 +102,6 @@ namespace UnityEngine
         public static void Save()
         {
             if( _file == null )
-                Host.UsePath( null );
-            Flush();
-        }
-
-        internal static void Flush()
-        {
-            if( _file == null )
                 return;
             var rows = new Dictionary<string, string[]>();
             foreach( var kv in _prefs )
