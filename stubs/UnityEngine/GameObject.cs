@@ -88,11 +88,16 @@ namespace UnityEngine
 
         public void SendMessage( string methodName, object value = null )
         {
+            if( !(value == null ? Send( methodName ) : Send( methodName, value )) )
+                Debug.LogError( "SendMessage " + methodName + " has no receiver!" );
+        }
+
+        internal bool Send( string message, params object[] args )
+        {
             bool received = false;
             foreach( MonoBehaviour b in GetComponents<MonoBehaviour>() )
-                received |= value == null ? b.Send( methodName ) : b.Send( methodName, value );
-            if( !received )
-                Debug.LogError( "SendMessage " + methodName + " has no receiver!" );
+                received |= b.Send( message, args );
+            return received;
         }
 
         public static GameObject Find( string name )

@@ -80,8 +80,7 @@ namespace UnityEngine
         static void Mouse( GameObject go, string message )
         {
             if( go != null && go._live && go.activeInHierarchy )
-                foreach( MonoBehaviour b in go.GetComponents<MonoBehaviour>() )
-                    b.Send( message );
+                go.Send( message );
         }
 
         public static void SetKey( KeyCode key, bool down ) { Input.SetKey( key, down ); }

@@ -76,7 +76,7 @@ namespace UnityEngine
             return false;
         }
 
-        static IEnumerable<Collider> Live()
+        static Collider[] Live()
         {
             return World.Objects.SelectMany( g => g.GetComponents<Collider>() ).Where( c => c.Live ).ToArray();
         }
@@ -104,7 +104,7 @@ namespace UnityEngine
 
         internal static void CheckTriggers( HashSet<(Collider, Collider)> touching )
         {
-            Collider[] all = Live().ToArray();
+            Collider[] all = Live();
             Bounds[] bounds = all.Select( c => c.bounds ).ToArray();
             var now = new HashSet<(Collider, Collider)>();
             for( int i = 0; i < all.Length; ++i )
@@ -130,8 +130,7 @@ namespace UnityEngine
         static void Send( Collider to, string message, Collider other )
         {
             if( to.Live )
-                foreach( MonoBehaviour b in to.GetComponents<MonoBehaviour>() )
-                    b.Send( message, other );
+                to.gameObject.Send( message, other );
         }
     }
 }
