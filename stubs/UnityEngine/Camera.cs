@@ -21,7 +21,7 @@ namespace UnityEngine
 
         internal static IEnumerable<Camera> allCameras
         {
-            get { return World.Objects.Where( g => g.activeInHierarchy ).SelectMany( g => g.GetComponents<Camera>() ).Where( c => c.enabled ); }
+            get { return FindObjectsOfType<Camera>().Where( c => c.enabled ); }
         }
 
         public static Camera main

@@ -78,7 +78,7 @@ namespace UnityEngine
 
         static Collider[] Live()
         {
-            return World.Objects.SelectMany( g => g.GetComponents<Collider>() ).Where( c => c.Live ).ToArray();
+            return Object.FindObjectsOfType<Collider>().Where( c => c.Live ).ToArray();
         }
 
         static bool Hit( Ray ray, Bounds b, float maxDistance )
