@@ -32,8 +32,7 @@ namespace UnityEngine
             {
                 if( type.IsInstanceOfType( obj ) )
                     return obj;
-                GameObject go = obj as GameObject ?? (obj as Component)?.gameObject;
-                if( go != null && typeof( Component ).IsAssignableFrom( type ) )
+                if( obj is GameObject go && typeof( Component ).IsAssignableFrom( type ) )
                     return go.GetComponent( type );
                 if( obj is Texture2D tex && type == typeof( Sprite ) )
                 {
