@@ -1,6 +1,4 @@
 // Stand-in for the Unity engine's audio: AudioClip, AudioSource and AudioListener (no sound is made).
-using System.Collections.Generic;
-
 namespace UnityEngine
 {
     public sealed class AudioClip : Object
@@ -21,7 +19,6 @@ namespace UnityEngine
 
     public sealed class AudioSource : Behaviour
     {
-        static readonly List<AudioSource> _playing = new List<AudioSource>();
         public AudioClip clip;
         public float volume = 1f;
         public float pitch = 1f;
@@ -37,25 +34,14 @@ namespace UnityEngine
                 return;
             _isPlaying = true;
             _elapsed = 0f;
-            if( !_playing.Contains( this ) )
-                _playing.Add( this );
         }
 
         public void Stop() { _isPlaying = false; }
 
-        internal static void Clear() { _playing.Clear(); }
-
         internal static void Advance( float dt )
         {
-            foreach( AudioSource s in _playing.ToArray() )
-            {
+            foreach( AudioSource s in FindObjectsOfType<AudioSource>() )
                 s._elapsed += dt * System.Math.Abs( s.pitch );
-                if( !s || !s.isPlaying )
-                {
-                    s._isPlaying = false;
-                    _playing.Remove( s );
-                }
-            }
         }
 
         internal override void EnabledChanged() { if( !_enabled ) Stop(); }

@@ -23,7 +23,6 @@ namespace UnityEngine
                 go.MarkDestroyed();
             Objects.Clear(); Behaviours.Clear(); Coroutines.Clear(); _destroyQueue.Clear(); _touching.Clear();
             _fixedAccumulator = 0f;
-            AudioSource.Clear();
         }
 
         internal static void Frame( float dt )
