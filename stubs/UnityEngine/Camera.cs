@@ -21,12 +21,12 @@ namespace UnityEngine
 
         internal static IEnumerable<Camera> allCameras
         {
-            get { return World.Objects.Where( g => g.activeInHierarchy ).SelectMany( g => g.GetComponents<Camera>() ).Where( c => c.enabled ); }
+            get { return FindObjectsOfType<Camera>().Where( c => c.enabled ); }
         }
 
         public static Camera main
         {
-            get { return allCameras.FirstOrDefault( c => c.gameObject.tag == "MainCamera" ) ?? allCameras.FirstOrDefault(); }
+            get { return allCameras.FirstOrDefault( c => c.gameObject.tag == "MainCamera" ); }
         }
 
         public float aspect { get { return (float)pixelWidth / pixelHeight; } }

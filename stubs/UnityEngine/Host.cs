@@ -17,13 +17,13 @@ namespace UnityEngine
         public static NetworkReachability Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 
         // The player writes PlayerPrefs to disk when the application exits.
-        static Host() { AppDomain.CurrentDomain.ProcessExit += ( s, e ) => PlayerPrefs.Flush(); }
+        static Host() { AppDomain.CurrentDomain.ProcessExit += ( s, e ) => PlayerPrefs.Save(); }
 
         static List<string> DefaultFolders() { return new List<string> { Path.Combine( AppContext.BaseDirectory, "Resources" ) }; }
 
         public static void Reset( string persistentDataPath = null )
         {
-            PlayerPrefs.Flush();
+            PlayerPrefs.Save();
             World.Clear();
             Time.Reset();
             Input.Reset();
@@ -76,12 +76,11 @@ namespace UnityEngine
 
         public static void Click( GameObject go ) { Press( go ); Release( go ); }
         public static void Press( GameObject go ) { Mouse( go, "OnMouseDown" ); }
-        public static void Release( GameObject go ) { Mouse( go, "OnMouseUp" ); Mouse( go, "OnMouseUpAsButton" ); }
+        public static void Release( GameObject go ) { Mouse( go, "OnMouseUp" ); }
         static void Mouse( GameObject go, string message )
         {
             if( go != null && go._live && go.activeInHierarchy )
-                foreach( MonoBehaviour b in go.GetComponents<MonoBehaviour>() )
-                    b.Send( message );
+                go.Send( message );
         }
 
         public static void SetKey( KeyCode key, bool down ) { Input.SetKey( key, down ); }

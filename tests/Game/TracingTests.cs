@@ -90,7 +90,7 @@ namespace Tests.Game
             finish.gameObject.AddComponent<BoxCollider>().isTrigger = true;
 
             TileRenderer tiles = Wiring.Make<TileRenderer>( "tiles" );
-            Build.Set( tiles, "_camera", Camera.main, "_material", new Material( (Shader)null ) );
+            Build.Set( tiles, "_camera", GameObject.Find( "camera" ).GetComponent<Camera>(), "_material", new Material( (Shader)null ) );
             SmokeLevel level = Wiring.Make<SmokeLevel>( "level" );
             SmokeGrid game = Wiring.Make<SmokeGrid>( "game" );
             Build.Set( game, "_level", level, "_renderer", tiles, "_player", player, "_balloonPrefab", balloon, "_finish", finish );
