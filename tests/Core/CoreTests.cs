@@ -13,18 +13,12 @@ using Ixrito.Tools.Motion;
 using Ixrito.Tools.Phaser;
 using UnityEngine;
 using Xunit;
+using static SkyWriterHost.Build;
 
 namespace Tests.Core
 {
     public class CoreTests
     {
-        // Sets a serialized field as the scene data would.
-        static void Set( object target, string field, object value )
-        {
-            FieldInfo info = target.GetType().GetField( field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic );
-            info.SetValue( target, info.FieldType.IsEnum ? System.Enum.ToObject( info.FieldType, value ) : value );
-        }
-
         static T Make<T>( string name = "go" ) where T : Component
         {
             return new GameObject( name ).AddComponent<T>();
@@ -85,8 +79,7 @@ namespace Tests.Core
 
             SoundToggle toggle = Make<SoundToggle>( "toggle" );
             MeshRenderer on = Make<MeshRenderer>( "on" ), off = Make<MeshRenderer>( "off" );
-            Set( toggle, "_on", new Renderer[] { on } );
-            Set( toggle, "_off", new Renderer[] { off } );
+            Set( toggle, "_on", new Renderer[] { on }, "_off", new Renderer[] { off } );
             Host.Frame();
             Assert.True( on.enabled );
             Assert.False( off.enabled );
@@ -321,8 +314,7 @@ namespace Tests.Core
                 new Channel { Offset = 3 },
             } );
             TransformPhaser mover = go.AddComponent<TransformPhaser>();
-            Set( mover, "_phaser", phaser );
-            Set( mover, "_mode", 1 );
+            Set( mover, "_phaser", phaser, "_mode", System.Enum.ToObject( typeof( TransformPhaser ).GetNestedType( "MODE", BindingFlags.NonPublic ), 1 ) );
             Vector3 last = Vector3.zero;
             mover.OnPhase += p => last = p;
             phaser.Go();
