@@ -149,18 +149,15 @@ namespace UnityEngine
     {
         public AnimationClip clip;
         [NonSerialized] float _end = -1f;
-        [NonSerialized] string _playing;
 
-        public bool isPlaying { get { return _playing != null && Time.time < _end; } }
+        public bool isPlaying { get { return Time.time < _end; } }
 
         public bool Play()
         {
             if( clip == null || !isActiveAndEnabled )
                 return false;
-            _playing = clip.name;
             _end = Time.time + clip.length;
             return true;
         }
-
     }
 }
