@@ -77,6 +77,7 @@ namespace SkyWriterHost
             {
                 GameObject go = Obj( PILOTS[i].id );
                 CharacterAnimator anim = Add<CharacterAnimator>( go, "_head", Spot( "Head", go, 0, 1 ), "_leftShoulder", Spot( "LeftShoulder", go, -1, 0 ), "_rightShoulder", Spot( "RightShoulder", go, 1, 0 ) );
+                anim.enabled = false; // Pilot.StartAnimation sets it going
                 Prefab( "Pilots/Pilot" + N( i ), Add<Pilot>( go, "_renderer", Add<MeshRenderer>( go ), "Lock", Lock( go, PILOTS[i].id, PILOTS[i].price ), "Outfits", PILOTS[i].outfits, "_animator", anim ) );
             }
             for( int i = 0; i < OUTFITS.Length; i++ )

@@ -1,4 +1,3 @@
-using System.Linq;
 using Ixrito.Graphics;
 using Ixrito.Persistence;
 using Ixrito.ResourceManagement;
@@ -9,52 +8,23 @@ using Xunit;
 
 namespace Tests.Game
 {
+	using Scenes = SkyWriterHost.Scenes;
+
 	public class PlayerTests
 	{
-		Material _paint = new Material((Shader)null), _outfit = new Material((Shader)null);
 		PlaneControl _control;
 
-		static T Item<T>(string path, string id) where T : Component
-		{
-			GameObject go = new GameObject(id);
-			ItemLock itemLock = go.AddComponent<ItemLock>();
-			itemLock.ID = id;
-			Build.Set(go.AddComponent<T>(), "Lock", itemLock);
-			Host.RegisterResource(path, go);
-			return go.GetComponent<T>();
-		}
-
-		// The game scene's player with its stores, and the shipped pieces it loads: the first plane
-		// (settings from Resources "PlaneSettings/Plane001"), paint job, pilot, outfit and smoke.
+		// The game scene's player with its stores, and the host program's pieces it loads: the first
+		// plane (settings from Resources "PlaneSettings/Plane001"), paint job, pilot, outfit and smoke.
 		internal Player Player()
 		{
+			Scenes.Register();
+			Resources.Load<PlaneSettings>("Planes/Plane001").Speed = 0;
 			LocalData.Load();
 			PersistenceManager<SyncData>.Load();
 			Camera cam = Wiring.Make<Camera>("camera");
 			cam.orthographic = true;
 			cam.transform.position = new Vector3(0, 0, -10);
-
-			Item<PaintJob>("PaintJobs/PlanePaint001", "PaintJob001").Skin = _paint;
-			Item<Outfit>("PilotOutfits/Outfit001", "Outfit001").Skin = _outfit;
-			Pilot pilot = Item<Pilot>("Pilots/Pilot001", "Pilot001");
-			Build.Set(pilot, "_renderer", pilot.gameObject.AddComponent<MeshRenderer>());
-			CharacterAnimator animator = pilot.gameObject.AddComponent<CharacterAnimator>();
-			animator.enabled = false;
-			Build.Set(animator, "_head", pilot.transform, "_leftShoulder", pilot.transform);
-			Build.Set(pilot, "_animator", animator);
-
-			Plane plane = Wiring.Make<Plane>("Plane001");
-			Build.Set(plane, "_trailAnchor", Wiring.Make<Transform>("trailAnchor", plane.transform).gameObject,
-				"_pilotAnchor", Wiring.Make<Transform>("pilotAnchor", plane.transform).gameObject,
-				"_renderers", new Renderer[] { plane.gameObject.AddComponent<MeshRenderer>() }, "_engineSound", plane.gameObject.AddComponent<AudioSource>());
-			PlaneSettings settings = plane.gameObject.AddComponent<PlaneSettings>();
-			settings.PlaneID = 1;
-			settings.Speed = 0;
-			Host.RegisterResource("Planes/Plane001", plane.gameObject);
-
-			MegaTrailRenderer smoke = Wiring.Make<MegaTrailRenderer>("Smoke000");
-			Build.Set(smoke, "_material", new Material((Shader)null));
-			Host.RegisterResource("Smokes/Smoke000", smoke.gameObject);
 
 			StoreManager stores = Wiring.Make<StoreManager>("stores");
 			Player player = Wiring.Make<Player>("player");
@@ -76,9 +46,9 @@ namespace Tests.Game
 			Player player = Player();
 			Assert.True(Host.RunUntil(player.IsReady, 2));
 			Plane plane = player.GetComponentInChildren<Plane>();
-			Assert.Same(_paint, plane.GetComponent<MeshRenderer>().sharedMaterial);
+			Assert.Equal("PaintJob001", plane.transform.Find("Body").GetComponent<MeshRenderer>().sharedMaterial.name);
 			Pilot pilot = plane.GetComponentInChildren<Pilot>();
-			Assert.Same(_outfit, pilot.GetComponent<MeshRenderer>().sharedMaterial);
+			Assert.Equal("Outfit001", pilot.GetComponent<MeshRenderer>().sharedMaterial.name);
 			Assert.True(pilot.GetComponent<CharacterAnimator>().enabled);
 			Assert.NotNull(player.GetTrailAnchor().GetComponentInChildren<MegaTrailRenderer>());
 
