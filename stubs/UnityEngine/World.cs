@@ -15,7 +15,6 @@ namespace UnityEngine
         static readonly List<(Object obj, float time)> _destroyQueue = new List<(Object, float)>();
         static readonly HashSet<(Collider, Collider)> _touching = new HashSet<(Collider, Collider)>();
         static float _fixedAccumulator;
-        internal static bool InEndOfFrame;
 
         internal static void Clear()
         {
@@ -38,7 +37,7 @@ namespace UnityEngine
                 }
 
             _fixedAccumulator += Time.deltaTime;
-            while( _fixedAccumulator >= Time.fixedDeltaTime && Time.fixedDeltaTime > 0f )
+            while( _fixedAccumulator >= Time.fixedDeltaTime )
             {
                 _fixedAccumulator -= Time.fixedDeltaTime;
                 Time.inFixedStep = true;
@@ -60,9 +59,7 @@ namespace UnityEngine
             }
             Camera.current = null;
 
-            InEndOfFrame = true;
             RunCoroutines( true );
-            InEndOfFrame = false;
 
             DestroyQueued();
             SceneManager.LoadPending();
