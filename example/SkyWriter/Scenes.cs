@@ -183,7 +183,7 @@ namespace SkyWriterHost
             GameObject go = Obj( "TrailMenu" ), ui = Obj( "TrailUI", go, false ), preview = Obj( "TrailPreview", ui );
             Label( "Title", ui, T.SELECT_TRAIL );
             Phaser phaser = Add<Phaser>( preview, "_channels", Enumerable.Range( 0, 3 ).Select( i => new Channel { Amplitude = 1f, Frequency = 1f } ).ToArray() );
-            MegaTrailRenderer trail = Add<MegaTrailRenderer>( Obj( "Trail", preview ), "_material", Material( "Smoke" ) );
+            MegaTrailRenderer trail = Add<MegaTrailRenderer>( Obj( "Trail", preview ), "_material", Material( "Smoke" ), "_goOnStart", true );
             return Add<TrailMenu>( go, "_ui", ui, "_buttonPrefab", ShopButtonPrefab( "Trail" ), "_page", Page( ui ), "_nextPage", Button( "TrailNext", ui, -1 ), "_prevPage", Button( "TrailPrev", ui, -1 ),
                 "_backButton", Button( "TrailBackButton", ui, -1 ), "_buyButton", Button( "BuyTrail", ui, -1, false ), "_buyButtonPrice", BuyPrice( "TrailPrice", ui ),
                 "_previewText", Label( "Preview", ui, T.PREVIEW ).gameObject, "_preview", Add<TrailPreview>( preview, "_trailRenderer", trail, "_phaser", Add<TransformPhaser>( trail, "_phaser", phaser ) ) );

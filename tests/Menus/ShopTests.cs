@@ -178,6 +178,7 @@ namespace Tests.Menus
             Host.Click(ButtonOf(trails, 1));
             Host.Frame();
             Assert.Equal(Color.red, preview.Col);
+            Assert.True(preview.IsOn());
             Assert.True(buy.activeSelf);
             Assert.Equal("Smoke001", PersistentData.Trail);
             PersistenceManager<SyncData>.AddBlocks(25);
