@@ -388,5 +388,78 @@ namespace Tests.Scenes
             Assert.Contains( _log, l => l.StartsWith( "GPG: write saved game" ) );
             Assert.Equal( 4321 - 40, Saved().Blocks );
         }
+
+        /// <summary>
+        /// A pilot's outfit and a plane's paint put in the save, then the menu scene loaded again.
+        /// </summary>
+        static void ChooseAndReloadMenu( string pilot, string outfit, string plane, string paint )
+        {
+            PersistenceManager<SyncData>.Data.SetOutfit( pilot, outfit );
+            PersistenceManager<SyncData>.Data.SetSkin( plane, paint );
+            SceneManager.LoadScene( Scenes.MENU );
+            Host.Frame();
+            Tap( "StartButton" );
+        }
+
+        [Fact]
+        public void BoughtOutfitsAndPaintsStayAtTheNextMenuLoadAndOnesNotBoughtAreUndone()
+        {
+            Start( 8, 2000, "T_002", "Outfit003", "Plane002", "Plane003", "PaintJob003" );
+            Tap( "SkipButton" );
+            Until( () => Shown( "StartButton" ) );
+            SyncData data = PersistenceManager<SyncData>.Data;
+            data.SetSkin( "Plane003", "PaintJob003" );
+            ChooseAndReloadMenu( "Pilot001", "Outfit003", "Plane002", "PaintJob001" );
+            Assert.Equal( "Outfit003", data.GetOutfit( "Pilot001" ) );
+            Assert.Equal( "PaintJob001", data.GetSkin( "Plane002", "PaintJob002" ) );
+            Assert.Equal( "PaintJob003", data.GetSkin( "Plane003" ) );
+
+            ChooseAndReloadMenu( "Pilot002", "Outfit004", "Plane002", "PaintJob004" );
+            Assert.Equal( "Outfit001", data.GetOutfit( "Pilot001" ) );
+            Assert.Equal( "Outfit002", data.GetOutfit( "Pilot002" ) );
+            Assert.Equal( "PaintJob001", data.GetSkin( "Plane003" ) );
+        }
+
+        static Color SmokeColour
+        {
+            get { return ((Ixrito.Graphics.MegaTrailRenderer)Tests.Menus.MenuScene.Get( Find<Player>(), "_trailRenderer" )).Col; }
+        }
+
+        [Fact]
+        public void ALevelStartsWithTheStoredTrail()
+        {
+            Start( 8, 2000, "T_002", "Smoke002" );
+            Tap( "SkipButton" );
+            Tap( "StartButton" );
+            Tap( "Level:1" );
+            Tap( "TrailButton" );
+            Tap( "Trail:1" );
+            Tap( "TrailBackButton" );
+            Tap( "GoButton" );
+            Until( () => In( Scenes.GAME ) );
+            Tap( "GoButton" );
+            Assert.Equal( Color.red, SmokeColour );
+        }
+
+        [Fact]
+        public void ATrailBoughtInALevelIsSavedAtOnce()
+        {
+            Start( 8, 190, "T_002" );
+            Tap( "SkipButton" );
+            Tap( "StartButton" );
+            Tap( "Level:1" );
+            Tap( "GoButton" );
+            Until( () => In( Scenes.GAME ) );
+            Tap( "GoButton" );
+            Tap( "TrailsButton" );
+            Tap( "Trail:1" );
+            Tap( "BuyTrail" );
+            Tap( "TrailBackButton" );
+            Tap( "PauseButton" );
+            Tap( "RestartButton" );
+            Tap( "GoButton" );
+            Assert.Equal( 140, Blocks );
+            Assert.Equal( "Smoke002", PersistentData.Trail );
+        }
     }
 }

@@ -95,5 +95,20 @@ namespace Tests.Services
 				Host.Reachability = NetworkReachability.ReachableViaLocalAreaNetwork;
 			}
 		}
+
+		[Fact]
+		public void ASaveFromANewerBuildSignsOutAndStartsFromADefaultSave ()
+		{
+			Host.Reset ();
+			GPGInterface.Login ();
+			string file = Path.Combine (Application.persistentDataPath, "persist.bin");
+			File.WriteAllBytes (file, new byte[] { 2, 0, 0, 0, 9, 9, 9 });
+			StartSplash ();
+			Host.Frame ();
+			Host.Frame ();
+			Assert.False (GPGInterface.IsAuthenticated () || GPGInterface.AutoLogin);
+			Assert.Equal (25, PersistenceManager<SyncData>.Data.Blocks);
+			Assert.Equal (1, File.ReadAllBytes (file)[0]);
+		}
 	}
 }

@@ -88,6 +88,13 @@ namespace Ixrito
 						// A load that throws replaces the save with a default one and writes it at
 						// once, so the next launch does not hit the same failure.
 						PersistenceManager<SyncData>.Load();
+						// A save from a newer build signs out and starts from a default save.
+						if (PersistenceManager<SyncData>.Data.SaveFileNewerLogoutAndReset)
+						{
+							GPGInterface.LogOut();
+							PersistenceManager<SyncData>.Data.SetToDefault("none");
+							PersistenceManager<SyncData>.Save();
+						}
 					}
 					catch(System.Exception e)
 					{

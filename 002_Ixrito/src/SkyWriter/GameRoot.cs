@@ -261,6 +261,7 @@ namespace SkyWriter
 
                             //load data
                             PersistenceManager<SyncData>.Load();
+                            _smokeSwitcher.SwitchSmoke();
 
                             _tutorial = new Tutorial();
                             _tutorial.Initialize(PersistenceManager<SyncData>.Data.Tutorial);

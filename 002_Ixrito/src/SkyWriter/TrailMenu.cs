@@ -138,6 +138,7 @@ namespace SkyWriter
 							_buttons[i].GetComponent<ShopButton>().UpdatePriceLock();
 						}
 						Select(smoke, OnBought);
+						PersistenceManager<SyncData>.SaveIfDirty(true);
 					}
 				}
 			}

@@ -82,7 +82,7 @@ namespace Ixrito.Persistence
 		{
 			base.Load (br);
 			// A file written by a newer save version is not read further; the flag is set so the
-			// caller can act on it instead.
+			// splash can sign out and start from a default save.
 			if (Version > VERSION) 
 			{
 				SaveFileNewerLogoutAndReset = true;
@@ -242,7 +242,7 @@ namespace Ixrito.Persistence
 				PlaneConfig p = _planeConfig.GetItem (i);
 				// Only plan IDs for non-locked planes are legal.
 				// Only paint ids for cosmetic IDs which have been unlocked are legal.
-				if(!Items.IsItemLocked(p.PlaneID) && Items.IsItemLocked(p.SkinID))
+				if(!Items.IsItemLocked(p.PlaneID) && IsItemLocked(p.SkinID))
 				{
 					allLegal = false;
 				}
@@ -264,12 +264,19 @@ namespace Ixrito.Persistence
 				PilotGetup p = _getUp.GetItem (i);
 				// A locked outfit reseeds the first two pilots' defaults, but allLegal stays true,
 				// so this method always returns true.
-				if (Items.IsItemLocked (p.Outfit)) 
+				if (IsItemLocked (p.Outfit)) 
 				{
 					SetGetUpsToDefault ();
 				}
 			}
 			return allLegal;
+		}
+
+		// Items unlocked by default are never in the bank: the default paint job and the outfits
+		// SetGetUpsToDefault seeds count as unlocked.
+		private bool IsItemLocked(string itemID)
+		{
+			return itemID != DEFAULT_PAINTJOB && itemID != OUTFIT_PREFIX + "001" && itemID != OUTFIT_PREFIX + "002" && Items.IsItemLocked (itemID);
 		}
 
 		private void SetGetUpsToDefault()
