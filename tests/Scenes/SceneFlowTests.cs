@@ -461,5 +461,23 @@ namespace Tests.Scenes
             Assert.Equal( 140, Blocks );
             Assert.Equal( "Smoke002", PersistentData.Trail );
         }
+
+        [Fact]
+        public void LevelSelectBackReturnsToTheMenuItCameFromAndLeavesTheNextMenuOpen()
+        {
+            Start( 8, 2000, "T_002" );
+            Tap( "SkipButton" );
+            Tap( "StartButton" );
+            Tap( "LevelBackButton" );
+            Until( () => Shown( "StartButton" ) );
+            Tap( "StartButton" );
+            Tap( "Level:1" );
+            Tap( "LevelButton" );
+            Until( () => Shown( "LevelBackButton" ) );
+            Key( KeyCode.Escape );
+            Until( () => Shown( "GoButton" ) );
+            Tap( "PaintButton", 1f );
+            Assert.True( Shown( "PaintBackButton" ) );
+        }
     }
 }

@@ -68,6 +68,11 @@ namespace SkyWriter
         /// </summary>
         STATE _exitConfirmReturnState;
         /// <summary>
+        /// The menu level select's Back returns to: the start menu, or the hub when it was opened
+        /// from there or from a game started there.
+        /// </summary>
+        STATE _levelSelectReturnState = STATE.SHOWING_START_MENU;
+        /// <summary>
         /// Where a sync or score sync leads once RETURNING_FROM_SYNC has run. EXITING quits
         /// instead.
         /// </summary>
@@ -396,6 +401,11 @@ namespace SkyWriter
                     {
                         _menuManager.ShowTitleBar(true);
                         _loadingCamera.enabled = false;
+                        // The game was started from the hub once the tutorial lets the player in.
+                        if (_tutorial.IsCompleted() || _tutorial.Step >= 2)
+                        {
+                            _levelSelectReturnState = STATE.GOING_TO_HUB_MENU;
+                        }
                         ChangeState(STATE.GOING_TO_LEVEL_SELECT);
                     }
                     break;
@@ -510,6 +520,17 @@ namespace SkyWriter
                         _menuManager.ShowMenu(MenuManager.MENU.FREE_FORM_MENU, true, true);
                         _state = STATE.SHOWING_FREE_FORM_MENU;
                     }
+                    else if (_back)
+                    {
+                        _back = false;
+                        _menuManager.ShowMenu(MenuManager.MENU.LEVEL_SELECTION, false, true);
+                        if (_levelSelectReturnState == STATE.SHOWING_START_MENU)
+                        {
+                            _menuManager.ShowTitleBar(false);
+                            _menuManager.ShowMenu(MenuManager.MENU.START_MENU, true, true);
+                        }
+                        ChangeState(_levelSelectReturnState);
+                    }
 
                     break;
                 }
@@ -586,6 +607,7 @@ namespace SkyWriter
                             _showLevelSelect = false;
                             _menuManager.ShowMenu(MenuManager.MENU.BAR, false, true);
                             _menuManager.ShowMenu(MenuManager.MENU.SELECT_PLANE, false, true);
+                            _levelSelectReturnState = STATE.GOING_TO_HUB_MENU;
                             ChangeState(STATE.GOING_TO_LEVEL_SELECT);
                         }
                         else if(_showExitConfirm || Input.GetKeyDown(KeyCode.Escape))
