@@ -139,9 +139,12 @@ namespace SkyWriterHost
                 "_priceShadow", Text( "PriceShadow", price ), "_background", Sprite( "PriceBackground", price ), "_currencySymbol", Obj( "Blocks", price ) ) );
         }
 
-        static BuyButton BuyPrice( string name, Object parent )
+        /// <summary>
+        /// A Buy button's price, under the button so that it hides with it.
+        /// </summary>
+        static BuyButton BuyPrice( string name, Touch buy )
         {
-            GameObject go = Obj( name, parent );
+            GameObject go = Obj( name, buy );
             return Add<BuyButton>( go, "_priceText", Text( "Price", go ), "_priceShadow", Text( "PriceShadow", go ), "_background", Sprite( "Background", go ), "_currencySymbol", Obj( "Blocks", go ) );
         }
 
@@ -184,9 +187,10 @@ namespace SkyWriterHost
             Label( "Title", ui, T.SELECT_TRAIL );
             Phaser phaser = Add<Phaser>( preview, "_channels", Enumerable.Range( 0, 3 ).Select( i => new Channel { Amplitude = 1f, Frequency = 1f } ).ToArray() );
             MegaTrailRenderer trail = Add<MegaTrailRenderer>( Obj( "Trail", preview ), "_material", Material( "Smoke" ), "_goOnStart", true );
+            Touch buy = Button( "BuyTrail", ui, -1, false );
             return Add<TrailMenu>( go, "_ui", ui, "_buttonPrefab", ShopButtonPrefab( "Trail" ), "_page", Page( ui ), "_nextPage", Button( "TrailNext", ui, -1 ), "_prevPage", Button( "TrailPrev", ui, -1 ),
-                "_backButton", Button( "TrailBackButton", ui, -1 ), "_buyButton", Button( "BuyTrail", ui, -1, false ), "_buyButtonPrice", BuyPrice( "TrailPrice", ui ),
-                "_previewText", Label( "Preview", ui, T.PREVIEW ).gameObject, "_preview", Add<TrailPreview>( preview, "_trailRenderer", trail, "_phaser", Add<TransformPhaser>( trail, "_phaser", phaser ) ) );
+                "_backButton", Button( "TrailBackButton", ui, -1 ), "_buyButton", buy, "_buyButtonPrice", BuyPrice( "TrailPrice", buy ),
+                "_previewText", Label( "Preview", ui, T.PREVIEW ).gameObject, "_preview", Add<TrailPreview>( preview, "_trailRenderer", trail, "_phaser", Add<TransformPhaser>( trail, "_phaser", phaser, "_mode", 1 /* MOVE */ ) ) );
         }
 
         /// <summary>
@@ -263,14 +267,16 @@ namespace SkyWriterHost
                 "_pilotStore", pilots, "_outfitStore", outfits, "_paintStore", paints, "TurnSpeed", 180f,
                 "_planeSettings", Add<PlaneSettingsUI>( bars, "_airSpeedBar", Obj( "AirSpeed", bars ), "_turnSpeedBar", Obj( "TurnSpeed", bars ) ) );
             Mover carouselMover = Add<Mover>( Obj( "CarouselMover", root ), "_objectToMove", carouselGo.transform, "Target", new[] { Spot( "Front", root, 0, 0 ), Spot( "Side", root, 3, 0 ) }, "TraversalTime", new[] { 0.3f, 0.3f } );
+            Touch buyPlane = Button( "BuyPlane", hangarUI, -1, false );
             SelectPlane selectPlane = Add<SelectPlane>( Obj( "SelectPlane", root ), "_ui", hangarUI, "_buttons", new[] { Button( "PrevPlane", hangarUI, 0 ), Button( "NextPlane", hangarUI, 1 ) },
-                "_uiCamera", ui, "_carousel", carousel, "_carouselMover", carouselMover, "_buyButton", Button( "BuyPlane", hangarUI, -1, false ), "_buyButtonPrice", BuyPrice( "PlanePrice", hangarUI ) );
+                "_uiCamera", ui, "_carousel", carousel, "_carouselMover", carouselMover, "_buyButton", buyPlane, "_buyButtonPrice", BuyPrice( "PlanePrice", buyPlane ) );
 
             GameObject paintUI = Obj( "PaintShopUI", root, false );
             Label( "Title", paintUI, T.SELECT_PAINT_JOB );
+            Touch buyPaint = Button( "BuyPaint", paintUI, -1, false );
             SelectSkinMenu skins = Add<SelectSkinMenu>( Obj( "PaintShop", root ), "_ui", paintUI, "_backButton", Button( "PaintBackButton", paintUI, -1 ), "_nextPage", Button( "PaintNext", paintUI, -1 ),
                 "_prevPage", Button( "PaintPrev", paintUI, -1 ), "_store", paints, "_buttonPrefab", _paintButton, "_page", Page( paintUI ), "_planeSelectMenu", selectPlane,
-                "_previewText", Label( "Preview", paintUI, T.PREVIEW ).gameObject, "_buyButton", Button( "BuyPaint", paintUI, -1, false ), "_buyButtonPrice", BuyPrice( "PaintPrice", paintUI ) );
+                "_previewText", Off( Label( "Preview", paintUI, T.PREVIEW ) ), "_buyButton", buyPaint, "_buyButtonPrice", BuyPrice( "PaintPrice", buyPaint ) );
 
             GameObject levelUI = Obj( "LevelSelectUI", root, false );
             Label( "Title", levelUI, T.SELECT_LEVEL );
@@ -279,8 +285,9 @@ namespace SkyWriterHost
 
             GameObject freeUI = Obj( "FreeFormUI", root, false );
             Label( "Title", freeUI, T.FREE_FORM_MODE );
+            Touch buyBackground = Button( "BuyBackground", freeUI, -1, false );
             FreeFormMenu freeForm = Add<FreeFormMenu>( Obj( "FreeForm", root ), "_ui", freeUI, "_store", backgrounds, "_buttonPrefab", _backgroundButton, "_page", Page( freeUI ),
-                "_buyButton", Button( "BuyBackground", freeUI, -1, false ), "_selectButton", Button( "SelectBackground", freeUI, -1 ), "_priceButton", BuyPrice( "BackgroundPrice", freeUI ),
+                "_buyButton", buyBackground, "_selectButton", Button( "SelectBackground", freeUI, -1 ), "_priceButton", BuyPrice( "BackgroundPrice", buyBackground ),
                 "_selectLevelsButton", Button( "LevelsButton", freeUI, -1 ), "_previewSelect", Sprite( "Preview", freeUI ), "_previewBuy", Sprite( "PreviewBuy", freeUI ) );
 
             GameObject door = Obj( "HangarDoor", root );
@@ -304,8 +311,9 @@ namespace SkyWriterHost
         {
             GameObject ui = Obj( "PilotShopUI", root, false );
             Label( "Title", ui, T.SELECT_PILOT );
-            return Add<CharacterMenu>( Obj( "PilotShop", root ), "_ui", ui, "_backButton", Button( "PilotBackButton", ui, -1 ), "_buyButton", Button( "BuyOutfit", ui, -1, false ),
-                "_priceButton", BuyPrice( "OutfitPrice", ui ), "_previewText", Label( "Preview", ui, T.PREVIEW ).gameObject, "_nextPage", Button( "OutfitNext", ui, -1 ),
+            Touch buy = Button( "BuyOutfit", ui, -1, false );
+            return Add<CharacterMenu>( Obj( "PilotShop", root ), "_ui", ui, "_backButton", Button( "PilotBackButton", ui, -1 ), "_buyButton", buy,
+                "_priceButton", BuyPrice( "OutfitPrice", buy ), "_previewText", Off( Label( "Preview", ui, T.PREVIEW ) ), "_nextPage", Button( "OutfitNext", ui, -1 ),
                 "_prevPage", Button( "OutfitPrev", ui, -1 ), "_characterStore", pilots, "_outfitStore", outfits, "_pilotPos", pilotPos.transform, "_buttonPrefab", _outfitButton, "_page", Page( ui ) );
         }
 

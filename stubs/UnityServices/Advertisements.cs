@@ -1,5 +1,6 @@
 // Stands in for the Unity Ads service: the "video" and "rewardedVideo" placements are ready while
-// there is a network; showing one prints it and calls back with its result at once.
+// there is a network, unless the environment variable UNITY_ADS_NO_FILL is set (then no ad is
+// ready); showing one prints it and calls back with its result at once.
 using System;
 
 namespace UnityEngine.Advertisements
@@ -16,7 +17,8 @@ namespace UnityEngine.Advertisements
         public static bool IsReady( string placementId )
         {
             return ( placementId == "video" || placementId == "rewardedVideo" ) &&
-                Application.internetReachability != NetworkReachability.NotReachable;
+                Application.internetReachability != NetworkReachability.NotReachable &&
+                string.IsNullOrEmpty( Environment.GetEnvironmentVariable( "UNITY_ADS_NO_FILL" ) );
         }
 
         public static void Show( string placementId, ShowOptions options )

@@ -178,7 +178,8 @@ namespace Tests.Menus
             Host.Click(ButtonOf(trails, 1));
             Host.Frame();
             Assert.Equal(Color.red, preview.Col);
-            Assert.True(preview.IsOn());
+            Host.Run(0.5f);
+            Assert.True(((System.Collections.ICollection)Get(preview, "_points")).Count > 2);
             Assert.True(buy.activeSelf);
             Assert.Equal("Smoke001", PersistentData.Trail);
             PersistenceManager<SyncData>.AddBlocks(25);
