@@ -18,6 +18,9 @@ public class AnalyzeAccuracy : MonoBehaviour
 
 	// reference to renderer
 	[SerializeField] Ixrito.Graphics.TileEngine.TileRenderer _renderer;
+
+	// quad placed on each step's cell
+	[SerializeField] AnalyzeQuad _quadPrefab;
 	
 	// copy cached level
 	int[] _level;
@@ -177,6 +180,8 @@ public class AnalyzeAccuracy : MonoBehaviour
 					// never should happen, but who knows
 					mode = AnalyzeQuad.MODE.NEUTRAL;
 				}
+
+				Instantiate( _quadPrefab, transform ).SetPos( pos, mode );
 
 				// event
 				if ( OnStep != null )

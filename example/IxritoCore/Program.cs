@@ -63,8 +63,11 @@ static class Program
         Set( toggle, "_on", new Renderer[] { on } );
         Set( toggle, "_off", new Renderer[] { off } );
         Host.Frame();
+        SoundManager.PlaySound( 1, false );
+        SoundManager.PlaySound( 1, true );
         SoundManager.PlaySound( 0, false );
-        SoundManager.PlaySound( 0, true );
+        SoundManager.StopSound( 1 );
+        Console.WriteLine( "  played float, float again (skipped while it plays) and pop, then stopped float:" );
         foreach( AudioSource source in sound.GetComponents<AudioSource>() )
             Console.WriteLine( "  source plays " + (source.clip != null ? source.clip.name : "nothing") + ", playing " + source.isPlaying );
         toggle.Toggle();

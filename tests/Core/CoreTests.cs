@@ -95,6 +95,20 @@ namespace Tests.Core
         }
 
         [Fact]
+        public void SoundManagerStopsTheSourcesThatPlayTheClipWhateverTheirRingSlot()
+        {
+            Host.Reset();
+            SoundManager manager = Make<SoundManager>( "sound" );
+            Set( manager, "_clips", new[] { AudioClip.Create( "a", 44100, 1, 44100, false ), AudioClip.Create( "b", 44100, 1, 44100, false ), AudioClip.Create( "c", 44100, 1, 44100, false ) } );
+            Host.Frame();
+            SoundManager.PlaySound( 2 );
+            SoundManager.PlaySound( 0 );
+            SoundManager.PlaySound( 1 );
+            SoundManager.StopSound( 1 );
+            Assert.Equal( new[] { true, true, false }, System.Array.ConvertAll( manager.GetComponents<AudioSource>(), s => s.isPlaying ) );
+        }
+
+        [Fact]
         public void CooldownTimerRunsActiveThenCoolsDownThenIsReadyAgain()
         {
             Host.Reset();

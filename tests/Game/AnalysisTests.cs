@@ -48,7 +48,10 @@ namespace Tests.Game
             SmokeLevel level = new GameObject( "level" ).AddComponent<SmokeLevel>();
             TileRenderer tiles = new GameObject( "grid" ).AddComponent<TileRenderer>();
             AnalyzeAccuracy analyze = new GameObject( "analyze" ).AddComponent<AnalyzeAccuracy>();
-            Build.Set( analyze, "_gridPos", tiles.transform, "_smokeLevel", level, "_renderer", tiles );
+            Material wrong = new Material( (Shader)null ), right = new Material( (Shader)null );
+            AnalyzeQuad quad = new GameObject( "quad" ).AddComponent<AnalyzeQuad>();
+            Build.Set( quad, "_renderer", quad.gameObject.AddComponent<MeshRenderer>(), "_wrong", wrong, "_right", right );
+            Build.Set( analyze, "_gridPos", tiles.transform, "_smokeLevel", level, "_renderer", tiles, "_quadPrefab", quad );
             int steps = 0;
             analyze.OnStep += () => ++steps;
             analyze.Go();
@@ -62,6 +65,16 @@ namespace Tests.Game
             Assert.True( Host.RunUntil( analyze.IsDone, 1f ) );
             Assert.Equal( 8, steps );
             Assert.Equal( 8, analyze.GetSteps() );
+
+            // A quad on each step's cell, scanned from the last cell back: right where smoke is on
+            // the drawing, wrong elsewhere.
+            AnalyzeQuad[] quads = analyze.GetComponentsInChildren<AnalyzeQuad>();
+            Assert.Equal( 8, quads.Length );
+            Vector3 root = new Vector3( -tiles.TileSize * level.Width / 2, -tiles.TileSize * level.Height / 2, 0 );
+            Assert.Equal( root, quads[7].transform.position );
+            Assert.Same( wrong, quads[7].GetComponent<MeshRenderer>().sharedMaterial );
+            AnalyzeQuad onLine = System.Array.Find( quads, q => q.GetComponent<MeshRenderer>().sharedMaterial == right );
+            Assert.Equal( root + new Vector3( 3, 1, 0 ) * tiles.TileSize, onLine.transform.position );
         }
     }
 }

@@ -101,10 +101,19 @@ namespace Ixrito.Core
                 _instance.Play( clip, skipIfStillPlaying );
         }
 
+        /// <summary>
+        /// Stops every source that plays the clip, whichever ring slot it is in.
+        /// </summary>
         static public void StopSound( int clip )
         {
             if( _instance != null )
-                _instance._source[clip].Stop();
+            {
+                foreach( AudioSource source in _instance._source )
+                {
+                    if( source.clip == _instance._clips[clip] )
+                        source.Stop();
+                }
+            }
         }
     }
 }
