@@ -76,6 +76,8 @@ namespace Tests.Core
             Assert.Null( sources[1].clip );
             SoundManager.PlaySound( 0, true );
             Assert.Same( a, sources[1].clip );
+            SoundManager.SetMusic( false );
+            Assert.Equal( 1f, AudioListener.volume );
 
             SoundToggle toggle = Make<SoundToggle>( "toggle" );
             MeshRenderer on = Make<MeshRenderer>( "on" ), off = Make<MeshRenderer>( "off" );
@@ -141,6 +143,11 @@ namespace Tests.Core
             timer.ReInitialize();
             Host.Frame();
             Assert.True( timer.Ready );
+            timer.Abort();
+            Host.Frame();
+            timer.Go();
+            Host.Run( 0.5f );
+            Assert.True( timer.Active );
         }
 
         class Slave : IUpdateSlave

@@ -31,7 +31,6 @@ namespace Ixrito.Core
 
         public static void SetMusic(bool on)
         {
-            AudioListener.volume = (on ? 1.0f : 0.0f);
             PlayerPrefs.SetInt(MUSIC_STATUS, (on ? 1 : 0));
             PlayerPrefs.Save();
         }

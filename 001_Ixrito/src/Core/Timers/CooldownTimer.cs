@@ -85,6 +85,8 @@ namespace Ixrito.Core.Timers
                 else if( _go )
                 {
                     _go = false;
+                    // An Abort from before this activation does not end it.
+                    _abort = false;
                     // Times are absolute level times, so a level reload restarts the clock.
                     _timeToRevert = Time.timeSinceLevelLoad + _activeTime;
                     SetState( STATE.ACTIVE );
