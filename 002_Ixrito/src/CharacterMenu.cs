@@ -82,19 +82,18 @@ public class CharacterMenu : MenuBase {
   }
 
 	/// <summary>
-	/// Subscriptions are added on every call, so each update that returns false before the stores
-	/// are ready adds the handlers again.
+	/// Subscriptions are added once, on the update that finds both stores ready, so OnDestroy
+	/// removes them all.
 	/// </summary>
 	protected override bool MenuInitializingUpdate() {
     bool ready = false;
-    _backButton.OnUp += BackButtonHandler;
-    _buyButton.OnUp += BuyButtonHandler;
-    PersistenceManager<SyncData>.OnBlocksChanged += MoneyChangedHandler;
-
-
-    OnMenuButtonUp += MenuButtonUpHandler;
 
 		if (_characterStore.IsReady() && _outfitStore.IsReady()) {
+      _backButton.OnUp += BackButtonHandler;
+      _buyButton.OnUp += BuyButtonHandler;
+      PersistenceManager<SyncData>.OnBlocksChanged += MoneyChangedHandler;
+      OnMenuButtonUp += MenuButtonUpHandler;
+
       // A pilot whose ID does not match SelectedPilot stays hidden; if none match, index 0 is
       // selected by default.
       _pilots = new Pilot[_characterStore.ObjectList.Count];
@@ -259,9 +258,8 @@ public class CharacterMenu : MenuBase {
 			if (outfit != null) {
 				if (PersistenceManager<SyncData>.UnlockItemWithBlocks(outfit.Lock)) {
 					Analytics.CustomEvent("unlock." + outfit.Lock.ID);
-          // Saved under SelectedPilot, which is updated only on back, not under
-          // _selectedPilotIndex.
-          PersistentData.SetOutfit(PersistentData.SelectedPilot, outfit.Lock.ID);
+          // Saved under the pilot shown, as SetOutFit does; SelectedPilot is updated only on back.
+          PersistentData.SetOutfit(_pilots[_selectedPilotIndex].Lock.ID, outfit.Lock.ID);
           SetOutFits();
           _previewText.SetActive(false);
 					_buyButton.gameObject.SetActive(false);

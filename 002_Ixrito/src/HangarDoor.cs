@@ -180,8 +180,8 @@ public class HangarDoor : MonoBehaviour
 		// Sets the distance between doors
 		// (so closing/opening speed remains constant)
 		private float SetDistance(Transform []doors,int currentDoor) {
-			// Reads the next segment at currentDoor + 1, so the array needs at least two doors.
-			if (doors != null && currentDoor < doors.Length) {
+			// Reads the next segment at currentDoor + 1; a last or single segment has no distance.
+			if (doors != null && currentDoor + 1 < doors.Length) {
 				float d1 = doors [currentDoor].localPosition.z;
 				// Travel is three quarters of the z gap to the next segment, scaled to world
 				// units, e.g. gap 2 and scale 1 gives 1.5.

@@ -132,6 +132,19 @@ namespace Tests.Menus
             Assert.Equal(new[] { 1, 2, 1 }, changes);
             page.ShowPageContainingItem(9);
             Assert.Equal(2, page.Page);
+
+            // A page that fills just before a separator is that separator's; no buttons, one empty page.
+            MenuPage second = B.Add<MenuPage>(B.Obj("second"), "LeftAnchor", page.LeftAnchor, "RightAnchor", page.RightAnchor,
+                "TopAnchor", page.TopAnchor, "BottomAnchor", page.BottomAnchor, "_title", title);
+            buttons.RemoveRange(8, 3);
+            buttons.Add(B.Button("button", null, 8));
+            B.Set(buttons[7].gameObject.AddComponent<MenuPageItem>(), "Type", PAGE_ITEM.SEPERATOR, "Title", Texts.TEXTS.HARD);
+            B.End();
+            second.Setup(buttons.ToArray(), null, null);
+            second.ShowPageContainingItem(8);
+            Assert.Equal(1, second.Page);
+            Assert.Equal(Texts.Get(Texts.TEXTS.HARD), titleText.text);
+            B.Add<MenuPage>(B.Obj("empty")).Setup(null, null, null);
         }
 
         [Fact]

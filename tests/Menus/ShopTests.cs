@@ -133,6 +133,17 @@ namespace Tests.Menus
             Host.Run(0.5f);
             Assert.NotEqual(0f, door.localPosition.z);
 
+            // A door set of one segment opens too, with no next segment to travel to.
+            HangarDoor single = new GameObject("single").AddComponent<HangarDoor>();
+            System.Type doors = typeof(HangarDoor).GetNestedType("Doors", System.Reflection.BindingFlags.NonPublic);
+            foreach (string side in new[] { "Left", "Right" })
+            {
+                SkyWriterHost.Build.Set(single, side, SkyWriterHost.Build.Set(System.Activator.CreateInstance(doors, true), "_doors", new[] { new GameObject(side).transform }));
+            }
+            single.OpenDoor();
+            Host.Run(0.2f);
+            Assert.Equal("OPEN", Get(single, "_state").ToString());
+
             Host.Click(ButtonOf(s.Paint, 2));
             Host.Frame();
             Host.Frame();

@@ -175,7 +175,21 @@ namespace Ixrito.UI.Menu
                                     itemsInPage = 0;
                                 }
 
-                                _pageTitle.Add(item.Title);
+                                // The title belongs to the page the separator opens: it replaces
+                                // the one a page that just filled repeated, and pages before the
+                                // first separator have none.
+                                while (_pageTitle.Count < pageIndex)
+                                {
+                                    _pageTitle.Add(TEXTS.NONE);
+                                }
+                                if (_pageTitle.Count > pageIndex)
+                                {
+                                    _pageTitle[pageIndex] = item.Title;
+                                }
+                                else
+                                {
+                                    _pageTitle.Add(item.Title);
+                                }
                             }
                             break;
                     }
@@ -210,8 +224,8 @@ namespace Ixrito.UI.Menu
             float index = CenterX - (ItemWidth * (ItemsPerLine / 2.0f));
             index += ItemWidth / 2.0f;
 
-            // Requires the current page to be non-empty. i and lastIndex are not used below.
-            int i = _pages[_currentPage][0];
+            // i and lastIndex are not used below; an empty page, as with no buttons, starts at 0.
+            int i = _pages[_currentPage].Count > 0 ? _pages[_currentPage][0] : 0;
             int lastIndex = i + ItemsPerPage - 1;
             if (lastIndex >= _buttons.Count)
             {
@@ -301,8 +315,7 @@ namespace Ixrito.UI.Menu
             
             if (_title != null && _pageTitle.Count > 0)
             {
-                // Assumes one title per page. Fewer titles than pages throws once a page without a
-                // title is reached.
+                // One title per page once a separator has titled one.
                 _title.SetText(_pageTitle[_currentPage]);
             }
         }
