@@ -77,14 +77,16 @@ public class AccuracyProgressUI : MonoBehaviour {
                 }
                 break;
             case STATE.COUNTING:
-                // Unscaled time lets the bar fill while the game is paused or slowed.
+                // Unscaled time lets the bar fill, and the delay after it end, while the game is
+                // paused or slowed.
                 if(_accuracy > TargetAccuracy * 0.75f) {
                     _speed = _speedPart2;
                 }
                 else {
                     _speed = _speedPart1;
                 }
-                _accuracy += Time.unscaledDeltaTime * _speed;
+                // Clamped here so the frame that reaches the target still meets the flag checks.
+                _accuracy = System.Math.Min(_accuracy + Time.unscaledDeltaTime * _speed, TargetAccuracy);
                 //Flag Waving Sound.
                 if(_accuracy >= 0.6f && _accuracy <= TargetAccuracy && !_flagWaving) {
                     _flagWaving = true;
@@ -96,10 +98,9 @@ public class AccuracyProgressUI : MonoBehaviour {
                     SoundManager.PlaySound(6, false);
                     _starFlag.Play();
                 }
-                // Clamped so the bar never overshoots the target.
                 if(_accuracy >= TargetAccuracy) {
                     _accuracy = TargetAccuracy;
-                    _timeToEndDelay = _delay + Time.timeSinceLevelLoad;
+                    _timeToEndDelay = _delay + Time.unscaledTime;
                     // Turning off loop lets the current play finish instead of cutting it.
                     _progressSound.loop = false;
                     if(TargetAccuracy > LevelStats.CompletionAccuracyThreshold) {
@@ -110,7 +111,7 @@ public class AccuracyProgressUI : MonoBehaviour {
                 UpdateSetProgress();
                 break;
             case STATE.DELAYING:
-                if(Time.timeSinceLevelLoad >= _timeToEndDelay) {
+                if(Time.unscaledTime >= _timeToEndDelay) {
                     _state = STATE.DONE;
                 }
                 break;

@@ -7,7 +7,7 @@ public class Admob : MonoBehaviour
 {
 	/// <summary>
 	/// One cycle per Show call. IDLE waits for a request, LOADING waits for the load callbacks, and
-	/// SHOWING ends the cycle.
+	/// SHOWING waits for the close callback, then ends the cycle.
 	/// </summary>
 	enum STATE
 	{
@@ -102,10 +102,12 @@ public class Admob : MonoBehaviour
 				}
 				break;
 			case STATE.SHOWING:
-					// The cycle ends the frame after Show is called, without waiting for the close
-					// callback.
-					Done();
-					_state = STATE.IDLE;
+					// The cycle ends once the user has closed the ad.
+					if ( _adClosed )
+					{
+						Done();
+						_state = STATE.IDLE;
+					}
 				break;
 		}
 	}

@@ -85,7 +85,8 @@ public class CurveLine : MonoBehaviour
 			float f = ( rad / Mathf.PI) * _distance;
 			// f(x) = ax+c + sinus
 			float y = f * _a;
-			pos.x = StartPos.position.x + f;
+			// x runs from StartPos towards EndPos, to its left as well as to its right.
+			pos.x = Mathf.Lerp(StartPos.position.x, EndPos.position.x, rad / Mathf.PI);
 			pos.y = StartPos.position.y + y + (Mathf.Sin(rad) * Amplitude);
 			
 			_pos[i] = pos;

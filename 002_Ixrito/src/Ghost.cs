@@ -58,6 +58,9 @@ public class Ghost : MonoBehaviour {
             case STATE.IDLE:
                 if(_go) {
                     _go = false;
+                    // The first segment takes a whole interval from Go, however long it came after
+                    // initialization.
+                    _timeForNextGhostPoint = Time.timeSinceLevelLoad + _ghostPointInterval;
                     _state = STATE.MOVING;
                 }
                 break;

@@ -1,5 +1,6 @@
 using System;
 using System.Collections;
+using System.Globalization;
 using UnityEngine;
 using Ixrito.ResourceManagement;
 
@@ -107,15 +108,16 @@ public class PlaneSettings : MonoBehaviour
 
 	/// <summary>
 	/// Expects five lines "name:value" in fixed order: speed, max turn speed, turn acceleration,
-	/// turn deceleration, constant drag (1 means on). Fewer lines or a bad number throws.
+	/// turn deceleration, constant drag (1 means on), with a dot for the decimals whatever the
+	/// device's locale. Fewer lines or a bad number throws.
 	/// </summary>
 	private void LoadFromString (string text)
 	{
 		string[] lines = text.Split ('\n');
-		Speed = float.Parse (lines [0].Split (':') [1]);
-		MaxTurnSpeed = float.Parse (lines [1].Split (':') [1]);
-		TurnSpeedAcceleration = float.Parse (lines [2].Split (':') [1]);
-		TurnSpeedDeceleration = float.Parse (lines [3].Split (':') [1]);
+		Speed = float.Parse (lines [0].Split (':') [1], CultureInfo.InvariantCulture);
+		MaxTurnSpeed = float.Parse (lines [1].Split (':') [1], CultureInfo.InvariantCulture);
+		TurnSpeedAcceleration = float.Parse (lines [2].Split (':') [1], CultureInfo.InvariantCulture);
+		TurnSpeedDeceleration = float.Parse (lines [3].Split (':') [1], CultureInfo.InvariantCulture);
 		ConstantDrag = int.Parse(lines[4].Split (':') [1]) == 1;
 		_doneLoading = true;
 	}

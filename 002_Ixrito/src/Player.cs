@@ -69,6 +69,7 @@ public class Player : MonoBehaviour
 
 	private void OnDestroy()
 	{
+		AlignManager.CameraChanged -= ResChanged;
 	}
 	
 	/// <summary>

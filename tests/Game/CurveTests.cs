@@ -31,6 +31,12 @@ namespace Tests.Game
             Assert.Equal( curve.GetPos( 3 ), line.GetPosition( 3 ) );
             Assert.Equal( 1.5f - 2f, curve.GetY( 4.5f ), 4 );
             Assert.Equal( Vector3.zero, curve.GetPos( 10 ) );
+
+            // An end to the left of the start: the points run left to it.
+            curve.EndPos.position = new Vector3( -9, 3, 0 );
+            curve.Recalc();
+            Assert.Equal( -3f, curve.GetPos( 3 ).x, 4 );
+            Assert.Equal( -9f, curve.GetPos( 9 ).x, 4 );
         }
     }
 }

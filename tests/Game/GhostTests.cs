@@ -25,14 +25,17 @@ namespace Tests.Game
             ghost.transform.position = new Vector3( 5, 5, 0 );
             ghost.PlaneModel = 2;
             Build.Set( ghost, "_material", look );
-            Host.Run( 0.1f );
+            Host.Run( 0.6f );
 
             Assert.Equal( Vector3.zero, ghost.transform.position );
             Assert.Same( look, ghost.GetComponentInChildren<MeshRenderer>().sharedMaterial );
 
-            // Half a second a point: up two units, turning left on the way to (0, 4), then left.
+            // Half a second a point from Go, even more than one after the start: up two units,
+            // turning left on the way to (0, 4), then left.
             ghost.Go();
-            Host.Run( 0.75f );
+            Host.Run( 0.25f );
+            Assert.InRange( ghost.transform.position.y, 0.5f, 1.5f );
+            Host.Run( 0.5f );
             Assert.InRange( ghost.transform.position.y, 2f, 4f );
             Host.Run( 1.5f );
             Assert.InRange( ghost.transform.position.x, -2.2f, -1.9f );

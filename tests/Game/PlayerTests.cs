@@ -1,3 +1,4 @@
+using System.Globalization;
 using Ixrito.Graphics;
 using Ixrito.Persistence;
 using Ixrito.ResourceManagement;
@@ -43,8 +44,18 @@ namespace Tests.Game
 		public void PlayerFliesTheChosenPlaneAndWrapsWithTheSmokeCut()
 		{
 			Host.Reset();
+			// On a device whose locale writes decimals with a comma.
+			CultureInfo culture = CultureInfo.CurrentCulture;
+			CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 			Player player = Player();
-			Assert.True(Host.RunUntil(player.IsReady, 2));
+			try
+			{
+				Assert.True(Host.RunUntil(player.IsReady, 2));
+			}
+			finally
+			{
+				CultureInfo.CurrentCulture = culture;
+			}
 			Plane plane = player.GetComponentInChildren<Plane>();
 			Assert.Equal("PaintJob001", plane.transform.Find("Body").GetComponent<MeshRenderer>().sharedMaterial.name);
 			Pilot pilot = plane.GetComponentInChildren<Pilot>();

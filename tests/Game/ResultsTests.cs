@@ -67,6 +67,13 @@ namespace Tests.Game
 			Assert.True(Host.RunUntil(ui.IsDone, 10));
 			Assert.False(_flag.isPlaying || _starFlag.isPlaying);
 			Assert.Equal(0, Played(6) + Played(10));
+
+			// Exactly at the star threshold, filled and done while the game is paused.
+			Host.Reset();
+			ui = Progress(0.8f);
+			Time.timeScale = 0;
+			Assert.True(Host.RunUntil(ui.IsDone, 10));
+			Assert.True(_starFlag.isPlaying);
 		}
 
 		[Fact]

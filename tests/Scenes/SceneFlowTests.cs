@@ -215,6 +215,18 @@ namespace Tests.Scenes
             Tap( "CompleteShare" );
             Tap( "CompleteRestart" );
 
+            // A replay that smokes only part of the drawing passes with fewer stars; the best run stays.
+            int score = stats.Score;
+            Until( () => In( Scenes.GAME ) );
+            Tap( "GoButton" );
+            ToggleSmoke();
+            Fly( 7, 4, 9 );
+            ToggleSmoke();
+            Fly( 7, 10, 18 );
+            Tap( "CompleteRestart" );
+            Assert.Equal( 3, PersistenceManager<SyncData>.Data.GetLevelStats( "T_001" ).Stars );
+            Assert.Equal( score, PersistenceManager<SyncData>.Data.GetLevelStats( "T_001" ).Score );
+
             // Two fails with no smoke: retry, then continue to the menu.
             FlyFirstLevel();
             Tap( "RetryButton" );
@@ -222,10 +234,13 @@ namespace Tests.Scenes
             Tap( "FailedContinue" );
             Assert.Equal( 3, PersistenceManager<SyncData>.Data.GetLevelStats( "T_001" ).Stars );
 
-            // Back in the menu an interstitial comes on every third return.
+            // Back in the menu an interstitial comes on every third return, from AdMob when no
+            // Unity Ads video is ready.
             Until( () => In( Scenes.MENU ) );
-            for( int i = 0; i < 2; i++ )
+            Environment.SetEnvironmentVariable( "UNITY_ADS_NO_FILL", "1" );
+            for( int i = 0; i < 3; i++ )
             {
+                _log.Clear();
                 Tap( "Level:1" );
                 Until( () => In( Scenes.GAME ) );
                 Tap( "GoButton" );
@@ -240,6 +255,7 @@ namespace Tests.Scenes
                 Until( () => In( Scenes.MENU ) && Shown( "Level" ) );
                 Assert.Equal( i == 1, _log.Any( l => l.StartsWith( "Unity Ads: show video" ) || l.StartsWith( "Mobile ads: show" ) ) );
             }
+            Environment.SetEnvironmentVariable( "UNITY_ADS_NO_FILL", null );
         }
 
         [Fact]

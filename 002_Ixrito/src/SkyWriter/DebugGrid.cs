@@ -19,9 +19,16 @@ namespace SkyWriter
 			x = rootpos.x - tileSize * width / 2;
 			y = rootpos.y - tileSize * height / 2;
 
-			// A null level keeps the previous cubes and level.
+			// A null level keeps the previous cubes and level; a new one replaces them.
 			if(level != null)
 			{
+				if (_debugLevel != null)
+				{
+					foreach (DebugCube cube in _debugLevel)
+					{
+						Destroy(cube.gameObject);
+					}
+				}
 				_level = level;
 				int count = level.Length;
 				_debugLevel = new DebugCube[count];

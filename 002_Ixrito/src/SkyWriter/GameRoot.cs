@@ -1189,10 +1189,10 @@ namespace SkyWriter
                 PersistenceManager<SyncData>.AddBlocks(25);
             }
 
-            //update syncdata
+            //update syncdata, keeping the best stars and score of any run
             syncData.LeaderboardIndex = SessionData.LevelItem.LeaderboardIndex;
-            syncData.Stars = stats.Stars;
-            syncData.Score = stats.Score;
+            syncData.Stars = System.Math.Max(syncData.Stars, stats.Stars);
+            syncData.Score = System.Math.Max(syncData.Score, stats.Score);
 
             //GPG: evaluate team work achievement
             if (!LocalData.SelectedLevel.Contains("T_"))

@@ -156,6 +156,7 @@ namespace SkyWriter
         public static bool NoAds = false;
         bool _showRewardedAd = false;
         bool _addRewardCredits = false;
+        bool _rewardEarned = false;
 
         #region Event Handlers
         public void Go()
@@ -375,6 +376,7 @@ namespace SkyWriter
                                             UnityEngine.Advertisements.Advertisement.Show("video", options);
                                         } else
                                         {
+                                            AdCounter = 0;
                                             _admob.Show();
                                         }
 
@@ -737,14 +739,17 @@ namespace SkyWriter
                     }
                     break;
 
-                // Waits until the rewarded-video callback fires. The player then gets 750 blocks,
-                // and NoAds stops interstitials for the rest of the process.
+                // Waits until the rewarded-video callback fires. A video watched to the end gives
+                // the player 750 blocks, and NoAds stops interstitials for the rest of the process.
                 case STATE.SHOWING_REWARDED_AD:
                     if (_addRewardCredits)
                     {
                         _addRewardCredits = false;
-                        Main.NoAds = true;
-                        PersistenceManager<Ixrito.Persistence.SyncData>.AddBlocks(750);
+                        if (_rewardEarned)
+                        {
+                            Main.NoAds = true;
+                            PersistenceManager<Ixrito.Persistence.SyncData>.AddBlocks(750);
+                        }
                         ChangeState(STATE.GOING_TO_HUB_MENU);
                     }
                     break;
@@ -1518,6 +1523,7 @@ namespace SkyWriter
 
         private void AddRewardCredits(UnityEngine.Advertisements.ShowResult result) {
             _addRewardCredits = true;
+            _rewardEarned = result == UnityEngine.Advertisements.ShowResult.Finished;
         }
 
         private void ShowRewardedAdHandler() {

@@ -32,14 +32,7 @@ namespace SkyWriter
 
 		public void Save(BinaryWriter bw) 
 		{
-			try
-			{
-				bw.Write(Step);
-			}
-			catch
-			{
-
-			}
+			bw.Write(Step);
 		}
 
 		private void SetToDefault()
