@@ -99,7 +99,6 @@ public class AccuracyProgressUI : MonoBehaviour {
                     _starFlag.Play();
                 }
                 if(_accuracy >= TargetAccuracy) {
-                    _accuracy = TargetAccuracy;
                     _timeToEndDelay = _delay + Time.unscaledTime;
                     // Turning off loop lets the current play finish instead of cutting it.
                     _progressSound.loop = false;

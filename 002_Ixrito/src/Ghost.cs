@@ -40,7 +40,6 @@ public class Ghost : MonoBehaviour {
             _currentPoint = 1;
             _targetPos = _points[_currentPoint].Pos;
             _targetRotation = _points[_currentPoint].Rotation;
-            _timeForNextGhostPoint = Time.timeSinceLevelLoad + _ghostPointInterval;
             // Speed and turn rate are set so each segment is covered in one interval; e.g. points
             // 2 units apart give 4 units per second.
             _speed = Vector3.Distance(_targetPos, transform.position) / _ghostPointInterval;

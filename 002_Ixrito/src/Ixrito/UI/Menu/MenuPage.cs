@@ -178,18 +178,11 @@ namespace Ixrito.UI.Menu
                                 // The title belongs to the page the separator opens: it replaces
                                 // the one a page that just filled repeated, and pages before the
                                 // first separator have none.
-                                while (_pageTitle.Count < pageIndex)
+                                while (_pageTitle.Count <= pageIndex)
                                 {
                                     _pageTitle.Add(TEXTS.NONE);
                                 }
-                                if (_pageTitle.Count > pageIndex)
-                                {
-                                    _pageTitle[pageIndex] = item.Title;
-                                }
-                                else
-                                {
-                                    _pageTitle.Add(item.Title);
-                                }
+                                _pageTitle[pageIndex] = item.Title;
                             }
                             break;
                     }
