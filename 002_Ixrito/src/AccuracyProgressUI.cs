@@ -88,7 +88,7 @@ public class AccuracyProgressUI : MonoBehaviour {
                 // Clamped here so the frame that reaches the target still meets the flag checks.
                 _accuracy = System.Math.Min(_accuracy + Time.unscaledDeltaTime * _speed, TargetAccuracy);
                 //Flag Waving Sound.
-                if(_accuracy >= 0.6f && _accuracy <= TargetAccuracy && !_flagWaving) {
+                if(_accuracy >= LevelStats.CompletionAccuracyThreshold && _accuracy <= TargetAccuracy && !_flagWaving) {
                     _flagWaving = true;
                     SoundManager.PlaySound(6, false);
                     _flag.Play();

@@ -110,7 +110,7 @@ public class AnalyzeAccuracy : MonoBehaviour
 			var val = _level[i]; // value at quad
 			// Per the comments below, value 2 marks traffic and value 1 marks collision. A quad
 			// counts when either is set, which matches the quads the scan visits.
-			if ( (val & 2) != 0 || (val & 1) != 0 )
+			if ( (val & SmokeLevel.SMOKE) != 0 || (val & SmokeLevel.DRAWING) != 0 )
 			{
 				count++;
 			}
@@ -132,7 +132,7 @@ public class AnalyzeAccuracy : MonoBehaviour
 			{
 				var val = _level[_currentQuad];
 				// skip neutral quads
-				if ( (val & 2) == 0 && (val & 1) == 0 )
+				if ( (val & SmokeLevel.SMOKE) == 0 && (val & SmokeLevel.DRAWING) == 0 )
 				{
 					_currentQuad--;
 				}
@@ -155,10 +155,10 @@ public class AnalyzeAccuracy : MonoBehaviour
 				AnalyzeQuad.MODE mode;
 
 				// collision?
-				if ( (val & 2) != 0 )
+				if ( (val & SmokeLevel.SMOKE) != 0 )
 				{
 					// traffic was put on a spot which should be empty --> red example
-					if ( (val & 1) == 0 )
+					if ( (val & SmokeLevel.DRAWING) == 0 )
 					{
 						mode = AnalyzeQuad.MODE.WRONG;
 					}
@@ -169,7 +169,7 @@ public class AnalyzeAccuracy : MonoBehaviour
 					}
 				}
 				// no traffic on collision -> red example
-				else if ( (val & 1) != 0 )
+				else if ( (val & SmokeLevel.DRAWING) != 0 )
 				{
 					// naver should happen, but its nice defensive coding
 					mode = AnalyzeQuad.MODE.WRONG;

@@ -83,8 +83,7 @@ public class LanguageMenu : MenuBase
 	protected override bool MenuInitializingUpdate ()
 	{
 		for (int a = 0; a < _buttons.Length; a++) {
-			// ID 0 is BACK.
-			if (_buttons [a].ID == 0) {
+			if (_buttons [a].ID == (int)BUTTONS.BACK) {
 				_backButton = _buttons [a].gameObject;
 			}
 		}

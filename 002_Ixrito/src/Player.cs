@@ -219,7 +219,7 @@ public class Player : MonoBehaviour
 
 	private void OnTriggerEnter(Collider other)
 	{
-		if(other.gameObject.layer == 20)
+		if(other.gameObject.layer == Layers.LEVEL_ITEMS)
 		{
 			BalloonsPickedUp++;
 			PersistenceManager<SyncData>.AddBlocks(BALLOON_REWARD);

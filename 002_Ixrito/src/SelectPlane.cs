@@ -94,7 +94,7 @@ public class SelectPlane : MenuBase {
 			// layer), so buttons keep their taps.
 			if (Input.mousePosition.y < Screen.height/2) {
 				Ray ray = _uiCamera.ScreenPointToRay(Input.mousePosition);
-				if (!Physics.Raycast(ray, 1000, 1<<5)) {
+				if (!Physics.Raycast(ray, 1000, 1 << Layers.UI)) {
 					_dragState = DRAG_STATE.DRAGGING;
 				}
 			}	

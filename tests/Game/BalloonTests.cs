@@ -20,7 +20,7 @@ namespace Tests.Game
             Build.Set( sounds, "_clips", clips );
 
             Balloon balloon = new GameObject( "balloon" ).AddComponent<Balloon>();
-            balloon.gameObject.layer = 20;
+            balloon.gameObject.layer = Layers.LEVEL_ITEMS;
             balloon.gameObject.AddComponent<SphereCollider>().isTrigger = true;
             SimpleAnimation pop = balloon.gameObject.AddComponent<SimpleAnimation>();
             SpriteRenderer sprite = balloon.gameObject.AddComponent<SpriteRenderer>();

@@ -79,7 +79,7 @@ namespace Tests.Game
             SessionData.Settings = settings;
 
             Balloon balloon = Wiring.Make<Balloon>( "balloon" );
-            balloon.gameObject.layer = 20;
+            balloon.gameObject.layer = Layers.LEVEL_ITEMS;
             balloon.gameObject.AddComponent<SphereCollider>().radius = 0.05f;
             balloon.GetComponent<SphereCollider>().isTrigger = true;
             SimpleAnimation pop = balloon.gameObject.AddComponent<SimpleAnimation>();

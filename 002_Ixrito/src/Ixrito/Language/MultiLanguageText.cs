@@ -367,13 +367,13 @@ namespace Ixrito.Language
 			{
 				int texts = textAsset.texts.Length;
 
-				// Holds 84 ids; nodes with an id outside 0..83 are skipped.
-				_strings = new string [84][];
-				_size  = new float [84][];
-				_font   = new int [84][];
-				_linespace = new float [84][];
+				// Holds one entry per TEXTS id; nodes with an id outside that range are skipped.
+				_strings = new string [(int)TEXTS.TOTAL_STRINGS][];
+				_size  = new float [(int)TEXTS.TOTAL_STRINGS][];
+				_font   = new int [(int)TEXTS.TOTAL_STRINGS][];
+				_linespace = new float [(int)TEXTS.TOTAL_STRINGS][];
 				// One flag per language, indexed by LANGUAGE.
-				SupportedLanguages = new bool[9];
+				SupportedLanguages = new bool[(int)LANGUAGE.TOTAL_LANGUAGES];
 				SupportedLanguages [(int)Texts.LANGUAGE.CHINESE] = textAsset.supportedLanguages.ch;
 				SupportedLanguages [(int)Texts.LANGUAGE.GERMAN] = textAsset.supportedLanguages.de;
 				SupportedLanguages [(int)Texts.LANGUAGE.ENGLISH] = textAsset.supportedLanguages.en;
