@@ -119,7 +119,7 @@ public class CharacterMenu : MenuBase {
 			// Buy and SetOutFit can use the ID directly.
 			_buttons = new Touch[_outfitStore.ObjectList.Count];
 			for (int i = 0; i < _outfitStore.ObjectList.Count; i++) {
-				button = Instantiate(_buttonPrefab, Vector3.zero, Quaternion.identity) as ShopButton;
+				button = Instantiate(_buttonPrefab, Vector3.zero, Quaternion.identity);
 				if (button != null) {
 					button.transform.parent = _ui.transform;
 					_buttons[i] = button.Button;

@@ -87,7 +87,7 @@ public class FreeFormMenu : MenuBase {
 			ShopButton button;
 			_buttons = new Touch[_store.ObjectList.Count];
 			for (int i = 0; i < _store.ObjectList.Count; i++) {
-				button = Instantiate(_buttonPrefab, Vector3.zero, Quaternion.identity) as ShopButton;
+				button = Instantiate(_buttonPrefab, Vector3.zero, Quaternion.identity);
 				if (button != null) {
 					button.transform.parent = _ui.transform;
 					_buttons[i] = button.Button;

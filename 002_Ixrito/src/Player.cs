@@ -83,7 +83,7 @@ public class Player : MonoBehaviour
 		go.transform.parent = this.transform; 
 		_plane = go.GetComponent<Plane>();
 		_settings = _plane.GetComponent<PlaneSettings> ();
-		Pilot pilot = Instantiate (_pilotStore.GetPilot(PersistentData.SelectedPilot),transform.position,Quaternion.identity) as Pilot;
+		Pilot pilot = Instantiate (_pilotStore.GetPilot(PersistentData.SelectedPilot),transform.position,Quaternion.identity);
 		pilot.SetOutFit(_outfitStore.GetOutfit(PersistenceManager<SyncData>.Data.GetOutfit(PersistentData.SelectedPilot)).Skin);
 		_plane.SetPilot(pilot);
 		_plane.SetSkin (_paintStore.GetPaintJob(PersistenceManager<SyncData>.Data.GetSkin(PersistentData.PlaneModel)).Skin);

@@ -76,7 +76,7 @@ public class SelectSkinMenu : MenuBase {
 			ShopButton button;
 			for(int i = 0; i < _store.ObjectList.Count; i++)
 			{
-				button = Instantiate(_buttonPrefab, Vector3.zero, Quaternion.identity) as ShopButton;
+				button = Instantiate(_buttonPrefab, Vector3.zero, Quaternion.identity);
 				if(button !=  null)
 				{
 					button.transform.parent = _ui.transform;

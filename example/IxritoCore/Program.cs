@@ -52,8 +52,7 @@ static class Program
         Console.WriteLine( "  1920x1080 capped to " + Screen.width + "x" + Screen.height );
 
         Console.WriteLine( "FloatRange" );
-        FloatRange range = new FloatRange { Min = 5, Max = 2 };
-        Console.WriteLine( "  5..2 draws " + range.GetRandomValue() + ", 3..3 draws " + new FloatRange { Min = 3, Max = 3 }.GetRandomValue() );
+        Console.WriteLine( "  5..2 draws " + new FloatRange { Min = 5, Max = 2 }.GetRandomValue() + ", 3..3 draws " + new FloatRange { Min = 3, Max = 3 }.GetRandomValue() );
 
         Console.WriteLine( "SoundManager and SoundToggle" );
         SoundManager sound = Make<SoundManager>( "sound" );

@@ -19,7 +19,7 @@ namespace UnityEngine
             {
                 if( !_ownMaterial && sharedMaterial != null )
                 {
-                    sharedMaterial = (Material)Object.Instantiate( sharedMaterial );
+                    sharedMaterial = Object.Instantiate( sharedMaterial );
                     _ownMaterial = true;
                 }
                 return sharedMaterial;

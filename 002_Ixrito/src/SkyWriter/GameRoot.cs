@@ -308,14 +308,14 @@ namespace SkyWriter
                         // one reports ready.
                         if (_pauseMenu.IsReady() && GraphicsManager.IsReady() && _player.IsReady())
                         {
-                            _languageMenu = (LanguageMenu)Instantiate(Resources.Load<LanguageMenu>("Menus/LanguageMenu"));
+                            _languageMenu = Instantiate(Resources.Load<LanguageMenu>("Menus/LanguageMenu"));
                             _languageMenu.transform.parent = _menuRoot;
                             _languageMenu.AlignCamera = _uiCamera;
                             _languageMenu.OnBack += OnBack;
                             _languageMenu.OnLanguageSelected += OnLanguageChanged;
                             _languageMenu.Go();
 
-                            _trailMenu = (TrailMenu)Instantiate(Resources.Load<TrailMenu>("Menus/TrailMenu"));
+                            _trailMenu = Instantiate(Resources.Load<TrailMenu>("Menus/TrailMenu"));
                             _trailMenu.transform.parent = _menuRoot;
                             _trailMenu.AlignCamera = _uiCamera;
 
@@ -980,9 +980,7 @@ namespace SkyWriter
             // rounded.
             milliseconds = (int)((time - ((int)(time))) * 100);
 
-            string str = minutes.ToString("D2") + ":" + seconds.ToString("D2") + (showMilliseconds ? ":" + milliseconds.ToString("D2") : string.Empty);
-
-            return str;
+            return minutes.ToString("D2") + ":" + seconds.ToString("D2") + (showMilliseconds ? ":" + milliseconds.ToString("D2") : string.Empty);
         }
 
         void SetPlayTime()

@@ -158,7 +158,7 @@ namespace SkyWriter
             // These three menus are loaded from Resources at run time rather than assigned in the
             // scene, so each one may be null if its prefab is missing, and every later use checks
             // it first.
-            _languageMenu        = GameObject.Instantiate(Resources.Load <LanguageMenu>("Menus/LanguageMenu")) as LanguageMenu;
+            _languageMenu        = GameObject.Instantiate(Resources.Load <LanguageMenu>("Menus/LanguageMenu"));
 
             if (_languageMenu != null)
             {
@@ -171,7 +171,7 @@ namespace SkyWriter
                 _languageMenu.Go();
             }
 
-            _optionsMenu         = GameObject.Instantiate(Resources.Load<OptionsMenu>("Menus/OptionsMenu")) as OptionsMenu;
+            _optionsMenu         = GameObject.Instantiate(Resources.Load<OptionsMenu>("Menus/OptionsMenu"));
 
             if (_optionsMenu != null)
             {
@@ -181,7 +181,7 @@ namespace SkyWriter
                 _optionsMenu.Go();
             }
 
-            _trailSelectUI =  GameObject.Instantiate(Resources.Load<TrailMenu>("Menus/TrailMenu")) as TrailMenu;
+            _trailSelectUI =  GameObject.Instantiate(Resources.Load<TrailMenu>("Menus/TrailMenu"));
 
             if (_trailSelectUI != null)
             {

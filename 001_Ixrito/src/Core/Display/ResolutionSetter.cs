@@ -14,8 +14,7 @@ namespace Ixrito.Core.Display
         {
             int width, height;
             bool landscape;
-            Resolution r = Screen.currentResolution;
-            width = r.width;
+            width = Screen.currentResolution.width;
             height = Screen.currentResolution.height;
 
             landscape = width >= height;

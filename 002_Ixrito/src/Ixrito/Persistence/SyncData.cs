@@ -154,7 +154,7 @@ namespace Ixrito.Persistence
 		{
 			bool sameData = true;
 
-			if (!base.IsEqual ((SyncDataBase)otherData, excludeSaveTag) ||
+			if (!base.IsEqual (otherData, excludeSaveTag) ||
 				!Trail.Equals (otherData.Trail) ||
 			    !SelectedPilot.Equals (otherData.SelectedPilot) ||
 			    !_planeConfig.IsEqual (otherData._planeConfig) ||

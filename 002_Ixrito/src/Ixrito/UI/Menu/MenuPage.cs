@@ -317,10 +317,8 @@ namespace Ixrito.UI.Menu
         /// </summary>
         public void ShowPageContainingItem( int itemID )
         {
-            int index = 0;
-            index = FindButtonIndex( itemID );
-            int page = FindPage(index);
-            _currentPage = page;
+            int index = FindButtonIndex( itemID );
+            _currentPage = FindPage(index);
             SetupPage();
         }
 
