@@ -189,13 +189,13 @@ public class PlaneCarousel : MonoBehaviour {
 			// Works in radians; the ring is drawn half as wide on x as deep on z, and the PI
 			// offset puts the selected pedestal at the front.
 			float gap = 2.0f * Mathf.PI / _pedestal.Length; 
-			float degree = Mathf.PI + Angle * Mathf.PI / 180.0f;
+			float radians = Mathf.PI + Angle * Mathf.PI / 180.0f;
 			for (int i = 0; i < _pedestal.Length; ++i) {
-				_pedestal[i].transform.localPosition = new Vector3(.5f * Radius * Mathf.Sin(degree), 0,
-			                                        Radius*1f*Mathf.Cos(degree) );
+				_pedestal[i].transform.localPosition = new Vector3(.5f * Radius * Mathf.Sin(radians), 0,
+			                                        Radius*1f*Mathf.Cos(radians) );
 				// Subtracting matches the clockwise ordering of _angles, so pedestal i is front
 				// when Angle equals _angles[i].
-				degree -= gap;
+				radians -= gap;
 			}
 		}
 	}

@@ -970,17 +970,17 @@ namespace SkyWriter
         /// 75.25 gives "01:15:25", or "01:15" without the hundredths. Minutes past 99 print with
         /// three digits.
         /// </summary>
-        string TimeToString(float time, bool showMilliseconds)
+        string TimeToString(float time, bool showHundredths)
         {
-            int seconds, minutes, milliseconds;
+            int seconds, minutes, hundredths;
 
             minutes = (int)(time / 60);
             seconds = (int)(time - (minutes * 60));
             // Hundredths are taken from the fractional part of the time and truncated, not
             // rounded.
-            milliseconds = (int)((time - ((int)(time))) * 100);
+            hundredths = (int)((time - ((int)(time))) * 100);
 
-            return minutes.ToString("D2") + ":" + seconds.ToString("D2") + (showMilliseconds ? ":" + milliseconds.ToString("D2") : string.Empty);
+            return minutes.ToString("D2") + ":" + seconds.ToString("D2") + (showHundredths ? ":" + hundredths.ToString("D2") : string.Empty);
         }
 
         void SetPlayTime()

@@ -70,7 +70,7 @@ namespace Ixrito.Tools.Motion
 
         private void Update()
         {
-            bool moveComplete = false;
+            bool turnComplete = false;
 
             switch( _state )
             {
@@ -91,11 +91,11 @@ namespace Ixrito.Tools.Motion
                 }
                 break;
             case STATE.MOVING_TO_TARGET:
-                // Rotation is run on its own line so it still steps even when the move has
+                // Rotation is run on its own line so it still steps while the move has not
                 // finished.
-                moveComplete = RotateToTarget();
+                turnComplete = RotateToTarget();
 
-                if( MoveToTarget() && moveComplete )
+                if( MoveToTarget() && turnComplete )
                 {
                     if( OnArrived!=null )
                         OnArrived();
@@ -110,7 +110,7 @@ namespace Ixrito.Tools.Motion
         /// </summary>
         private void CalcSpeed()
         {
-            Vector3 from, to, now, diff;
+            Vector3 from, to, now, targetAngles;
             float velocityBuffer = 0.01f;
             _moveSpeed = Vector3.zero;
             _turnSpeed = Vector3.zero;
@@ -118,7 +118,7 @@ namespace Ixrito.Tools.Motion
             from = _objectToMove.position;
             now = _objectToMove.rotation.eulerAngles;
             to = Target[_currentTarget].position;
-            diff = Target[_currentTarget].rotation.eulerAngles;
+            targetAngles = Target[_currentTarget].rotation.eulerAngles;
 
             float d;
 
@@ -129,11 +129,11 @@ namespace Ixrito.Tools.Motion
             d = to.z-from.z;
             _moveSpeed.z = Mathf.Abs( d / TraversalTime[_currentTarget] );
 
-            d = ShortestAngleDistance( now.x, diff.x );
+            d = ShortestAngleDistance( now.x, targetAngles.x );
             _turnSpeed.x = Mathf.Abs( d / TraversalTime[_currentTarget] );
-            d = ShortestAngleDistance( now.y, diff.y );
+            d = ShortestAngleDistance( now.y, targetAngles.y );
             _turnSpeed.y = Mathf.Abs( d / TraversalTime[_currentTarget] );
-            d = ShortestAngleDistance( now.z, diff.z );
+            d = ShortestAngleDistance( now.z, targetAngles.z );
             _turnSpeed.z = Mathf.Abs( d / TraversalTime[_currentTarget] );
 
             // A floor of 0.01 keeps axes with no distance from having zero speed.

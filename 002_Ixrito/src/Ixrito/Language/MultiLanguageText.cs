@@ -229,7 +229,7 @@ namespace Ixrito.Language
 		/// <summary>
 		/// NONE means the language has not been resolved yet; the first read resolves it.
 		/// </summary>
-		private static LANGUAGE _currentLanguage = LANGUAGE.NONE;			// Index to _TEXTS languages
+		private static LANGUAGE _currentLanguage = LANGUAGE.NONE;			// Index to the per-string language arrays
 
 		// the system language if supported, else English
 		public static LANGUAGE SysLang
@@ -460,7 +460,7 @@ namespace Ixrito.Language
 			return fnt;
 		}
 		/**
-	 * GetSpacing
+	 * GetFontSpacing
 	 * Returns the specified font lines spacing of the current language
 	 * @param text
 	 * 		TEXTS : the text enum value

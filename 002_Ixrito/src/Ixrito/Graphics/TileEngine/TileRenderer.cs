@@ -188,7 +188,7 @@ namespace Ixrito.Graphics.TileEngine
             float x1 = 0;
             float y1 = 0;
 
-            float l, r, t1, b;
+            float l, r, bottom, top;
 
             size = tiles.Count;
 
@@ -201,12 +201,10 @@ namespace Ixrito.Graphics.TileEngine
             for (int i = 0; i < size; ++i)
             {
                 t = tiles[i];
-                // Left and right come from the UV as named, but the lower vertex takes UV.Bottom
-                // and the upper vertex UV.Top, despite the local names t1 and b.
                 l = t.UV.Left;
-                t1 = t.UV.Bottom;
+                bottom = t.UV.Bottom;
                 r = t.UV.Right;
-                b = t.UV.Top;
+                top = t.UV.Top;
                 x = t.X + rootTransform.x;
                 y = t.Y + rootTransform.y;
                 z = rootTransform.z;
@@ -216,13 +214,13 @@ namespace Ixrito.Graphics.TileEngine
 
                 // Corners go lower-left, upper-left, upper-right, lower-right. All four must stay
                 // inside one GL.QUADS batch.
-                GL.TexCoord2(l, t1);
+                GL.TexCoord2(l, bottom);
                 GL.Vertex3(x, y, z);
-                GL.TexCoord2(l, b);
+                GL.TexCoord2(l, top);
                 GL.Vertex3(x, y1, z);
-                GL.TexCoord2(r, b);
+                GL.TexCoord2(r, top);
                 GL.Vertex3(x1, y1, z);
-                GL.TexCoord2(r, t1);
+                GL.TexCoord2(r, bottom);
                 GL.Vertex3(x1, y, z);
                 
             }

@@ -214,8 +214,8 @@ namespace Ixrito.UI.Menu
         {
             float x = 0.0f, y = 0.0f;
             CalcItemsPerPage();
-            float index = CenterX - (ItemWidth * (ItemsPerLine / 2.0f));
-            index += ItemWidth / 2.0f;
+            float firstColumnX = CenterX - (ItemWidth * (ItemsPerLine / 2.0f));
+            firstColumnX += ItemWidth / 2.0f;
 
             // i and lastIndex are not used below; an empty page, as with no buttons, starts at 0.
             int i = _pages[_currentPage].Count > 0 ? _pages[_currentPage][0] : 0;
@@ -227,7 +227,7 @@ namespace Ixrito.UI.Menu
 
             for (int p = 0; p < _pages.Count; ++p)
             {
-                x = index;
+                x = firstColumnX;
                 y = TopY;
                 int rowIndex = 0;
 
@@ -270,7 +270,7 @@ namespace Ixrito.UI.Menu
                     if (rowIndex >= ItemsPerLine)
                     {
                         rowIndex = 0;
-                        x = index;
+                        x = firstColumnX;
                         y -= ItemHeight;
                     }
                 }
