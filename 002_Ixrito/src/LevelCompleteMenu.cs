@@ -114,10 +114,6 @@ public class LevelCompleteMenu : MenuBase {
   [SerializeField]
   TextMesh _scoreShadow;
   
-  /// <summary>
-  /// Widths grow by _lineSpeed per second on unscaled time, so they animate while the game is
-  /// paused; at 4 a 0.92 line fills in about 0.23 s.
-  /// </summary>
   private float _timeToStopDelaying;
   private STATES _currentState;
   /// <summary>
@@ -125,6 +121,10 @@ public class LevelCompleteMenu : MenuBase {
   /// </summary>
   private Vector3 _lineScale = new Vector3(0.0f, 0.5f, 1.0f);
   private Vector3 _lineScale2 = new Vector3(0.0f, 0.5f, 1.0f);
+  /// <summary>
+  /// Widths grow by _lineSpeed per second on unscaled time, so they animate while the game is
+  /// paused; at 4 a 0.92 line fills in about 0.23 s.
+  /// </summary>
   private float _lineSpeed = 4.0f;
 
   public void SetView(VIEW view) {

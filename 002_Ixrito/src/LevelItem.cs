@@ -3,8 +3,7 @@ using System.Collections.Generic;
 
 /// <summary>
 /// One level entry. Every field is kept as a string, including the numeric-looking O1 and O2, which
-/// default to "0". Settings and Lock are separate objects, and GameRoot reads Lock.ID and
-/// Settings.CompletionTimeStarThreshold from them.
+/// default to "0". Settings and Lock are separate objects.
 /// </summary>
 [Serializable]
 public class LevelItem

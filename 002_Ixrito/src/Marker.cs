@@ -26,9 +26,9 @@ public class Marker : MonoBehaviour {
                 }
                 break;
             case STATE.PULSING:
-                // Pulse grows the sphere from 0.5 up to 1.0 in scale over half a cycle, running
-                // until angle reaches PI; once dying it stops at PI/2, with the sphere at its
-                // smallest.
+                // Pulse shrinks the sphere from 1.0 to 0.5 in scale and back over half a cycle,
+                // running until angle reaches PI; once dying it stops at PI/2, with the sphere at
+                // its smallest.
                 if(_angle < Mathf.PI && !(_die && _angle > Mathf.PI * 0.5f)) {
                     _angle += Time.deltaTime * _speed;
                     float scaleFactor = 0.5f + Mathf.Abs(0.5f * Mathf.Cos(_angle));

@@ -783,8 +783,8 @@ namespace SkyWriter
                             _back = false;
                             _trailMenu.Show(false);
 
-                            // Reapplies the persisted trail on leaving the menu, so the player
-                            // uses whatever trail is stored now.
+                            // Looks up the persisted trail; the result is unused, as SwitchSmoke
+                            // has already applied any trail selected or bought in the menu.
                             _smokeStore.GetSmoke(PersistentData.Trail);
 
                             _hud.SetActive(true);
