@@ -103,12 +103,12 @@ namespace Ixrito.Persistence
                 }
                 else
                 {
-                    bool aux;
+                    bool otherLocked;
                     foreach( KeyValuePair<string, bool> entry in _items )
                     {
-                        if( other._items.TryGetValue( entry.Key, out aux ) )
+                        if( other._items.TryGetValue( entry.Key, out otherLocked ) )
                         {
-                            if( entry.Value != aux )
+                            if( entry.Value != otherLocked )
                             {
                                 isEqual = false;
                                 break;

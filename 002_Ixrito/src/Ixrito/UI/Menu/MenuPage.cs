@@ -251,7 +251,7 @@ namespace Ixrito.UI.Menu
                                     _buttons[elementIndex].transform.position = new Vector3(x, y, transform.position.z);
                                     if (OnSetupButton != null)
                                     {
-                                        OnSetupButton(_buttons[elementIndex].gameObject, i2);
+                                        OnSetupButton(_buttons[elementIndex], i2);
                                     }
                                 }
                                 else
