@@ -85,15 +85,15 @@ public class AccuracyProgressUI : MonoBehaviour {
                 else {
                     _speed = _speedPart1;
                 }
-                // Clamped here so the frame that reaches the target still meets the flag checks.
+                // Clamped so the bar never overshoots the target.
                 _accuracy = System.Math.Min(_accuracy + Time.unscaledDeltaTime * _speed, TargetAccuracy);
                 //Flag Waving Sound.
-                if(_accuracy >= LevelStats.CompletionAccuracyThreshold && _accuracy <= TargetAccuracy && !_flagWaving) {
+                if(_accuracy >= LevelStats.CompletionAccuracyThreshold && !_flagWaving) {
                     _flagWaving = true;
                     SoundManager.PlaySound(6, false);
                     _flag.Play();
                 }
-                if(_accuracy >= 0.8f && _accuracy <= TargetAccuracy && !_starFlagWaving) {
+                if(_accuracy >= 0.8f && !_starFlagWaving) {
                     _starFlagWaving = true;
                     SoundManager.PlaySound(6, false);
                     _starFlag.Play();
