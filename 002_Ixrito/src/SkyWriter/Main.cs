@@ -404,7 +404,7 @@ namespace SkyWriter
                         _menuManager.ShowTitleBar(true);
                         _loadingCamera.enabled = false;
                         // The game was started from the hub once the tutorial lets the player in.
-                        if (_tutorial.IsCompleted() || _tutorial.Step >= 2)
+                        if (HubIsOpen())
                         {
                             _levelSelectReturnState = STATE.GOING_TO_HUB_MENU;
                         }
@@ -505,7 +505,7 @@ namespace SkyWriter
 
                         // Before tutorial step 2 the hub is skipped and the chosen level starts at
                         // once.
-                        if(!_tutorial.IsCompleted() && _tutorial.Step < 2)
+                        if(!HubIsOpen())
                         {
                             // The tutorial forces the level.
                             _state = STATE.START_LOADING_GAME;
@@ -1389,6 +1389,14 @@ namespace SkyWriter
             _state = newState;
         }
         #endregion
+
+        /// <summary>
+        /// The tutorial lets the player into the hub from step 2 on, and once it is completed.
+        /// </summary>
+        bool HubIsOpen()
+        {
+            return _tutorial.IsCompleted() || _tutorial.Step >= 2;
+        }
 
         /// <summary>
         /// Verifies if selected props and levels are binded to an item that is locked.
